@@ -1,0 +1,14 @@
+namespace The7Strains
+{
+    public enum GameQuantity
+    {
+        /// <summary>
+        /// Amount settings, from none up to tons.
+        /// </summary>
+        None,
+        Few,
+        Average,
+        Many,
+        Tons
+    }
+}

@@ -1,0 +1,11 @@
+namespace The7Strains
+{
+    public enum PlayerState
+    {
+        /// <summary>
+        /// Strains only chase and infect NotInfected players.
+        /// </summary>
+        NotInfected, 
+        Infected,
+    }
+}

@@ -1,0 +1,17 @@
+using MiveFen.GameObjects;
+using MiveFen.Graphics;
+using Microsoft.Xna.Framework;
+using MiveFen.ManagerManager;
+
+namespace ChangeOfColor
+{
+    public class Painting_Big
+    {
+        /// <summary>
+        /// Has no members.
+        /// </summary>
+        public Painting_Big()
+        { 
+        }
+    }
+}

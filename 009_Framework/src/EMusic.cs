@@ -1,0 +1,8 @@
+/**
+ * Music
+ */
+public enum EMusic
+{
+	MENU,
+	RACE,
+};

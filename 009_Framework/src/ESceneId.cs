@@ -1,0 +1,12 @@
+/**
+ * Scene Id
+ */
+public enum ESceneId
+{
+	CAR_PREVIEW,
+    MAIN,
+    BLOOM,
+    SCREEN,
+
+	MAX
+};
