@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 
 namespace Games.Tests
 {
@@ -58,11 +59,12 @@ namespace Games.Tests
         readonly MethodInfo m_pumpEvents;
 
         /// <summary>Creates the game (with the working folder at the test's output, where
-        /// Content/ is) and runs its first frame: Initialize, LoadContent, one Update and Draw.</summary>
+        /// Content/ is, and the virtual pad on PlayerIndex.One) and runs its first frame:
+        /// Initialize, LoadContent, one Update and Draw.</summary>
         public GameRunner(Func<T> create)
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
-            Game = OnGameThread(create);
+            Game = OnGameThread(() => { VirtualPad.Start(); return create(); });
             Game.Exiting += (s, e) => Exited = true;
             m_platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(Game);
             m_pumpEvents = m_platform?.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -100,6 +102,16 @@ namespace Games.Tests
 
         /// <summary>Steps for a span of game time.</summary>
         public void StepSeconds(double seconds) => Step((int)Math.Ceiling(seconds * 60));
+
+        /// <summary>Holds <paramref name="buttons"/> on the virtual pad for one frame, then lets go
+        /// for one. VirtualPad.SetButtons/SetThumbSticks/SetTriggers (through Do) hold longer.</summary>
+        public void Press(Buttons buttons)
+        {
+            Do(g => VirtualPad.SetButtons(buttons, true));
+            Step();
+            Do(g => VirtualPad.SetButtons(buttons, false));
+            Step();
+        }
 
         /// <summary>Runs <paramref name="action"/> on the game thread (for calls that draw or load).</summary>
         public void Do(Action<T> action) => OnGameThread(() => { action(Game); return 0; });
