@@ -6,7 +6,8 @@
 //   dotnet Content.dll <content.txt> <output Content folder>
 //
 // content.txt holds one asset a line: its name, its type, and what the code needs of it. Fields are
-// separated by spaces; "double quotes" keep spaces inside one field; '#' starts a comment line.
+// separated by spaces; "double quotes" keep spaces inside one field; a '#' field (a '#' and a space)
+// starts a comment that runs to the end of the line.
 // The name is the asset name exactly as the code loads it (case kept, '\' written '/'), relative to
 // Content/ and without .xnb; XACT files are named with their extension, as the code opens them.
 //
@@ -57,7 +58,7 @@ namespace ContentStub
 			for (var n = 0; n < lines.Length; n++)
 			{
 				var fields = Split(lines[n]);
-				if (fields.Count == 0 || fields[0].StartsWith("#"))
+				if (fields.Count == 0)
 					continue;
 				if (fields.Count < 2)
 					return Fail(args[0], n, "a line needs a name and a type");
@@ -120,7 +121,8 @@ namespace ContentStub
 				else { current.Append(c); any = true; }
 			}
 			if (any) fields.Add(current.ToString());
-			return fields;
+			var comment = fields.Count > 0 && fields[0].StartsWith("#") ? 0 : fields.IndexOf("#");
+			return comment < 0 ? fields : fields.GetRange(0, comment);
 		}
 
 		// The value of a key=value field, or null.
