@@ -52,6 +52,8 @@ namespace ContentStub
 				Console.Error.WriteLine("usage: Content <content.txt> <output Content folder>");
 				return 2;
 			}
+			if (!File.Exists(args[0]))
+				return Fail(args[0], 0, "the content list is missing");
 			var lines = File.ReadAllLines(args[0]);
 			var outDir = args[1];
 			var entries = new List<string[]>();
