@@ -64,6 +64,10 @@ namespace MiveFen
                             NewGamePadSignedIn(playerIndex);
                     }
                 }
+                // With no player signed in and no pad to sign in, the keyboard (and mouse) signs
+                // in as a player on its first key press.
+                if (m_activatedControllers.Count == 0 && Keyboard.GetState().GetPressedKeys().Length > 0)
+                    NewKeyboardControllerSignedIn();
             }
             
             // The old pad snapshot is rebuilt from the new one before the new one is refilled; if
@@ -117,6 +121,13 @@ namespace MiveFen
 
         public virtual void NewKeyboardControllerSignedIn()
         {
+            ActivatedController ac = new ActivatedController();
+            ac.PlayerIndex = PlayerIndex.One;
+            ac.PlayerGameIndex = m_activatedControllers.Count + 1;
+            ac.IsKeyboard = true;
+            m_activatedControllers.Add(ac);
+            ManagerManager.GameManager.AddNewPlayer(ac);
+            ManagerManager.LogManager.Log("Keyboard player signed in");
         }
 
         /// <summary>

@@ -53,6 +53,9 @@ namespace MiveFen
         public MiveFen_Game()
         {
             graphics = new GraphicsDeviceManager(this);          
+            // XNA 3.1's default back buffer, which the layouts assume.
+            graphics.PreferredBackBufferWidth = 800;
+            graphics.PreferredBackBufferHeight = 600;
             Content.RootDirectory = "Content";
         }
 
@@ -64,6 +67,9 @@ namespace MiveFen
         /// </summary>
         protected override void Initialize()
         {
+            // A derived game makes its managers in its own Initialize, before this runs.
+            if (ManagerManager.GameManager != this)
+                ManagerManager.CreateManagers(this, false);
             base.Initialize();
         }
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MiveFen;
 using MiveFen.Graphics;
 using MiveFen.GameObjects;
-using MiveFen.PhysicsUtils;
 
 using MiveFen_Physics2D;
 
@@ -396,7 +395,7 @@ namespace ChangeOfColor
             return true;
         }
 
-        public virtual void ApplySplash(Vector2 atPosition, float length, float strength, Microsoft.Xna.Framework.Graphics.Color color)
+        public virtual void ApplySplash(Vector2 atPosition, float length, float strength, Microsoft.Xna.Framework.Color color)
         {
             // Splashes are ignored when no splash shader was created by the constructor or by
             // SetupEffects.

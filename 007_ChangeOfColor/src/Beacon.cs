@@ -9,7 +9,6 @@ using FarseerGames.FarseerPhysics.Factories;
 
 using MiveFen.GameObjects;
 using MiveFen.Graphics;
-using MiveFen.InputHandler;
 
 namespace ChangeOfColor
 {

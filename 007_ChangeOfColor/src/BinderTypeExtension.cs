@@ -1,4 +1,3 @@
-using MiveFen.BinderUtils;
 
 namespace ChangeOfColor
 {

@@ -1,7 +1,6 @@
 using System;
 using MiveFen;
 using MiveFen.GameObjects;
-using MiveFen.GameObjects.PhysicsObject;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

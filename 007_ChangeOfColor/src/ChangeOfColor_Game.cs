@@ -5,7 +5,6 @@ using MiveFen;
 using MiveFen.GameObjects;
 using MiveFen.Graphics;
 using MiveFen.PlayerUtils;
-using FarseerPhysics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

@@ -1,6 +1,6 @@
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework.Graphics;
-using MiveFen.ManagerManager;
+using MiveFen;
 using Microsoft.Xna.Framework;
 
 namespace ChangeOfColor

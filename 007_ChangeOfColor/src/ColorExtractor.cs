@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MiveFen.Graphics;
 using MiveFen;
-using MiveFen.Graphics.Shaders;
 
 namespace ChangeOfColor
 {

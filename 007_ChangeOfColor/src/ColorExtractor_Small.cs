@@ -2,7 +2,7 @@ using MiveFen.GameObjects;
 using Microsoft.Xna.Framework.Graphics;
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework;
-using MiveFen.ManagerManager;
+using MiveFen;
 
 namespace ChangeOfColor
 {

@@ -7,10 +7,7 @@ using MiveFen;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
 using MiveFen.Graphics;
-using MiveFen.InputUtils;
 using MiveFen.PlayerUtils;
-using MiveFen.PhysicsUtils;
-using MiveFen.SoundUtils;
 
 namespace ChangeOfColor
 {

@@ -2,9 +2,6 @@ using System.Xml.Schema;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
 using MiveFen.Graphics;
-using MiveFen.CollisionUtils;
-using MiveFen.ControllerUtils;
-using MiveFen.SceneUtils;
 using MiveFen.PlayerUtils;
 using MiveFen;
 

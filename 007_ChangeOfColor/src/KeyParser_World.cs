@@ -4,10 +4,8 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 
 using MiveFen;
-using MiveFen.InputUtils;
 using MiveFen.PlayerUtils;
 using MiveFen.GameObjects;
-using MiveFen.SoundUtils;
 
 
 namespace ChangeOfColor

@@ -1,7 +1,6 @@
 using System;
 using MiveFen;
 using MiveFen.GameObjects;
-using MiveFen.Physics;
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework;
 using MiveFen.Managers;

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using FarseerPhysics.Dynamics;
 using MiveFen.GameObjects.Gui;
 using MiveFen;
 using MiveFen.GameObjects;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using MiveFen.Graphics;
 using MiveFen.GameObjects;
-using MiveFen.ManagerManager;
+using MiveFen;
 using MiveFen.Tools;
 using System.Xml;
 using Microsoft.Xna.Framework.Graphics;

@@ -344,7 +344,7 @@ namespace ChangeOfColor
             }
            if (base.EnterSequence(gameTime)) {
                ((ChangeOfColor_Game)ManagerManager.GameManager).ChangePlayerState(PlayerState);
-               Player pl = ManagerManager.GameManager.Players[((ChangeOfColor_Game)ManagerManager.GameManager).ActivePlayerGameIndex];
+               Player pl = (Player)ManagerManager.GameManager.Players[((ChangeOfColor_Game)ManagerManager.GameManager).ActivePlayerGameIndex];
                ManagerManager.GraphicsManager.PostProcessShaders.Remove(m_shader);
                m_shaderAdded = false;
                return true;

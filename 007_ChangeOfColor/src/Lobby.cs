@@ -9,7 +9,6 @@ using MiveFen;
 using MiveFen.Graphics;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
-using MiveFen.SoundUtils;
 
 namespace ChangeOfColor
 {

@@ -1,8 +1,6 @@
 using MiveFen.GameObjects.Gui;
 using MiveFen.GameObjects;
 using MiveFen.Graphics;
-using MiveFen.CollisionUtils;
-using MiveFen.ControllerUtils;
 using MiveFen;
 
 using Microsoft.Xna.Framework;

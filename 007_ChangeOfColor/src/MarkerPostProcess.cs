@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 
 using MiveFen;
 using MiveFen.GameObjects;
-using MiveFen.SoundUtils;
 using MiveFen.Graphics;
 
 namespace ChangeOfColor

@@ -2,7 +2,6 @@ using MiveFen;
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MiveFen.ParticleUtils;
 
 namespace ChangeOfColor
 {

@@ -1,13 +1,9 @@
 using MiveFen;
-using MiveFen.Map;
 using MiveFen.GameObjects;
 using MiveFen.PlayerUtils;
-using MiveFen.Utility;
-using MiveFen.Game_Hud_Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MiveFen.Timers;
 using Microsoft.Xna.Framework.Content;
 using MiveFen.Graphics;
 

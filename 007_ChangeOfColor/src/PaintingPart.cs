@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 
 using MiveFen;
 using MiveFen.GameObjects;
-using MiveFen.SoundUtils;
 using MiveFen.Graphics;
 
 namespace ChangeOfColor
@@ -46,7 +45,7 @@ namespace ChangeOfColor
             this.Sprite.ChangeAnimation("BASE");
 
             // Starts fully transparent black until SetupToData supplies the colour limits.
-            this.Sprite.Color = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 0);
+            this.Sprite.Color = new Microsoft.Xna.Framework.Color(0, 0, 0, 0);
             this.Sprite.SetShader(shader);
 
             // The marker is given the box at construction, but Update refreshes it every frame so
@@ -57,7 +56,7 @@ namespace ChangeOfColor
 
         public void SetupToData(PaintingPartData data)
         {
-            Microsoft.Xna.Framework.Graphics.Color color = Microsoft.Xna.Framework.Graphics.Color.White;
+            Microsoft.Xna.Framework.Color color = Microsoft.Xna.Framework.Color.White;
             // Each limit, expected between 0 and 1, is scaled to a byte. For example, 0.5 gives
             // 127. The alpha channel holds the black limit, not opacity.
             color.R = (byte)(255f * data.RedLimit);

@@ -2,10 +2,6 @@ using System;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
 using MiveFen.Graphics;
-using MiveFen.CollisionUtils;
-using MiveFen.ControllerUtils;
-using MiveFen.SceneUtils;
-using MiveFen.BinderUtils;
 using MiveFen;
 
 using Microsoft.Xna.Framework;

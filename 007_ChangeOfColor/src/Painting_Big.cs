@@ -1,7 +1,7 @@
 using MiveFen.GameObjects;
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework;
-using MiveFen.ManagerManager;
+using MiveFen;
 
 namespace ChangeOfColor
 {

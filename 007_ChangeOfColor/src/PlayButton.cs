@@ -5,7 +5,6 @@ using MiveFen.GameObjects;
 using MiveFen.PlayerUtils;
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework;
-using MiveFen.Utility;
 using Microsoft.Xna.Framework.Input;
 
 namespace ChangeOfColor

@@ -1,6 +1,4 @@
-using MiveFen.BinderUtils;
 using MiveFen.PlayerUtils;
-using MiveFen.ControllerUtils;
 using MiveFen;
 
 namespace ChangeOfColor

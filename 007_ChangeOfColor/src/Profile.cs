@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Storage;
 using MiveFen;
 using System.IO;
 using System.Xml.Serialization;
-using MiveFen.Transitions;
 using System;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Collections.Generic;

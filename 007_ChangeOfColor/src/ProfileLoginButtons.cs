@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using MiveFen;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
-using MiveFen.SoundUtils;
 using MiveFen.Graphics;
 
 namespace ChangeOfColor

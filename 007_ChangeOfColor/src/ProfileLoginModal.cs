@@ -8,7 +8,6 @@ using MiveFen;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
 using MiveFen.Graphics;
-using MiveFen.ParticleUtils;
 
 namespace ChangeOfColor
 {

@@ -1,10 +1,8 @@
 using System;
 using MiveFen.GameObjects;
-using MiveFen.Scenes;
 using Microsoft.Xna.Framework;
 using MiveFen.Graphics;
 using MiveFen.GameObjects.Gui;
-using MiveFen.Input;
 using MiveFen;
 
 namespace ChangeOfColor

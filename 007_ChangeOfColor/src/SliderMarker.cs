@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using MiveFen.GameObjects;
-using MiveFen.Audio;
 using MiveFen;
 using MiveFen.Graphics;
 using ChangeOfColor;

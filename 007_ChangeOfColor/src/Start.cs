@@ -1,10 +1,6 @@
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
 using MiveFen.Graphics;
-using MiveFen.CollisionUtils;
-using MiveFen.ControllerUtils;
-using MiveFen.SceneUtils;
-using MiveFen.BinderUtils;
 using MiveFen;
 
 using Microsoft.Xna.Framework;

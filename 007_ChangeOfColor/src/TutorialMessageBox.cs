@@ -6,7 +6,6 @@ using MiveFen.Graphics;
 using MiveFen.GameObjects.Gui;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using MiveFen.Audio;
 using MiveFen.GameObjects;
 using MiveFen;
 

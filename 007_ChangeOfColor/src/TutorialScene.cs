@@ -6,15 +6,9 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using MiveFen;
-using MiveFen.Debug;
 using MiveFen.Graphics;
 using MiveFen.GameObjects;
 using MiveFen.GameObjects.Gui;
-using MiveFen.Audio;
-using MiveFen.Animation;
-using MiveFen.Particles;
-using MiveFen.Particles.Emitters;
-using MiveFen.Menu;
 
 namespace ChangeOfColor
 {

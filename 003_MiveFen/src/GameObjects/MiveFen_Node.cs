@@ -67,6 +67,11 @@ namespace MiveFen.GameObjects
             get { return m_parent; }
         }
 
+        public MiveFen_Game GameManager
+        {
+            get { return ManagerManager.GameManager; }
+        }
+
         public virtual int NrOfChildren
         {
             get { return m_children.Count; }

@@ -32,6 +32,11 @@ namespace MiveFen.Graphics
         public int StartX, StartY;
 
 
+        public Animation(string contentName, string assetName) : this()
+        {
+            SetupAnimation(contentName, assetName);
+        }
+
         /// <summary>
         /// This overload uses the whole texture as a single frame. With NrFrames 1, Update never
         /// advances it.
@@ -89,6 +94,14 @@ namespace MiveFen.Graphics
             OffsetWidth = animation.OffsetWidth;
             m_counter = animation.m_counter;
             CurrentFrame = animation.CurrentFrame;
+        }
+
+        /// <summary>
+        /// One still frame of the given size.
+        /// </summary>
+        public void SetupAnimation(string contentName, string assetName, int frameWidth, int frameHeight)
+        {
+            SetupAnimation(contentName, assetName, frameWidth, frameHeight, 1, 0, false);
         }
 
         public void SetupAnimation(string contentName, string assetName, int frameWidth, int frameHeight, int nrFrames, int fps, bool isLoop) 

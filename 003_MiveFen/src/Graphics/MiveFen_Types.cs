@@ -24,7 +24,10 @@ namespace MiveFen.Graphics
         /// </summary>
         TOP_LEFT, TOP_MIDDLE, TOP_RIGHT,
         MIDDLE_LEFT, MIDDLE, MIDDLE_RIGHT,
-        BOTTOM_LEFT, BOTTOM_MIDDLE, BOTTOM_RIGHT
+        BOTTOM_LEFT, BOTTOM_MIDDLE, BOTTOM_RIGHT,
+        // The names the game's code uses for the same origins.
+        TopLeft = TOP_LEFT, CenterLeft = MIDDLE_LEFT, Left = MIDDLE_LEFT, ORIGIN_LEFT = MIDDLE_LEFT,
+        Center = MIDDLE, Centre = MIDDLE
     }
 }
 
@@ -44,7 +47,13 @@ namespace MiveFen
         RIGHT_THUMBSTICK_X,
         RIGHT_THUMBSTICK_Y,
         LEFT_THUMBSTICK_X,
-        LEFT_THUMBSTICK_Y
+        LEFT_THUMBSTICK_Y,
+        // The names the game's code uses: the left stick moves (RightX), the right stick aims
+        // (RightY is its X, LeftY its Y).
+        LEFTSTICK_X = LEFT_THUMBSTICK_X, LEFTSTICK_Y = LEFT_THUMBSTICK_Y,
+        LeftThumbstickX = LEFT_THUMBSTICK_X, LeftThumbstickY = LEFT_THUMBSTICK_Y,
+        RightX = LEFT_THUMBSTICK_X, RightY = RIGHT_THUMBSTICK_X, LeftY = RIGHT_THUMBSTICK_Y,
+        RightTrigger = RIGHT_TRIGGER
     }
 
     /// <summary>
@@ -64,6 +73,7 @@ namespace MiveFen
         XBUTTON_1_PRESSED,
         XBUTTON_1_RELEASED,
         XBUTTON_2_PRESSED,
-        XBUTTON_2_RELEASED
+        XBUTTON_2_RELEASED,
+        LMB = LEFT_PRESSED, RMB = RIGHT_PRESSED
     }
 }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using MiveFen.GameObjects;
-using MiveFen.Utils;
 using MiveFen.Graphics;
 using System.IO;
 using System.Xml;

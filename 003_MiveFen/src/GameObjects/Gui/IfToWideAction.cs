@@ -21,6 +21,11 @@ namespace MiveFen.GameObjects.Gui
         /// <summary>
         /// The sentece gets scaled down to the size of maxWidth
         /// </summary>
-        SCALE
+        SCALE,
+        /// <summary>
+        /// The sentence is left as it is.
+        /// </summary>
+        DONOTHING,
+        UpScale = NEWLINE
     }
 }

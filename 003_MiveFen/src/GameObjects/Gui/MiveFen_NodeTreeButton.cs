@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using MiveFen.GameObjects;
 using MiveFen.Managers;
-using MiveFen.Utils;
 namespace MiveFen.GameObjects.Gui
 {
     /// <summary>

@@ -117,6 +117,9 @@ namespace MiveFen.GameObjects.Gui
             MaxHeight = (int)MathHelper.Max((float)maxHeight, 0);
         }
 
+        public MiveFen_TextNode(string text, string content, string font, int maxWidth) : this(text, content, font, maxWidth, 0)
+        { }
+
         public MiveFen_TextNode(string text, string content, string font, int maxWidth, int maxHeight) : base()
         {
             Text = text;

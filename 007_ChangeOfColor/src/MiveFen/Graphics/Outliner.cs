@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MiveFen.GameObjects;
 using MiveFen.Managers;
-using MiveFen.Physics;
 using MiveFen.Graphics;
 using Microsoft.Xna.Framework.Content;
 namespace MiveFen.Graphics
