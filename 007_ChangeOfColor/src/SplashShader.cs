@@ -24,7 +24,7 @@ namespace ChangeOfColor
         {
             // The render target has the sprite's size at construction; the sprite is later drawn
             // to fill this target.
-            m_renderTarget = new RenderTarget2D(ManagerManager.GameManager.GraphicsDevice, sprite.Width, sprite.Height, 0, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferFormat, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleType, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality);
+            m_renderTarget = new RenderTarget2D(ManagerManager.GameManager.GraphicsDevice, sprite.Width, sprite.Height, false, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.DiscardContents);
         }
 
         public override void Init()

@@ -74,10 +74,10 @@ namespace MiveFen.Graphics
         private RenderTarget2D m_renderTarget = new RenderTarget2D(ManagerManager.GameManager.GraphicsDevice,
           ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferWidth,
           ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferHeight,
-          0,
+          false,
           ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferFormat,
-          ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleType,
-          (int)ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality);
+          DepthFormat.None,
+          (int)ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.DiscardContents);
 
 
 
