@@ -9,6 +9,8 @@ using FarseerGames.FarseerPhysics.Factories;
 
 using MiveFen.GameObjects;
 using MiveFen.Graphics;
+using MiveFen;
+using MiveFen_Physics2D;
 
 namespace ChangeOfColor
 {
