@@ -47,14 +47,14 @@ namespace FarseerGames.FarseerPhysics
         /// <summary>The share of a joint's error corrected each step, for joints that set none.</summary>
         public float BiasFactor = 0.2f;
         /// <summary>Velocity passes over the joints each step.</summary>
-        public int Iterations = 5;
+        internal const int Iterations = 5;
         public bool Enabled = true;
 
-        public readonly List<Body> BodyList = new List<Body>();
+        internal readonly List<Body> BodyList = new List<Body>();
         public readonly List<Geom> GeomList = new List<Geom>();
         public readonly List<Joint> JointList = new List<Joint>();
         public readonly List<Spring> SpringList = new List<Spring>();
-        public readonly List<Controller> ControllerList = new List<Controller>();
+        readonly List<Controller> ControllerList = new List<Controller>();
 
         readonly List<object> added = new List<object>();
         readonly List<object> removed = new List<object>();
@@ -78,7 +78,6 @@ namespace FarseerGames.FarseerPhysics
         public void Remove(Geom geom) { Queue(removed, geom); }
         public void Remove(Joint joint) { Queue(removed, joint); }
         public void Remove(Spring spring) { Queue(removed, spring); }
-        public void Remove(Controller controller) { Queue(removed, controller); }
 
         void Queue(List<object> list, object item)
         {
@@ -171,6 +170,9 @@ namespace FarseerGames.FarseerPhysics
                 foreach (Body body in BodyList)
                     body.IntegratePosition(dt);
                 foreach (Joint joint in JointList)
+                    if (joint.Enabled)
+                        joint.Project();
+                foreach (Joint joint in JointList)
                     if (joint.Enabled && !joint.IsDisposed)
                         joint.CheckBreak();
                 Collide();
@@ -184,16 +186,23 @@ namespace FarseerGames.FarseerPhysics
 
         void Collide()
         {
-            foreach (Geom geom in GeomList)
-                geom.UpdateWorld();
-            HashSet<(Geom, Geom)> now = new HashSet<(Geom, Geom)>();
+            // Only pairs with a moving geom are tested: two still ones never collide.
+            List<int> moving = new List<int>();
             for (int i = 0; i < GeomList.Count; i++)
             {
-                Geom a = GeomList[i];
-                for (int j = i + 1; j < GeomList.Count; j++)
+                GeomList[i].UpdateWorld();
+                if (GeomList[i].Body != null && !GeomList[i].Body.IsStaticLike)
+                    moving.Add(i);
+            }
+            HashSet<(Geom, Geom)> now = new HashSet<(Geom, Geom)>();
+            foreach (int i in moving)
+            {
+                for (int j = 0; j < GeomList.Count; j++)
                 {
-                    Geom b = GeomList[j];
-                    if (!CanCollide(a, b) || !a.BoxOverlaps(b))
+                    if (j == i || (j < i && moving.BinarySearch(j) >= 0))
+                        continue;
+                    Geom a = GeomList[Math.Min(i, j)], b = GeomList[Math.Max(i, j)];
+                    if (!a.BoxOverlaps(b) || !CanCollide(a, b))
                         continue;
                     ContactList contacts = Geom.FindContacts(a, b, MaxContactsToDetect);
                     if (contacts.Count == 0)

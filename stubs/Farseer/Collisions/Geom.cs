@@ -21,7 +21,7 @@ namespace FarseerGames.FarseerPhysics.Collisions
     {
         public Vector2 Position;
         public Vector2 Normal;
-        public float Separation;
+        internal float Separation;
     }
 
     public class ContactList : List<Contact>
@@ -67,6 +67,8 @@ namespace FarseerGames.FarseerPhysics.Collisions
         float rotationOffset;
         internal float CircleRadius; // above zero for a geom made as a circle
         Vector2 boxMin, boxMax;
+        Vector2 worldCentre;
+        float worldRotation = float.NaN; // where the world outline was last worked out
 
         public Geom() { }
 
@@ -117,6 +119,7 @@ namespace FarseerGames.FarseerPhysics.Collisions
         public void SetVertices(Vertices vertices)
         {
             localVertices = new Vertices(vertices);
+            worldRotation = float.NaN;
             UpdateWorld();
         }
 
@@ -156,13 +159,18 @@ namespace FarseerGames.FarseerPhysics.Collisions
 
         internal void UpdateWorld()
         {
-            worldVertices.Clear();
             Vector2 centre = Position;
             float rotation = Rotation;
+            if (worldVertices.Count == localVertices.Count && centre == worldCentre && rotation == worldRotation)
+                return;
+            worldCentre = centre;
+            worldRotation = rotation;
+            worldVertices.Clear();
             boxMin = boxMax = centre;
+            float cos = (float)Math.Cos(rotation), sin = (float)Math.Sin(rotation);
             foreach (Vector2 vertex in localVertices)
             {
-                Vector2 world = centre + Body.Rotate(vertex, rotation);
+                Vector2 world = centre + new Vector2(vertex.X * cos - vertex.Y * sin, vertex.X * sin + vertex.Y * cos);
                 worldVertices.Add(world);
                 boxMin = Vector2.Min(boxMin, world);
                 boxMax = Vector2.Max(boxMax, world);

@@ -1,6 +1,7 @@
 // A plain stand-in for Farseer Physics 2.x (no registry serves it), written from the calls that
 // the parts make: see README.md (stubs). Joints hold bodies together by velocity impulses that
-// remove a share (BiasFactor) of their error each step; Softness (0..1) lets them give.
+// remove a share (BiasFactor) of their error each step; Softness (0..1) lets them give. Limits
+// (slider, angle limits) only stop the bodies and move them back inside by that share.
 using System;
 using Microsoft.Xna.Framework;
 
@@ -14,10 +15,9 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         public float BiasFactor = -1;
         /// <summary>The error past which the joint breaks: it is disabled and Broke is raised.</summary>
         public float Breakpoint = float.MaxValue;
-        public object Tag;
         public event EventHandler<EventArgs> Broke;
 
-        protected float bias;
+        protected float bias, share;
 
         public float JointError { get; protected set; }
         public bool IsDisposed { get; private set; }
@@ -31,7 +31,8 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
 
         internal void PreStep(float dt, float simulatorBias)
         {
-            bias = (BiasFactor < 0 ? simulatorBias : BiasFactor) / dt;
+            share = BiasFactor < 0 ? simulatorBias : BiasFactor;
+            bias = share / dt;
             Measure();
         }
 
@@ -39,6 +40,9 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         protected abstract void Measure();
 
         internal abstract void Solve(float dt);
+
+        /// <summary>Moves the bodies of a limit back inside it, by the share, after they moved.</summary>
+        internal virtual void Project() { }
 
         internal void CheckBreak()
         {
@@ -177,7 +181,18 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         internal override void Solve(float dt)
         {
             if (JointError != 0)
-                SolvePoint(Body1, WorldAnchor1, Body2, WorldAnchor2, direction * JointError, direction, JointError);
+                SolvePoint(Body1, WorldAnchor1, Body2, WorldAnchor2, Vector2.Zero, direction, JointError);
+        }
+
+        internal override void Project()
+        {
+            Measure();
+            float m1 = Body1.InverseMass, m2 = Body2.InverseMass;
+            if (JointError == 0 || m1 + m2 <= 0)
+                return;
+            Vector2 move = direction * (JointError * share / (m1 + m2));
+            Body1.Position += move * m1;
+            Body2.Position -= move * m2;
         }
     }
 
@@ -268,7 +283,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
     public class AngleJoint : Joint
     {
         public Body Body1, Body2;
-        public float TargetAngle;
+        internal float TargetAngle;
 
         public AngleJoint(Body body1, Body body2)
         {
@@ -292,7 +307,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
     public class FixedAngleJoint : Joint
     {
         public Body Body;
-        public float TargetAngle;
+        internal float TargetAngle;
 
         public FixedAngleJoint(Body body)
         {
@@ -316,7 +331,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
     public class AngleLimitJoint : Joint
     {
         public Body Body1, Body2;
-        public float LowerLimit, UpperLimit;
+        internal float LowerLimit, UpperLimit;
 
         public AngleLimitJoint(Body body1, Body body2, float lowerLimit, float upperLimit)
         {
@@ -333,7 +348,18 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         internal override void Solve(float dt)
         {
             if (JointError != 0)
-                SolveAngle(Body1, Body2, JointError, JointError);
+                SolveAngle(Body1, Body2, 0, JointError);
+        }
+
+        internal override void Project()
+        {
+            Measure();
+            float i1 = Body1.InverseMomentOfInertia, i2 = Body2.InverseMomentOfInertia;
+            if (JointError == 0 || i1 + i2 <= 0)
+                return;
+            float turn = JointError * share / (i1 + i2);
+            Body1.Rotation += turn * i1;
+            Body2.Rotation -= turn * i2;
         }
     }
 
@@ -341,7 +367,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
     public class FixedAngleLimitJoint : Joint
     {
         public Body Body;
-        public float LowerLimit, UpperLimit;
+        internal float LowerLimit, UpperLimit;
 
         public FixedAngleLimitJoint(Body body, float lowerLimit, float upperLimit)
         {
@@ -358,7 +384,14 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         internal override void Solve(float dt)
         {
             if (JointError != 0)
-                SolveAngle(null, Body, JointError, JointError);
+                SolveAngle(null, Body, 0, JointError);
+        }
+
+        internal override void Project()
+        {
+            Measure();
+            if (Body.InverseMomentOfInertia > 0)
+                Body.Rotation -= JointError * share;
         }
     }
 }

@@ -7,9 +7,8 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Springs
     public abstract class Spring
     {
         public bool Enabled = true;
-        public float SpringConstant;
-        public float DampingConstant;
-        public object Tag;
+        internal float SpringConstant;
+        internal float DampingConstant;
 
         public bool IsDisposed { get; private set; }
 
@@ -95,7 +94,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Springs
     public class AngleSpring : Spring
     {
         public Body Body1, Body2;
-        public float TargetAngle;
+        internal float TargetAngle;
 
         public AngleSpring(Body body1, Body body2, float springConstant, float dampingConstant)
         {
@@ -119,7 +118,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Springs
     public class FixedAngleSpring : Spring
     {
         public Body Body;
-        public float TargetAngle;
+        internal float TargetAngle;
 
         public FixedAngleSpring(Body body, float springConstant, float dampingConstant)
         {
