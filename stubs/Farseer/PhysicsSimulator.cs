@@ -172,9 +172,6 @@ namespace FarseerGames.FarseerPhysics
                 foreach (Joint joint in JointList)
                     if (joint.Enabled)
                         joint.Project();
-                foreach (Joint joint in JointList)
-                    if (joint.Enabled && !joint.IsDisposed)
-                        joint.CheckBreak();
                 Collide();
             }
             finally

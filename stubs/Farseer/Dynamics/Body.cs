@@ -158,6 +158,15 @@ namespace FarseerGames.FarseerPhysics.Dynamics
             AngularVelocity += Cross(point - position, impulse) * InverseMomentOfInertia;
         }
 
+        /// <summary>Moves the body as its velocities would over dt (back, for a negative dt).</summary>
+        internal void Drift(float dt)
+        {
+            if (IsStaticLike)
+                return;
+            position += LinearVelocity * dt;
+            rotation += AngularVelocity * dt;
+        }
+
         internal void WakeUp()
         {
             Enabled = true;

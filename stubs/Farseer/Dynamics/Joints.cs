@@ -13,7 +13,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         public float Softness;
         /// <summary>Below zero: the simulator's BiasFactor.</summary>
         public float BiasFactor = -1;
-        /// <summary>The error past which the joint breaks: it is disabled and Broke is raised.</summary>
+        /// <summary>The error past which the joint breaks (see PreStep).</summary>
         public float Breakpoint = float.MaxValue;
         public event EventHandler<EventArgs> Broke;
 
@@ -27,12 +27,36 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
             IsDisposed = true;
         }
 
-        internal abstract bool UsesDisposedBody();
+        internal abstract Body[] Bodies { get; }
 
+        internal bool UsesDisposedBody()
+        {
+            return Array.Exists(Bodies, body => body.IsDisposed);
+        }
+
+        /// <summary>
+        /// Gets the step ready. The joint breaks when the error the bodies would make this step,
+        /// were it not there, passes Breakpoint: then it is disabled and Broke is raised.
+        /// </summary>
         internal void PreStep(float dt, float simulatorBias)
         {
             share = BiasFactor < 0 ? simulatorBias : BiasFactor;
             bias = share / dt;
+            if (Breakpoint < float.MaxValue)
+            {
+                Body[] bodies = Bodies;
+                foreach (Body body in bodies)
+                    body.Drift(dt);
+                Measure();
+                foreach (Body body in bodies)
+                    body.Drift(-dt);
+                if (Math.Abs(JointError) > Breakpoint)
+                {
+                    Enabled = false;
+                    Broke?.Invoke(this, EventArgs.Empty);
+                    return;
+                }
+            }
             Measure();
         }
 
@@ -44,17 +68,6 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         /// <summary>Moves the bodies of a limit back inside it, by the share, after they moved.</summary>
         internal virtual void Project() { }
 
-        internal void CheckBreak()
-        {
-            Measure();
-            if (Math.Abs(JointError) > Breakpoint)
-            {
-                Enabled = false;
-                Broke?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        protected static bool Gone(Body body) { return body != null && body.IsDisposed; }
 
         /// <summary>
         /// One pass of a point-to-point constraint: the velocity of b's point relative to a's point
@@ -136,7 +149,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         public Vector2 WorldAnchor1 { get { return Body1.GetWorldPosition(Anchor1); } }
         public Vector2 WorldAnchor2 { get { return Body2.GetWorldPosition(Anchor2); } }
 
-        internal override bool UsesDisposedBody() { return Gone(Body1) || Gone(Body2); }
+        internal override Body[] Bodies { get { return new[] { Body1, Body2 }; } }
 
         protected override void Measure()
         {
@@ -168,7 +181,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         public Vector2 WorldAnchor1 { get { return Body1.GetWorldPosition(Anchor1); } }
         public Vector2 WorldAnchor2 { get { return Body2.GetWorldPosition(Anchor2); } }
 
-        internal override bool UsesDisposedBody() { return Gone(Body1) || Gone(Body2); }
+        internal override Body[] Bodies { get { return new[] { Body1, Body2 }; } }
 
         protected override void Measure()
         {
@@ -213,7 +226,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
         /// <summary>Where the anchor is now (on the first body).</summary>
         public Vector2 CurrentAnchor { get { return Body1.GetWorldPosition(localAnchor1); } }
 
-        internal override bool UsesDisposedBody() { return Gone(Body1) || Gone(Body2); }
+        internal override Body[] Bodies { get { return new[] { Body1, Body2 }; } }
 
         protected override void Measure()
         {
@@ -265,7 +278,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
             localAnchor = body.GetLocalPosition(anchor);
         }
 
-        internal override bool UsesDisposedBody() { return Gone(Body); }
+        internal override Body[] Bodies { get { return new[] { Body }; } }
 
         protected override void Measure()
         {
@@ -290,7 +303,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
             Body1 = body1; Body2 = body2;
         }
 
-        internal override bool UsesDisposedBody() { return Gone(Body1) || Gone(Body2); }
+        internal override Body[] Bodies { get { return new[] { Body1, Body2 }; } }
 
         protected override void Measure()
         {
@@ -314,7 +327,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
             Body = body;
         }
 
-        internal override bool UsesDisposedBody() { return Gone(Body); }
+        internal override Body[] Bodies { get { return new[] { Body }; } }
 
         protected override void Measure()
         {
@@ -338,7 +351,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
             Body1 = body1; Body2 = body2; LowerLimit = lowerLimit; UpperLimit = upperLimit;
         }
 
-        internal override bool UsesDisposedBody() { return Gone(Body1) || Gone(Body2); }
+        internal override Body[] Bodies { get { return new[] { Body1, Body2 }; } }
 
         protected override void Measure()
         {
@@ -374,7 +387,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics.Joints
             Body = body; LowerLimit = lowerLimit; UpperLimit = upperLimit;
         }
 
-        internal override bool UsesDisposedBody() { return Gone(Body); }
+        internal override Body[] Bodies { get { return new[] { Body }; } }
 
         protected override void Measure()
         {
