@@ -21,6 +21,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static void Update()
         {
             SignedInGamer.RaisePendingEvents();
+            Guide.RaiseClosedDialogs();
         }
     }
 }

@@ -44,11 +44,25 @@ namespace Microsoft.Xna.Framework.GamerServices
                 SignedInGamer.SignIn((PlayerIndex)i);
         }
 
-        /// <summary>The keyboard "dialog" returns the default text at once.</summary>
+        static Action s_closedKeyboard;
+
+        /// <summary>The keyboard "dialog" returns the default text. As with XNA's dialog, its
+        /// callback comes after the call has returned: on the next GamerServicesDispatcher.Update.</summary>
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description,
             string defaultText, AsyncCallback callback, object state)
         {
-            return CompletedResult.Complete(defaultText, callback, state);
+            IAsyncResult result = CompletedResult.Complete(defaultText, null, state);
+            if (callback != null)
+                s_closedKeyboard += () => callback(result);
+            return result;
+        }
+
+        internal static void RaiseClosedDialogs()
+        {
+            Action closed = s_closedKeyboard;
+            s_closedKeyboard = null;
+            if (closed != null)
+                closed();
         }
 
         public static string EndShowKeyboardInput(IAsyncResult result)
