@@ -152,8 +152,8 @@ namespace ChristmasCombo
             m_stkScreens = new List<Screen>();
 
             //init vertex declarations and BasicEffect to be passed into the SceneRenderer for rendering
-            positionColorVertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
-            b = new BasicEffect(GraphicsDevice, null);
+            positionColorVertexDeclaration = new VertexDeclaration(VertexPositionColor.VertexDeclaration.GetVertexElements());
+            b = new BasicEffect(GraphicsDevice);
             b.VertexColorEnabled = true;
 
             //initalize camera-related transform matrices
@@ -348,10 +348,9 @@ namespace ChristmasCombo
         {
             m_tDrawTracker.Update(gameTime);
 
-            GraphicsDevice.Clear(new Microsoft.Xna.Framework.Graphics.Color(33,28,43));
+            GraphicsDevice.Clear(new Color(33,28,43));
             // Wrap addressing lets textures tile when texture coordinates go past 0..1.
-            GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
 
             SceneRenderer.SetActiveTexture(null);
 

@@ -37,7 +37,7 @@ namespace Screens
         {
             m_bg.Draw(gameTime);
             // The text is centred horizontally on the background and drawn 70 above its centre.
-            SceneRenderer.DrawString(fonts.DISPLAY, text, m_bg.Position - new Vector2(SceneRenderer.GetStringWidth(fonts.DISPLAY, text) / 2, 70), Microsoft.Xna.Framework.Graphics.Color.Black);
+            SceneRenderer.DrawString(fonts.DISPLAY, text, m_bg.Position - new Vector2(SceneRenderer.GetStringWidth(fonts.DISPLAY, text) / 2, 70), Color.Black);
         }
 
         /// <summary>
