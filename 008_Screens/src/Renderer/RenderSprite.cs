@@ -95,7 +95,7 @@ namespace Renderer
             Vector2 size = new Vector2(m_image.Width, m_image.Height);
             Vector2 scale = SurfaceScale / size;
             Rectangle source = new Rectangle((int)m_image.X, (int)m_image.Y, (int)m_image.Width, (int)m_image.Height);
-            batch.Draw(m_texture, SceneRenderer.ToScreen(Position), source, Color * Alpha, Rotation,
+            batch.Draw(m_texture, SceneRenderer.ToScreen(Position), source, new Color(Color, Alpha), Rotation,
                 size / 2 + Origin / scale, scale * SceneRenderer.ScreenScale, SpriteEffects.None, 0);
         }
     }
