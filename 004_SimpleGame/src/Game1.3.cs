@@ -1317,7 +1317,6 @@ namespace SimpleGame
                                 // height. Setting results keeps this from running again on later
                                 // frames.
                                 results = true;
-                                saveme();
                                 selection = 0;
                                 tries1 = tries;
                                 soundBank.PlayCue("crowdright");
@@ -1332,6 +1331,7 @@ namespace SimpleGame
                                 {
                                     numOfCapsPerLevel[level - 2] = countCaps();
                                 }
+                                saveme();
                             }
                         }
                         #endregion
