@@ -1,7 +1,8 @@
-// Stand-in for XNA 3.1's Effect.Begin/End, EffectPass.Begin/End and Effect.CommitChanges,
-// which MonoGame (the XNA 4.0 API) does not have. In 4.0 a pass is applied once its
-// parameters are set: EffectPass.Begin applies the pass, CommitChanges applies it again after
-// parameters changed inside it, and Effect.Begin/End and EffectPass.End have nothing to do.
+// Stand-in for XNA 3.1's Effect.Begin/End, EffectPass.Begin/End, Effect.CommitChanges and
+// Effect.Clone(device), which MonoGame (the XNA 4.0 API) does not have. In 4.0 a pass is
+// applied once its parameters are set: EffectPass.Begin applies the pass, CommitChanges
+// applies it again after parameters changed inside it, and Effect.Begin/End and EffectPass.End
+// have nothing to do. A 4.0 clone stays on its effect's device.
 namespace Microsoft.Xna.Framework.Graphics
 {
     public static class Effect31
@@ -21,6 +22,11 @@ namespace Microsoft.Xna.Framework.Graphics
 
             public void End()
             {
+            }
+
+            public Effect Clone(GraphicsDevice device)
+            {
+                return effect.Clone();
             }
 
             public void CommitChanges()
