@@ -38,6 +38,7 @@ namespace Microsoft.Xna.Framework.Net
         readonly List<NetworkGamer> m_allGamers = new List<NetworkGamer>();
         readonly List<LocalNetworkGamer> m_localGamers = new List<LocalNetworkGamer>();
         readonly Queue<Action> m_pendingEvents = new Queue<Action>();
+        bool m_disposed;
 
         NetworkSession(int maxLocalGamers, NetworkSessionProperties properties)
         {
@@ -155,17 +156,15 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>Raises the events that are due, as the session's pump did once a frame.</summary>
         public void Update()
         {
-            if (IsDisposed)
+            if (m_disposed)
                 throw new ObjectDisposedException("NetworkSession");
             while (m_pendingEvents.Count > 0)
                 m_pendingEvents.Dequeue()();
         }
 
-        public bool IsDisposed { get; private set; }
-
         public void Dispose()
         {
-            IsDisposed = true;
+            m_disposed = true;
         }
 
         void Raise<T>(EventHandler<T> handler, T args) where T : EventArgs
