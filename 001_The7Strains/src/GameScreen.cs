@@ -240,7 +240,7 @@ namespace The7Strains
                 bool end = false;
                 foreach (PlayerGameAsset p in playerManager.Players)
                 {
-                    if (p.PlayerState == PlayerState.Normal && p.IsAlive)
+                    if (p.PlayerState == PlayerState.NotInfected && p.IsAlive)
                     {
                         end = false;
                         break;
@@ -541,7 +541,7 @@ namespace The7Strains
                         center += new Vector2(0, (gameOptionsBackground.Height + 5));
                         spriteBatch.Draw(gameOptionsBackground, center, null, Color.White, 0f, new Vector2(gameOptionsBackground.Width / 2, gameOptionsBackground.Height / 2), 1, SpriteEffects.None, .1f);
                         String ff;
-                        if (gameOptions.FriendlyFireOption == FriendlyFire.On)
+                        if (gameOptions.FriendlyFireOption == OnOff.On)
                         {
                             ff = "Friendly Fire On";
                         }
@@ -555,7 +555,7 @@ namespace The7Strains
                         center += new Vector2(0, (gameOptionsBackground.Height + 5));
                         spriteBatch.Draw(gameOptionsBackground, center, null, Color.White, 0f, new Vector2(gameOptionsBackground.Width / 2, gameOptionsBackground.Height / 2), 1, SpriteEffects.None, .1f);
                         String strain;
-                        if (gameOptions.InfectedOption == Infected.BecomeStrain)
+                        if (gameOptions.InfectedOption == OnInfected.Strain)
                         {
                             strain = "Infected: Become strain";
                         }
@@ -807,7 +807,7 @@ namespace The7Strains
         void ConfirmQuitMessageBoxAccepted(object sender, PlayerIndexEventArgs e)
         {
             MenuScreen menu;
-            if (gameOptions.MenuMode == MenuMode.SimpleMenuMode)
+            if (gameOptions.MenuMode == MenuMode.Simple)
             {
                 menu = new SimplePlayMenuScreen(gameOptions);
             }

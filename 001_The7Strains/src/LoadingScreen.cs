@@ -141,7 +141,7 @@ namespace The7Strains
                 Vector2 textPosition = (viewportSize - textSize) / 2;
 
                 // The message fades in with the screen's transition.
-                Color color = new Color(255, 255, 255, TransitionAlpha);
+                Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // Draw the text.
                 spriteBatch.Begin();

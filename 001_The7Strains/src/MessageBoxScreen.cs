@@ -147,9 +147,9 @@ namespace The7Strains
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
             #region show popup text
-            Color textColor = new Color(255, 255, 255, TransitionAlpha);
+            Color textColor = new Color(255, 255, 255, (int)TransitionAlpha);
             // The backdrop uses 60% of the transition alpha, which is 153 when fully shown.
-            Color backgroundFade = new Color(0, 0, 0, (byte)(TransitionAlpha * .6f));
+            Color backgroundFade = new Color(0, 0, 0, (int)(TransitionAlpha * .6f));
             Vector2 buttonOffset = new Vector2(0, 4);
 
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);

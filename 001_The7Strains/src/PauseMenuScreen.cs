@@ -61,7 +61,7 @@ namespace The7Strains
             MenuScreen screen;
             // Any MenuMode other than SimplePlay returns to the advanced menu. Home, PressStart
             // and MainMenu are re-added first, then the play menu, with the same gameOptions.
-            if (this.gameOptions.MenuMode == MenuMode.SimplePlay)
+            if (this.gameOptions.MenuMode == MenuMode.Simple)
                 screen = new SimplePlayMenuScreen(gameOptions);
             else
                 screen = new AdvancePlayMenuScreen(gameOptions);

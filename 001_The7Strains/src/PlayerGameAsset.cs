@@ -517,7 +517,7 @@ namespace The7Strains
                 PlayerGameAsset player = (PlayerGameAsset)geom2.Tag;
 
                 //Only change the player to infected if player is "Normal"; in other words, don't re-infect players who are already infected.
-                if (player.PlayerState == PlayerState.Normal)
+                if (player.PlayerState == PlayerState.NotInfected)
                     player.BecomeInfected();
             }
 

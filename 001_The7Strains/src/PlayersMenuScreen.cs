@@ -558,12 +558,12 @@ namespace The7Strains
                 if (i >= 2 && Guide.IsTrialMode)
                 {
                     Vector2 align = font.MeasureString("Locked") / 2;
-                    spriteBatch.DrawString(font, "Locked", new Vector2(center.X - 60 + align.X, center.Y + (listingSpacing * i) + 3), new Color(66, 66, 68, (byte)(TransitionAlpha * 0.5f)), 0f, align, 1f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, "Locked", new Vector2(center.X - 60 + align.X, center.Y + (listingSpacing * i) + 3), new Color(66, 66, 68, (int)(TransitionAlpha * 0.5f)), 0f, align, 1f, SpriteEffects.None, 0);
                 }
                 else
                 {
                     Vector2 align = font.MeasureString("Empty") / 2;
-                    spriteBatch.DrawString(font, "Empty", new Vector2(center.X - 60 + align.X, center.Y + (listingSpacing * i) + 3), new Color(66, 66, 68, (byte)(TransitionAlpha * 0.5f)), 0f, align, 1f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, "Empty", new Vector2(center.X - 60 + align.X, center.Y + (listingSpacing * i) + 3), new Color(66, 66, 68, (int)(TransitionAlpha * 0.5f)), 0f, align, 1f, SpriteEffects.None, 0);
                 }
             }
 

@@ -286,7 +286,7 @@ namespace The7Strains
                         strain.HitByRock();
                         if (strain.StrainState == StrainState.Dieing)
                         {
-                            if (ThrownByPlayer.PlayerState == PlayerState.Human)
+                            if (ThrownByPlayer.PlayerState == PlayerState.NotInfected)
                             {
                                 ThrownByPlayer.AddToScoreForStrainKill(strain.PointsForKill);
                             }
