@@ -59,7 +59,7 @@ namespace The7Strains
         {
             // go back to a menu screen depending on what screen they came from
             MenuScreen screen;
-            // Any MenuMode other than SimplePlay returns to the advanced menu. Home, PressStart
+            // Any MenuMode other than Simple returns to the advanced menu. Home, PressStart
             // and MainMenu are re-added first, then the play menu, with the same gameOptions.
             if (this.gameOptions.MenuMode == MenuMode.Simple)
                 screen = new SimplePlayMenuScreen(gameOptions);

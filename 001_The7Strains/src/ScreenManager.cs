@@ -174,7 +174,7 @@ namespace The7Strains
             spriteBatch.Draw(
                 blankTexture,
                 new Rectangle(0, 0, viewport.Width, viewport.Height),
-                new Color(0, 0, 0, (int)alpha));
+                new Color(0, 0, 0, (int)(byte)alpha));
             spriteBatch.End();
         }
 

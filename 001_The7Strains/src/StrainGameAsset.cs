@@ -255,7 +255,7 @@ namespace The7Strains
 
 
             //Updates AnimationFrames for Alive State Strain
-            if (this.StrainState != StrainState.Puff || this.StrainState != StrainState.Dead && numberOfFrames != 0)
+            if (this.StrainState != StrainState.Puff && this.StrainState != StrainState.Dead && numberOfFrames != 0)
             {
                 frameTimer += gameTime.ElapsedGameTime.Milliseconds;
 

@@ -94,9 +94,8 @@ namespace The7Strains
         public override void HandleInput(InputState input)
         {
             PlayerIndex playerIndex;
-            // Y cycles a single bulk level and copies it onto all seven strains. In trial mode
-            // this also sets the locked strains two and three, because the handler does not check
-            // for trial mode.
+            // Y cycles a single bulk level and copies it onto all seven strains that the trial
+            // leaves unlocked.
             if (input.IsNewButtonPress(Buttons.Y, ControllingPlayer, out playerIndex))
             {
                 ScreenManager.AudioManager.PlaySound("MenuSelect");
@@ -127,6 +126,13 @@ namespace The7Strains
                     gameOptions.StrainLevelFive = GameQuantity.None;
                     gameOptions.StrainLevelSix = GameQuantity.None;
                     gameOptions.StrainLevelSeven = GameQuantity.None;
+                }
+                // The trial keeps its locked strains at None.
+                if (Guide.IsTrialMode)
+                {
+                    gameOptions.StrainLevelTwo = GameQuantity.None;
+                    gameOptions.StrainLevelThree = GameQuantity.None;
+                    gameOptions.StrainLevelFive = GameQuantity.None;
                 }
                 SetMenuEntryText();
             }

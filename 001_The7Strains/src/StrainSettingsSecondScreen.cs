@@ -105,6 +105,14 @@ namespace The7Strains
                     gameOptions.StrainLevelSeven = GameQuantity.None;
                 }
 
+                // The trial keeps its locked strains at None.
+                if (Guide.IsTrialMode)
+                {
+                    gameOptions.StrainLevelTwo = GameQuantity.None;
+                    gameOptions.StrainLevelThree = GameQuantity.None;
+                    gameOptions.StrainLevelFive = GameQuantity.None;
+                }
+
                 // Refresh the labels so the bulk change shows at once.
                 SetMenuEntryText();
             }
