@@ -124,6 +124,10 @@ namespace Games.Tests
             if (Game != null)
                 OnGameThread(() => { Game.Dispose(); return 0; });
             Game = null;
+            // Disposing the game shut OpenAL down, but MonoGame sets its sound system up only
+            // once a process: marked as not set up, it is set up again for the next game.
+            FieldInfo soundState = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            soundState?.SetValue(null, Enum.ToObject(soundState.FieldType, 0));
         }
     }
 }
