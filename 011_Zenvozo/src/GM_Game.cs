@@ -181,34 +181,34 @@ namespace Zenvozo
       SoundEffects[(int)GlobalSoundEffects.MenuHighlight] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/MenuHighlight");
       SoundEffects[(int)GlobalSoundEffects.MenuSelection] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/MenuSelection");
 
-      SoundEffects[(int)GlobalSoundEffects.IntroBeep] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Countdown_Beep");
-      SoundEffects[(int)GlobalSoundEffects.IntroLongBeep] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Countdown_Long_Beep");
+      SoundEffects[(int)GlobalSoundEffects.CountdownBeep] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Countdown_Beep");
+      SoundEffects[(int)GlobalSoundEffects.CountdownLongBeep] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Countdown_Long_Beep");
 
       SoundEffects[(int)GlobalSoundEffects.ProjectorOff] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Projector_Off");
       SoundEffects[(int)GlobalSoundEffects.ProjectorRunning] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Projector_Running");
 
-      SoundEffects[(int)GlobalSoundEffects.OldSpice] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/OldSpice");
-      SoundEffects[(int)GlobalSoundEffects.OldSpiceFull] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/OldSpiceFull");
+      SoundEffects[(int)GlobalSoundEffects.LanvaVik] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/OldSpice");
+      SoundEffects[(int)GlobalSoundEffects.LanvaVikFull] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/OldSpiceFull");
       SoundEffects[(int)GlobalSoundEffects.ProductWoosh] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/ProductWoosh");
       SoundEffects[(int)GlobalSoundEffects.LabelFadeIn] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/LabelFadeIn");
 
-      SoundEffects[(int)GlobalSoundEffects.ArmpitEvasion] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/ArmpitEvasion");
-      SoundEffects[(int)GlobalSoundEffects.FootStep1] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStep1");
-      SoundEffects[(int)GlobalSoundEffects.FootStep2] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStep2");
-      SoundEffects[(int)GlobalSoundEffects.FootStepSnow1] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStepSnow1");
-      SoundEffects[(int)GlobalSoundEffects.FootStepSnow2] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStepSnow2");
-      SoundEffects[(int)GlobalSoundEffects.Landing] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Landing");
-      SoundEffects[(int)GlobalSoundEffects.LandingSnow] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/LandingSnow");
-      SoundEffects[(int)GlobalSoundEffects.HairSwish] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/HairsAttack");
-      SoundEffects[(int)GlobalSoundEffects.HairAttack] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/HairImpact");
-      SoundEffects[(int)GlobalSoundEffects.MustacheWhip] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/MustacheWhip");
-      SoundEffects[(int)GlobalSoundEffects.GM_DeathFall] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Death");
+      SoundEffects[(int)GlobalSoundEffects.GM_ArmpitEvasion] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/ArmpitEvasion");
+      SoundEffects[(int)GlobalSoundEffects.GM_FootStep1] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStep1");
+      SoundEffects[(int)GlobalSoundEffects.GM_FootStep2] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStep2");
+      SoundEffects[(int)GlobalSoundEffects.GM_FootStepSnow1] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStepSnow1");
+      SoundEffects[(int)GlobalSoundEffects.GM_FootStepSnow2] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/FootStepSnow2");
+      SoundEffects[(int)GlobalSoundEffects.GM_Landing] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Landing");
+      SoundEffects[(int)GlobalSoundEffects.GM_LandingSnow] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/LandingSnow");
+      SoundEffects[(int)GlobalSoundEffects.GM_HairsAttack] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/HairsAttack");
+      SoundEffects[(int)GlobalSoundEffects.GM_HairImpact] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/HairImpact");
+      SoundEffects[(int)GlobalSoundEffects.GM_MustacheWhip] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/MustacheWhip");
+      SoundEffects[(int)GlobalSoundEffects.GM_DeathMusic] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/Death");
       SoundEffects[(int)GlobalSoundEffects.GM_Death] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/GM_Death");
       SoundEffects[(int)GlobalSoundEffects.GM_Hurt1] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/GM_Hurt1");
       SoundEffects[(int)GlobalSoundEffects.GM_Hurt2] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/GM_Hurt2");
       SoundEffects[(int)GlobalSoundEffects.GM_Hurt3] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/GM_Hurt3");
 
-      SoundEffects[(int)GlobalSoundEffects.BossLanding] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/BossLanding");
+      SoundEffects[(int)GlobalSoundEffects.YetiLanding] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/BossLanding");
       SoundEffects[(int)GlobalSoundEffects.YetiIntro] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/YetiIntro");
       SoundEffects[(int)GlobalSoundEffects.YetiAttack] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/YetiAttack");
       SoundEffects[(int)GlobalSoundEffects.YetiDeath] = GlobalContentManager.Load<SoundEffect>("Content/Audio/Sfx/YetiDeath");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.Factories;
-using Zenvozo.DataManagers;
 using IceCream;
 using IceCream.Helpers;
 using IceCream.SceneItems;
@@ -14,11 +13,10 @@ using Zenvozo.Gameplay.Platforms;
 using Zenvozo.Gameplay.Actors.Enemies;
 using IceCream.Drawing;
 using IceCream.Farseer;
-using Color = Microsoft.Xna.Framework.Graphics.Color;
+using Color = Microsoft.Xna.Framework.Color;
 using Microsoft.Xna.Framework.GamerServices;
 using Zenvozo.Input;
 using Zenvozo.Gameplay.Levels;
-using Zenvozo.Debug;
 
 namespace Zenvozo.Gameplay
 {
@@ -321,7 +319,7 @@ namespace Zenvozo.Gameplay
             }
             if (currentKf.Name == "Slide")
             {
-                GM_Game.PlaySound(GlobalSoundEffects.OldSpiceFull);
+                GM_Game.PlaySound(GlobalSoundEffects.LanvaVikFull);
             }
         }
 
@@ -346,7 +344,7 @@ namespace Zenvozo.Gameplay
             CompositeKeyFrame currentKf = sender as CompositeKeyFrame;
             if (currentKf.Name == "sfx")
             {
-                GM_Game.PlaySound(GlobalSoundEffects.OldSpice);
+                GM_Game.PlaySound(GlobalSoundEffects.LanvaVik);
             }
         }
 

@@ -9,7 +9,6 @@ using IceCream.Common;
 
 using Zenvozo.Gameplay.Platforms;
 using Zenvozo.Gameplay.Cutscenes;
-using Zenvozo.Gameplay.Level0x;
 using Microsoft.Xna.Framework;
 
 namespace Zenvozo.Input

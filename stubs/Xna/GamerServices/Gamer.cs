@@ -104,9 +104,12 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// <summary>A local profile's privileges: with no Xbox LIVE account it may not buy content.</summary>
     public class GamerPrivileges
     {
+        /// <summary>For the tests only: lets the local gamers buy (the marketplace still sells nothing).</summary>
+        internal static bool TestAllowPurchaseContent;
+
         public bool AllowPurchaseContent
         {
-            get { return false; }
+            get { return TestAllowPurchaseContent; }
         }
     }
 

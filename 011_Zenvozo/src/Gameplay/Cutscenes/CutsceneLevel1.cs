@@ -1,6 +1,5 @@
 using System.Linq;
 using Zenvozo.Gameplay.Actors;
-using Zenvozo.Gameplay.Level0x;
 using IceCream.Drawing;
 using IceCream.SceneItems;
 using Microsoft.Xna.Framework;
