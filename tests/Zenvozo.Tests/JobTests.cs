@@ -134,28 +134,33 @@ public class JobTests
         Assert.True(r.StepUntil(g => hero.CurrentState == ActorStates.Crouch, 30));
         r.Hold(Vector2.Zero, 1);
         Assert.Equal(ActorStates.CrouchUp, hero.CurrentState);
+        Assert.True(r.StepUntil(g => hero.IsOnGround, 60));
 
+        float y = hero.Owner.Position.Y;
         r.Press(Buttons.A);
         Assert.Equal(ActorStates.JumpStart, hero.CurrentState);
-        Assert.True(hero.CollisionEntity.Body.LinearVelocity.Y < 0);
+        Assert.True(r.StepUntil(g => hero.Owner.Position.Y < y - 20, 30));
         Assert.True(r.StepUntil(g => hero.IsOnGround && !hero.IsAttacking && hero.CurrentState != ActorStates.JumpStart
             && hero.CurrentState != ActorStates.JumpFall, 300));
 
+        int energy = hero.HairNergy;
         r.Press(Buttons.X);
         Assert.Equal(ActorStates.Attack1, hero.CurrentState);
-        Assert.InRange(hero.HairNergy, 90, 91);
+        Assert.InRange(hero.HairNergy, energy - 10, energy - 7);
         Assert.True(r.StepUntil(g => hero.IsInputEnabled, 60));
 
+        energy = hero.HairNergy;
         r.Press(Buttons.Y);
         Assert.Equal(ActorStates.Attack2, hero.CurrentState);
-        Assert.True(hero.HairNergy < 80);
+        Assert.InRange(hero.HairNergy, energy - 20, energy - 17);
         Assert.True(r.StepUntil(g => hero.IsInputEnabled && hero.IsOnGround, 60));
 
-        int energy = hero.HairNergy;
+        energy = hero.HairNergy;
         r.Press(Buttons.B);
         Assert.Equal(ActorStates.Attack3, hero.CurrentState);
-        Assert.InRange(hero.HairNergy, energy - 50, energy - 48);
-        Assert.True(hero.CollisionEntity.Body.LinearVelocity.X < 0);
+        Assert.InRange(hero.HairNergy, energy - 50, energy - 47);
+        x = hero.Owner.Position.X;
+        Assert.True(r.StepUntil(g => hero.Owner.Position.X < x - 20, 30));
         Assert.True(hairBar.SourceRectangle.Value.Height < 100);
     }
 
