@@ -51,7 +51,7 @@ public class CBotDriver : CDriver
 
         mGuide.Advance(new TTime(), mMinTargetDistance, GetCar().GetPosition().mY);
 
-        CScene scene = CEngine.GetScene((int)EScene.GUI);
+        CScene scene = CEngine.GetScene((int)ESceneId.SCREEN);
         mMinimapIcon = scene.CreateSprite(@"gui\textures\MinimapBot", null);
         mMinimapIcon.SetRenderOrder(115);
     }
@@ -135,7 +135,7 @@ public class CBotDriver : CDriver
                 // should simulate human errors.
 
                 mGuide.SetLane(
-                    TimeToMakeMistake() ? CBotGuide.ELane.RIGHT : CBotGuide.ELane.CURRENT
+                    TimeToMakeMistake() ? CBotGuide.ELane.OVERTAKING : CBotGuide.ELane.CURRENT
                 );
             }
         }

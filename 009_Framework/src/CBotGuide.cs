@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Framework;
 using Framework.Gfx;
 using Framework.Gui;
-using Framework.File;
 
 /// <summary>
 /// Moves a bot's target point along the track spline and offsets it sideways by lane. A change
@@ -66,7 +65,7 @@ public class CBotGuide
 	{
 		if (mModel != null)
 		{
-			CEngine.GetScene((int)CConfigParameters.ESceneType.MAIN3D).DestroyModel(ref mModel);
+			CEngine.GetScene((int)ESceneId.MAIN).DestroyModel(ref mModel);
 		}
 	}
 	

@@ -5,6 +5,7 @@ using Framework.Gfx;
 using Framework.Gui;
 using Framework.Audio;
 using Framework.Input;
+using CEngine = Framework.Gfx.CEngine;
 
 /// <summary>
 /// Trial-version screen that lets the player open the marketplace and returns to the start window

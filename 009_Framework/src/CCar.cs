@@ -140,7 +140,7 @@ public class CCar : CEntity
 
 		// Create the collision body
 		CBody.TParams bodyParams;
-		bodyParams.mShape = CBody.EShape.Box;
+		bodyParams.mShape = CBody.EShape.BOX;
 		bodyParams.mSize = new TVector3(param.mData.mWidth, param.mData.mHeight, param.mData.mLength);
 		bodyParams.mPivotOffset = param.mData.mPivotOffset;
 		bodyParams.mMass = 1.0f;

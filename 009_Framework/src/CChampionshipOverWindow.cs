@@ -47,7 +47,7 @@ public class CChampionshipOverWindow : CWindow
 			int pos = mChamp.GetHumanDriverPos();
 			if(CProfileManager.Global().CanGetProfile())
 			{
-				if(mChamp.GetMode() == CChampionship.EMode.CHAMPIONSHIP)
+				if(mChamp.GetMode() == CChampionship.EMode.POINTS)
 				{
 					CProfileManager.Global().GetProfile().UpdateChampionshipTrophies(CGameModeMenu.GetCurrentCategory(), pos);
 				}

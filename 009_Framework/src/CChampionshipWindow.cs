@@ -9,6 +9,7 @@ using Framework.Gfx;
 using Framework.Gui;
 using Framework.Input;
 using Framework.Phys;
+using CEngine = Framework.Gfx.CEngine;
 
 /// <summary>
 /// Drives a championship or rally across several races by chaining window callbacks; mMode must be
@@ -17,7 +18,7 @@ using Framework.Phys;
 public class CChampionshipWindow : CWindow
 {
 	public CChampionshipWindow (string name, int renderOrder)
-		: base (name, default (Rectangle), CEngine.GetScene (CGameProject.E_SCENE.PERSISTENT), renderOrder, true)
+		: base (name, default (Rectangle), CEngine.GetScene ((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		mChamp = null;
 		mFinished = false;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Input;
 using Framework;
 using Framework.Gfx;
-using Framework.Gfx.Common;
 using Framework.Input;
 using Framework.Logic;
 using Framework.Gui;
@@ -51,8 +50,8 @@ public class CChaseCamera : CEntity
         EViewport viewport
     ) : base(entityId)
     {
-        CScene scene = CEngine.GetScene((int)EScene.GAME);
-        mCamera = scene.CreateCamera(cameraId, CCamera.EMode.FIRST_PERSON, near, far, fov);
+        CScene scene = CEngine.GetScene((int)ESceneId.MAIN);
+        mCamera = scene.CreateCamera(cameraId, CCamera.EMode.LOOKAT, near, far, fov);
         mCar = car;
         mDistance = distance;
         mHeight = height;
@@ -172,7 +171,7 @@ public class CChaseCamera : CEntity
     {
         if (mCamera != null)
         {
-            CEngine.GetScene((int)EScene.GAME).DestroyCamera(ref mCamera);
+            CEngine.GetScene((int)ESceneId.MAIN).DestroyCamera(ref mCamera);
         }
         CReader.First().ClearGroup(TAction.EGroup.CHASE_CAMERA_CONTROL);
         mCar = null;
@@ -269,7 +268,7 @@ public class CChaseCamera : CEntity
         // overwrite the shared shader value.
         if (
             mBloomShader != null &&
-            mCamera.GetId() == CEngine.GetScene((int)EScene.GAME).GetFirstCameraId()
+            mCamera.GetId() == CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId()
         )
         {
             TAngle diff = TAngle.GetShortestDistance(mAngle, mSunAngle);

@@ -20,7 +20,7 @@ public class CCurveIndicator
 		// turn directions.
 		mSprites = new CSprite[6];
 		mCurrentSprite = null;
-		CScene scene = CEngine.GetScene((int)CConfigParameters.ESceneType.RENDERTARGET2D);
+		CScene scene = CEngine.GetScene((int)ESceneId.SCREEN);
 		mSprites[0] = scene.CreateSprite("gui\\textures\\CurveWideRight", null);
 		mSprites[1] = scene.CreateSprite("gui\\textures\\Curve90Right", null);
 		mSprites[2] = scene.CreateSprite("gui\\textures\\CurveClosedRight", null);
@@ -83,7 +83,7 @@ public class CCurveIndicator
 		{
 			if (mSprites[i] != null)
 			{
-				CEngine.GetScene((int)CConfigParameters.ESceneType.RENDERTARGET2D).DestroySprite(ref mSprites[i]);
+				CEngine.GetScene((int)ESceneId.SCREEN).DestroySprite(ref mSprites[i]);
 			}
 		}
 	}

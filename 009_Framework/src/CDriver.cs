@@ -97,7 +97,7 @@ public class CDriver : CEntity
 
         CalcRoadBorders();
 
-        mTextSprite = CEngine.GetScene((int)EScene.GUI).CreateTextSprite(
+        mTextSprite = CEngine.GetScene((int)ESceneId.SCREEN).CreateTextSprite(
             @"fonts\debugfont", "", false
         );
         mTextSprite.SetPosition(new TVector3(mTextX, mTextY, 0));
@@ -111,9 +111,9 @@ public class CDriver : CEntity
         {
             if (mMinimapIcon != null)
             {
-                CEngine.GetScene((int)EScene.GUI).DestroySprite(ref mMinimapIcon);
+                CEngine.GetScene((int)ESceneId.SCREEN).DestroySprite(ref mMinimapIcon);
             }
-            CEngine.GetScene((int)EScene.GUI).DestroySprite(ref mTextSprite);
+            CEngine.GetScene((int)ESceneId.SCREEN).DestroySprite(ref mTextSprite);
             mParams.mCar = null;
             // Only undoes the text offset if the sprite still existed, so a second Release does
             // not shift it twice.

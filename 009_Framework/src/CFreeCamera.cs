@@ -19,7 +19,7 @@ public class CFreeCamera : CEntity
     : base(entityId)
     {
         // Near plane 0.5, far plane 1000, field of view 45.
-        mCamera = CEngine.GetScene(1).CreateCamera(cameraId, CCamera.EMode.FREELOOK, 0.5f, 1000.0f, 45.0f);
+        mCamera = CEngine.GetScene(1).CreateCamera(cameraId, CCamera.EMode.FREE, 0.5f, 1000.0f, 45.0f);
         mCamera.SetPosition(pos);
 
         // Only one input scheme is bound. On Xbox that is the gamepad, elsewhere it is keyboard
@@ -47,7 +47,7 @@ public class CFreeCamera : CEntity
             reader.RegisterKeyboardAction(TAction.EGroup.CUSTOM_B, TAction.EDescriptor.HOLD_FIRST, Keys.D, OnStrafeRightAction);
             reader.RegisterKeyboardAction(TAction.EGroup.CUSTOM_B, TAction.EDescriptor.HOLD_FIRST, Keys.E, OnMoveUpAction);
             reader.RegisterKeyboardAction(TAction.EGroup.CUSTOM_B, TAction.EDescriptor.HOLD_FIRST, Keys.Q, OnMoveDownAction);    
-            reader.RegisterMouseAction(TAction.EGroup.CUSTOM_B, TAction.EDescriptor.MOUSE_DRAG, EMouseButton.MOUSE_LEFT, OnRotateAction);
+            reader.RegisterMouseAction(TAction.EGroup.CUSTOM_B, TAction.EDescriptor.MOUSE_DRAG, EMouseButton.LEFT, OnRotateAction);
         }
 
         // Starting values only. Update overwrites both from the frame time before they matter

@@ -5,6 +5,7 @@ using Framework;
 using Framework.Audio;
 using Framework.Gfx;
 using Framework.Gui;
+using CEngine = Framework.Gfx.CEngine;
 
 /// <summary>
 /// The on-screen race display for one player. Labels are looked up by name plus a suffix, so each

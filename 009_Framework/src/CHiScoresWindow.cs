@@ -19,7 +19,7 @@ public class CHiScoresWindow : CWindow
 
 	//-------------------------------------------------------------------------
 	public CHiScoresWindow(string name, Rectangle rect, int renderOrder)
-		: base(name, rect, CEngine.GetScene(Constants.EScenes.GUI), renderOrder, true)
+		: base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		mDefaultColor = new TColor(0.74509805f, 0.74509805f, 0.0f);
 		mSpecialColor = new TColor(0, 0.9411765f, 0.0f);

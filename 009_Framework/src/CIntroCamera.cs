@@ -23,7 +23,7 @@ public class CIntroCamera : CEntity
 	public CIntroCamera(int entityId, int cameraId, TVector3 target, float distance, float height, float near, float far, float fov, TAngle startAngle, TAngle sunAngleXZ, CShader bloomShader, int orbitDurationSeconds)
 		: base(entityId)
 	{
-		mCamera = CEngine.GetScene(Constants.EScenes.GAME).CreateCamera(cameraId, CCamera.EMode.SPHERICAL_LOOK_AT_POSITION, near, far, fov);
+		mCamera = CEngine.GetScene((int)ESceneId.MAIN).CreateCamera(cameraId, CCamera.EMode.LOOKAT, near, far, fov);
 		mDistance = distance;
 		mHeight = height;
 		mStartAngle = startAngle;
@@ -42,7 +42,7 @@ public class CIntroCamera : CEntity
 	{
 		if (mCamera != null)
 		{
-			CEngine.GetScene(Constants.EScenes.GAME).DestroyCamera(ref mCamera);
+			CEngine.GetScene((int)ESceneId.MAIN).DestroyCamera(ref mCamera);
 		}
 
 		mBloomShader = null;
@@ -89,7 +89,7 @@ public class CIntroCamera : CEntity
 	//-------------------------------------------------------------------------
 	void UpdateBloom()
 	{
-		CScene scene = CEngine.GetScene(Constants.EScenes.GAME);
+		CScene scene = CEngine.GetScene((int)ESceneId.MAIN);
 		// Bloom is driven only when this camera is the scene's first camera.
 		if (mBloomShader != null && mCamera.GetId() == scene.GetFirstCameraId())
 		{

@@ -10,11 +10,12 @@ using Framework.Gfx;
 using Framework.Gui;
 using Framework.Input;
 using Framework.Phys;
+using CEngine = Framework.Gfx.CEngine;
 
 public class CLoadingWindow : CWindow
 {
 	public CLoadingWindow (string name, Rectangle rect, int renderOrder)
-		: base (name, rect, CEngine.GetScene (CGameProject.E_SCENE.PERSISTENT), renderOrder, true)
+		: base (name, rect, CEngine.GetScene ((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		mUpdateCount = 0;
 		mRaceWindowName = "RaceWindow";
@@ -57,7 +58,7 @@ public class CLoadingWindow : CWindow
 				}
 			} else {
 				CloseThis ();
-				CMusicPlayer.Global ().Play ((int) CGameProject.E_MUSIC.GAME, true);
+				CMusicPlayer.Global ().Play ((int) EMusic.RACE, true);
 			}
 		}
 

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Framework.Audio;
 using Framework.Input;
+using CEngine = Framework.Gfx.CEngine;
 
 //-----------------------------------------------------------------------------
 // CMainMenu
@@ -18,7 +19,7 @@ public class CMainMenu : CWindow
 
 	//-------------------------------------------------------------------------
 	public CMainMenu(string name, Rectangle rect, int renderOrder)
-		: base(name, rect, CEngine.GetScene(Constants.EScenes.GUI), renderOrder, true)
+		: base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		
 	}

@@ -15,7 +15,7 @@ public class CPlayer2SetupMenu : CWindow
 	private CArray<string> mAvailableCars;
 
 	public CPlayer2SetupMenu(string name, Rectangle rect, int renderOrder)
-		: base(name, rect, CEngine.GetScene((int)CConfigParameters.ESceneType.RENDERTARGET2D), renderOrder, true)
+		: base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		mAvailableCars = null;
 	}
@@ -56,7 +56,7 @@ public class CPlayer2SetupMenu : CWindow
 	{
 		// Turns on the second controller's button group while this menu is open. OnClose turns it
 		// off again.
-		CReader.Second().EnableGroup(TAction.EGroup.GROUP1_BUTTONS, true);
+		CReader.Second().EnableGroup(TAction.EGroup.GUI, true);
 		CWindow guiWindow = GetChild("ChangeCar");
 		if (guiWindow != null)
 		{
@@ -84,7 +84,7 @@ public class CPlayer2SetupMenu : CWindow
 	{
 		// Race parameters are updated before the second controller's input is disabled.
 		UpdateRaceParams();
-		CReader.Second().EnableGroup(TAction.EGroup.GROUP1_BUTTONS, false);
+		CReader.Second().EnableGroup(TAction.EGroup.GUI, false);
 	}
 
 	protected override void OnUpdate(TTime elapsed)

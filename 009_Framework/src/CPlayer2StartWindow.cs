@@ -12,7 +12,7 @@ using Framework.Input;
 public class CPlayer2StartWindow : CWindow
 {
 	public CPlayer2StartWindow (string name, Rectangle rect, int renderOrder)
-		: base (name, rect, CEngine.GetScene (CGameProject.E_SCENE.PERSISTENT), renderOrder, true)
+		: base (name, rect, CEngine.GetScene ((int)ESceneId.SCREEN), renderOrder, true)
 	{
 	}
 

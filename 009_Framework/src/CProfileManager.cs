@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 using Framework;
+using Framework.Gui;
 
 //-----------------------------------------------------------------------------
 // CProfileManager

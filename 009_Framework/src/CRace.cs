@@ -169,12 +169,12 @@ public class CRace
         tparam.mSpecular = param.mTrackData.mTerrainSpecular;     
 
         // Create terrain
-        mTerrain = CEngine.GetScene(CScene.EPass.MAIN_SCENE).CreateTerrain(tparam);
+        mTerrain = CEngine.GetScene((int)ESceneId.MAIN).CreateTerrain(tparam);
 
         // Create skydome
         float skyHeight = param.mTrackData.mWaterHeight > 0 ? 
             param.mTrackData.mWaterHeight - 10 : mTerrain.GetMinHeight();
-        CEngine.GetScene(CScene.EPass.MAIN_SCENE).CreateSkyBox("models\\skydome", param.mTrackData.mSkyTexture, "shaders\\SkyDome", 
+        CEngine.GetScene((int)ESceneId.MAIN).CreateSkyBox("models\\skydome", param.mTrackData.mSkyTexture, "shaders\\SkyDome", 
             skyHeight, param.mTrackData.mFogColor, param.mTrackData.mSkyColor);
 
         // Create vegetation
@@ -217,7 +217,7 @@ public class CRace
             waterParam.mFogDistance = param.mTrackData.mFogDistance;
             waterParam.mScrollSpeed = 1.0f / 600.0f;
 
-            CEngine.GetScene(CScene.EPass.MAIN_SCENE).CreateWater(waterParam);
+            CEngine.GetScene((int)ESceneId.MAIN).CreateWater(waterParam);
         }
     }
 
@@ -491,12 +491,12 @@ public class CRace
                 TAngle sceneAngle = new TVector3(-1, 1, 1).GetAngleXZ();
 
                 // Post processor
-                CShader postProcessor = CEngine.GetScene(CScene.EPass.POST_PROCESSOR).GetPostProcessor();
+                CShader postProcessor = CEngine.GetScene((int)ESceneId.BLOOM).GetPostProcessor();
 
                 CChaseCamera.EViewport viewportMode = CChaseCamera.EViewport.FULLSCREEN;
                 if (splitScreen)
                 {
-                    viewportMode = (p == 0 ? CChaseCamera.EViewport.TOP_PANE : CChaseCamera.EViewport.BOTTOM_PANE);
+                    viewportMode = (p == 0 ? CChaseCamera.EViewport.TOPHALF : CChaseCamera.EViewport.BOTTOMHALF);
                 }
 
                 // Regular chase camera
@@ -536,7 +536,7 @@ public class CRace
         }
 
         // Setup current camera
-        CScene mainScene = CEngine.GetScene(CScene.EPass.MAIN_SCENE);
+        CScene mainScene = CEngine.GetScene((int)ESceneId.MAIN);
         mainScene.SetFirstCameraId(current);
         if (splitScreen)
         {
@@ -697,7 +697,7 @@ public class CRace
             if (record.mHeightOffset >= 0)
             {
                 // Hull
-                CEditMesh mesh = CEngine.GetScene(CScene.EPass.MAIN_SCENE).
+                CEditMesh mesh = CEngine.GetScene((int)ESceneId.MAIN).
                     CreateMeshBatch(record.mModel, posList, angleList, record.mMultipleInstances ? scaleList : null,
                         true, mTerrain, 0.1f);
                 mesh.SetShader("shaders\\Trees", "Shadow");
@@ -712,7 +712,7 @@ public class CRace
             }
 
             //Body
-            CEditMesh treeMesh = CEngine.GetScene(CScene.EPass.MAIN_SCENE).
+            CEditMesh treeMesh = CEngine.GetScene((int)ESceneId.MAIN).
                 CreateMeshBatch(record.mModel, posList, angleList, record.mMultipleInstances ? scaleList : null,
                     false, null, 0);
             treeMesh.SetShader("shaders\\Trees", "Lit");
@@ -727,7 +727,7 @@ public class CRace
         // Create billboard trees
         if (!string.IsNullOrEmpty(record.mBillboardName))
         {
-            CBillboardBatch batch = CEngine.GetScene(CScene.EPass.MAIN_SCENE).CreateBillboardBatch("shaders\\Billboard", 
+            CBillboardBatch batch = CEngine.GetScene((int)ESceneId.MAIN).CreateBillboardBatch("shaders\\Billboard", 
                 false, posList.Size(), record.mBillboardName);
             batch.GetShader().EnableAlphaTest(true);
             batch.GetShader().SetFogColor(param.mFogColor);
@@ -944,7 +944,7 @@ public class CRace
         if (intro == null || intro.OrbitCompleted())
         {
             mState = EState.WAITING;
-            CEngine.GetScene(CScene.EPass.MAIN_SCENE).SetFirstCameraId(0);
+            CEngine.GetScene((int)ESceneId.MAIN).SetFirstCameraId(0);
             CAudioEngine.SetMasterVolume(1.0f);
         }
 
@@ -962,7 +962,7 @@ public class CRace
         {
             CAudioEngine.SetMasterVolume(1.0f);
             mState = EState.WAITING;
-            CEngine.GetScene(CScene.EPass.MAIN_SCENE).SetFirstCameraId(0);
+            CEngine.GetScene((int)ESceneId.MAIN).SetFirstCameraId(0);
         }
     }
 
@@ -1205,7 +1205,7 @@ public class CRace
     public void Restart()
     {
         // The active camera id is kept, so the view stays the same after a restart.
-        int mainCamera = CEngine.GetScene(CScene.EPass.MAIN_SCENE).GetFirstCameraId();
+        int mainCamera = CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId();
 
         mGridLights.Stop();
 

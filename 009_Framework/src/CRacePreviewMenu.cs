@@ -24,7 +24,7 @@ public class CRacePreviewMenu : CWindow
 	private bool mSplitScreen;
 	
 	public CRacePreviewMenu(string name, Rectangle rect, int renderOrder)
-		: base(name, rect, CEngine.GetScene((int)CConfigParameters.ESceneType.RENDERTARGET2D), renderOrder, true)
+		: base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		mAvailableCars = null;
 		mSelectedTrack = null;
@@ -145,7 +145,7 @@ public class CRacePreviewMenu : CWindow
 			raceParams.mAutomaticGearbox = GetGearboxIsAutomatic();
 			raceParams.mCarSetup = GetCarSetupIndex();
 			// Free play uses 99 laps, whatever value the spinner shows.
-			raceParams.mLaps = raceParams.mType == CRace.EType.FREEPLAY ? 99 : mSelectedLaps;
+			raceParams.mLaps = raceParams.mType == CRace.EType.PRACTICE ? 99 : mSelectedLaps;
 			CWindow guiWindow = GetChild("ReverseTrack");
 			// The reverse setting is only read when its control can take focus. Otherwise the
 			// existing parameter value is kept.

@@ -11,7 +11,7 @@ public class CRaceResultsWindow : CWindow
     /// bloom.
     /// </summary>
     public CRaceResultsWindow(string name, Rectangle rect, int renderOrder)
-        : base(name, rect, CEngine.GetScene(CEngine.eScene.BloomCombine), renderOrder, true)
+        : base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
     { }
 
     static public CWindow Create(string name, Rectangle rect, int renderOrder)

@@ -114,11 +114,11 @@ public class CRaceWindow : CWindow
 
 	void EnableInputs(bool enable)
 	{
-		CReader.First().EnableGroup(TAction.EGroup.RACING, enable);
+		CReader.First().EnableGroup(TAction.EGroup.CONTROL, enable);
 		CReader.First().EnableMouseCentering(enable);
 		if(mRaceParams.mType == CRace.EType.SPLITSCREEN)
 		{
-			CReader.Second().EnableGroup(TAction.EGroup.RACING, enable);
+			CReader.Second().EnableGroup(TAction.EGroup.CONTROL, enable);
 		}
 	}
 
@@ -250,12 +250,12 @@ public class CRaceWindow : CWindow
 		CCamera camera = CGfxEngine.GetScene(kWorld_Scene).GetFirstCamera();
 		// Fixed-angle cameras do not move the listener, so it keeps its last position; listener 0
 		// follows the first camera and listener 1 the second.
-		if(camera != null && camera.GetMode() != CCamera.EMode.FIXED_ANGLE)
+		if(camera != null && camera.GetMode() != CCamera.EMode.SHADOW)
 		{
 			CAudioEngine.UpdateListener(0, camera.GetPosition(), camera.GetDirection());
 		}
 		camera = CGfxEngine.GetScene(kWorld_Scene).GetSecondCamera();
-		if(camera != null && camera.GetMode() != CCamera.EMode.FIXED_ANGLE)
+		if(camera != null && camera.GetMode() != CCamera.EMode.SHADOW)
 		{
 			CAudioEngine.UpdateListener(1, camera.GetPosition(), camera.GetDirection());
 		}

@@ -8,6 +8,7 @@ using Framework.Gfx;
 using Framework.Gui;
 using Framework.Input;
 using Framework.Phys;
+using CEngine = Framework.Gfx.CEngine;
 
 public class CStartWindow : CWindow
 {
@@ -21,7 +22,7 @@ public class CStartWindow : CWindow
 	};
 
 	public CStartWindow (string name, Rectangle rect, int renderOrder)
-		: base (name, rect, CEngine.GetScene (CGameProject.E_SCENE.PERSISTENT), renderOrder, true)
+		: base (name, rect, CEngine.GetScene ((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		// On Xbox a start press picks the profile pad; on PC the first signed-in gamer is awaited.
 		mStage = CPlatform.IsXbox () ? EInitializationStage.WAITING_START_BUTTON : EInitializationStage.WAITING_AUTO_SIGNIN;
@@ -147,7 +148,7 @@ public class CStartWindow : CWindow
 				if (mTime.ToMilliseconds () > 1000) {
 					CloseThis ();
 					CWindowManager.OpenWindow ("MainMenu");
-					CMusicPlayer.Global ().Play ((int) CGameProject.E_MUSIC.MAIN, true);
+					CMusicPlayer.Global ().Play ((int) EMusic.MENU, true);
 				}
 				break;
 		}

@@ -12,7 +12,7 @@ public class CTrophiesWindow : CWindow
 {
 	//-------------------------------------------------------------------------
 	public CTrophiesWindow(string name, Rectangle rect, int renderOrder)
-		: base(name, rect, CEngine.GetScene(Constants.EScenes.GUI), renderOrder, true)
+		: base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
 	{
 		
 	}

@@ -107,8 +107,8 @@ public class Game1 : Microsoft.Xna.Framework.Game
 
         // init input engine
         CReader.Init();
-        CReader.First().EnableGroup(TAction.EGroup.GeneralMenu, true);
-        CReader.First().EnableGroup(TAction.EGroup.GameMenu, true);
+        CReader.First().EnableGroup(TAction.EGroup.GUI, true);
+        CReader.First().EnableGroup(TAction.EGroup.CHASE_CAMERA_CONTROL, true);
 
         // init gui engine
         CWindowManager.Init(1280, 720, "menu_select", "menu_enter"); 
@@ -159,7 +159,7 @@ public class Game1 : Microsoft.Xna.Framework.Game
         rtp0.mType = CScene.ERenderTargetType.HDR;
         rtp0.mUseDepthBuffer = true;
         rtp0.mAntiAlias = true;
-        CScene scene0 = Framework.Gfx.CEngine.GetScene(Framework.Gfx.CEngine.eScene.SkyRender);
+        CScene scene0 = Framework.Gfx.CEngine.GetScene((int)ESceneId.CAR_PREVIEW);
         scene0.SetRenderTarget(rtp0);
 
         // 3d-scene render scene
@@ -170,7 +170,7 @@ public class Game1 : Microsoft.Xna.Framework.Game
         rtp1.mType = CScene.ERenderTargetType.HDR;
         rtp1.mUseDepthBuffer = true;
         rtp1.mAntiAlias = true;
-        CScene scene1 = Framework.Gfx.CEngine.GetScene(Framework.Gfx.CEngine.eScene.MainRender);
+        CScene scene1 = Framework.Gfx.CEngine.GetScene((int)ESceneId.MAIN);
         scene1.SetRenderTarget(rtp1);
 
         scene1.Enable(true);
@@ -185,7 +185,7 @@ public class Game1 : Microsoft.Xna.Framework.Game
         rtp2.mType = CScene.ERenderTargetType.HDR;
         rtp2.mUseDepthBuffer = false;
         rtp2.mAntiAlias = false;
-        CScene scene2 = Framework.Gfx.CEngine.GetScene(Framework.Gfx.CEngine.eScene.BloomExtract);
+        CScene scene2 = Framework.Gfx.CEngine.GetScene((int)ESceneId.BLOOM);
         scene2.SetRenderTarget(rtp2);
 
         CShader shader = scene2.SetPostProcessor("shaders\\BloomExtract", scene1, null);
@@ -199,7 +199,7 @@ public class Game1 : Microsoft.Xna.Framework.Game
         scene2.Enable(true);
 
         // bloom combine
-        CScene scene3 = Framework.Gfx.CEngine.GetScene(Framework.Gfx.CEngine.eScene.BloomCombine);
+        CScene scene3 = Framework.Gfx.CEngine.GetScene((int)ESceneId.SCREEN);
         shader = scene3.SetPostProcessor("shaders\\BloomCombine", scene1, scene2);
         // The step is one texel of the half-size bloom target, such as 1/640 by 1/360.
         shader.SetTexCoordStep(1.0f / rtp2.mWidth, 1.0f / rtp2.mHeight);

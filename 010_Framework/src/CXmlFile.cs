@@ -19,7 +19,7 @@ namespace Framework
 		{
 			// The path is relative to the title install folder, so layout files ship with the game
 			// data.
-			string location = Path.Combine( StorageContainer.TitleLocation, fileName );
+			string location = Path.Combine( StorageContainer.TitleLocation, fileName.Replace( '\\', '/' ) );
 			mReader = new XmlTextReader( location );
 			// No external DTDs or entities are fetched while parsing.
 			mReader.XmlResolver = null;

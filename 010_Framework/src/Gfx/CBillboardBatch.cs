@@ -34,18 +34,18 @@ namespace Framework.Gfx{
 			int numVerts = maxBillboards * mNumVertsPerBillboard;
 			mVertices = new VertexPositionNormalTexture[numVerts];
 
-			mVertexDeclaration = new VertexDeclaration(CEngine.GetDevice(), VertexPositionNormalTexture.VertexElements);
+			mVertexDeclaration = new VertexDeclaration(VertexPositionNormalTexture.VertexElements);
 								
 			//creates the vertex buffer
 			if (dynamic) {
 				mDynamicVertexBuffer = new DynamicVertexBuffer(CEngine.GetDevice(),
-																VertexPositionNormalTexture.SizeInBytes*numVerts,
+																mVertexDeclaration, numVerts,
 																BufferUsage.WriteOnly);
 				mVertexBuffer = mDynamicVertexBuffer;
 			} else {
 				mDynamicVertexBuffer = null;
 				mVertexBuffer = new VertexBuffer(CEngine.GetDevice(),
-												 VertexPositionNormalTexture.SizeInBytes*numVerts,
+												 mVertexDeclaration, numVerts,
 												 BufferUsage.WriteOnly);
 			}
 

@@ -18,7 +18,7 @@ namespace Framework.Gfx
 		internal CDefaultShader() 
 		{
 			// Builds an effect on the engine device with no shared effect pool.
-			mBasic = new BasicEffect(CEngine.GetDevice(), null);
+			mBasic = new BasicEffect(CEngine.GetDevice());
 		}
 
 		//-------------------------------------------------------------

@@ -36,9 +36,9 @@ namespace Framework.Gfx
             mPrimCount = (indexCount > 0) ? indexCount / 3 : vertexCount - 2;
             mWorldSpaceVertices = worldSpaceVertices;
             // Create the vertex declaration
-            mVertexDeclaration = new VertexDeclaration(CEngine.GetDevice(), vertexElements);
+            mVertexDeclaration = new VertexDeclaration(vertexElements);
             // Create the vertex buffer
-            mVertexBuffer = new VertexBuffer(CEngine.GetDevice(), vertexSize * vertexCount, BufferUsage.WriteOnly);
+            mVertexBuffer = new VertexBuffer(CEngine.GetDevice(), mVertexDeclaration, vertexCount, BufferUsage.WriteOnly);
 
             // Create the index buffer only if indices actually are provided
             if (mIndexCount > 0)

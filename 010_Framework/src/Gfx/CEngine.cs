@@ -1,7 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+#if XBOX_AVATARS
 using CustomAvatarAnimation;
+#endif
 using Framework;
 using Framework.Logic;
 using Framework.Audio;
@@ -193,10 +195,12 @@ namespace Framework.Gfx
             return CShader.Create(effect);
         }
 
+#if XBOX_AVATARS
         internal static CustomAvatarAnimationData LoadAnimation(string name)
         {
             return mContent.Load<CustomAvatarAnimationData>(name);
         }
+#endif
 
         public static void EnableFrameRateCounter(int sceneId, string fontName, TVector3 pos)
         {

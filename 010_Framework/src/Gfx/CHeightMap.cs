@@ -250,7 +250,7 @@ namespace Framework.Gfx
 
         public void SaveAsPNG(GraphicsDevice device, string fileName)
         {
-            Texture2D tex = new Texture2D(device, mSizeX, mSizeY, 1, TextureUsage.None, SurfaceFormat.Color);
+            Texture2D tex = new Texture2D(device, mSizeX, mSizeY, false, SurfaceFormat.Color);
             Color[] buffer = new Color[mHeightBuffer.Length];
             for (int i = 0; i < buffer.Length; ++i)
             {
@@ -266,7 +266,7 @@ namespace Framework.Gfx
 
         public void SaveAsDDS(GraphicsDevice device, string fileName)
         {
-            Texture2D tex = new Texture2D(device, mSizeX, mSizeY, 1, TextureUsage.None, SurfaceFormat.Single);
+            Texture2D tex = new Texture2D(device, mSizeX, mSizeY, false, SurfaceFormat.Single);
             tex.SetData(mHeightBuffer);
         }
 

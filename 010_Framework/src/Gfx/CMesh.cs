@@ -30,6 +30,11 @@ namespace Framework.Gfx
             return null;
         }
 
+        public CShader GetShader()
+        {
+            return GetShader(0);
+        }
+
         // Can be overloaded
         public virtual void ReplaceMainColor(TColor col)
         {
@@ -42,6 +47,11 @@ namespace Framework.Gfx
             CShader shader = CEngine.CreateShader(shaderName);
             if (shader != null)
                 SetShader(shader, technique);
+        }
+
+        public void SetShader(string shaderName)
+        {
+            SetShader(shaderName, null);
         }
 
         // Has to be overwritten by inheriting classes

@@ -243,7 +243,7 @@ namespace Framework.Gfx
                 normal = normal * (param.mWidth * 0.5f);
 
                 // Calculate side color
-                Microsoft.Xna.Framework.Graphics.Color sideColor = GetVertexColor(param.mTerrain,
+                Microsoft.Xna.Framework.Color sideColor = GetVertexColor(param.mTerrain,
                                                                                   position + normal,
                                                                                   dot, 0);
 
@@ -342,11 +342,11 @@ namespace Framework.Gfx
             indicesOffs += indicesOffs;
         }
 
-        private static Microsoft.Xna.Framework.Graphics.Color GetVertexColor(CTerrain terrain,
+        private static Microsoft.Xna.Framework.Color GetVertexColor(CTerrain terrain,
                                                                              TVector3 position,
                                                                              float diffuse, float alpha)
         {
-            Microsoft.Xna.Framework.Graphics.Color c = Microsoft.Xna.Framework.Graphics.Color.White;
+            Microsoft.Xna.Framework.Color c = Microsoft.Xna.Framework.Color.White;
 
             // Is there a terrain below?
             if (terrain != null)
@@ -357,7 +357,7 @@ namespace Framework.Gfx
             }
             else
             {
-                c = new Microsoft.Xna.Framework.Graphics.Color(new Microsoft.Xna.Framework.Vector4(diffuse, diffuse, diffuse, alpha));
+                c = new Microsoft.Xna.Framework.Color(new Microsoft.Xna.Framework.Vector4(diffuse, diffuse, diffuse, alpha));
             }
 
             return c;
@@ -404,13 +404,13 @@ namespace Framework.Gfx
                 int vertexIndex = i * 2;
                 vertices[vertexIndex].Position = (position + normal).ToXnaVector3();
                 vertices[vertexIndex].Position.Y = param.mFloorHeight;
-                vertices[vertexIndex].Color = Microsoft.Xna.Framework.Graphics.Color.White;
+                vertices[vertexIndex].Color = Microsoft.Xna.Framework.Color.White;
                 vertices[vertexIndex].TextureCoordinate = new Microsoft.Xna.Framework.Vector2(u, v);
 
                 // Right side
                 vertices[vertexIndex + 1].Position = (position - normal).ToXnaVector3();
                 vertices[vertexIndex + 1].Position.Y = param.mFloorHeight;
-                vertices[vertexIndex + 1].Color = Microsoft.Xna.Framework.Graphics.Color.White;
+                vertices[vertexIndex + 1].Color = Microsoft.Xna.Framework.Color.White;
                 vertices[vertexIndex + 1].TextureCoordinate = new Microsoft.Xna.Framework.Vector2(0, v);
 
                 v += vStep;

@@ -22,6 +22,7 @@ namespace Framework.Gfx
         {
             TEXTURE,
             SHADOWMAP,
+            HDR,
         }
 
         public struct TRenderTargetParams
@@ -275,7 +276,7 @@ namespace Framework.Gfx
 
             // Shadow maps store one float per texel instead of a color.
             SurfaceFormat bufferFormat = (param.mType == ERenderTargetType.SHADOWMAP) ? SurfaceFormat.Single : backBufferFormat;
-            mRenderTarget = new RenderTarget2D(dev, param.mWidth, param.mHeight, 1, bufferFormat, sampleType, 0);
+            mRenderTarget = new RenderTarget2D(dev, param.mWidth, param.mHeight, false, bufferFormat, mDepthBuffer == null ? DepthFormat.None : mDepthBuffer.Format, (int)sampleType, RenderTargetUsage.PreserveContents);
             // A newly created target holds no rendered content until the next Render call.
             mRenderTargetResolved = false;
             mRenderTargetWidth = (int) mRenderTarget.Width;
@@ -441,6 +442,7 @@ namespace Framework.Gfx
         }
 
 
+#if XBOX_AVATARS
         // Avatar       
         public CAvatarModel CreateAvatarModel(AvatarDescription avatarDesc)
         {
@@ -457,6 +459,7 @@ namespace Framework.Gfx
                 model = null;
             }
         }
+#endif
 
 
 

@@ -202,6 +202,18 @@ namespace Framework.Gfx
             mRenderOrder = order;
         }
 
+        // Named render orders: the background layer (ground shadows) is drawn after the opaque
+        // scene at order 0, like the road shadow.
+        public enum ERenderOrder
+        {
+            BACKGROUND = 10
+        }
+
+        public void SetRenderOrder(ERenderOrder order)
+        {
+            SetRenderOrder((int)order);
+        }
+
         public void SetMinDistance(float dist)
         {
             mMinDistance = dist;

@@ -22,4 +22,15 @@ namespace Framework.Input
         RIGHT,
         MIDDLE,
     }
+
+    /// <summary>
+    /// Pad buttons told apart by the GUI, with the values of the XNA buttons they stand for.
+    /// </summary>
+    public enum GamePadButton
+    {
+        A = (int)Buttons.A,
+        B = (int)Buttons.B,
+        X = (int)Buttons.X,
+        Y = (int)Buttons.Y,
+    }
 }

@@ -37,6 +37,7 @@ namespace Framework.Phys
                 // block.
                 mEndSignal = new AutoResetEvent(true);
                 mThread = new Thread(new ThreadStart(ThreadProc));
+                mThread.IsBackground = true;
                 mThread.Start();
             }
             else
@@ -72,8 +73,12 @@ namespace Framework.Phys
             // destroy thread first
             if (mThread != null)
             {
-                // End only stops the thread; the simulator and bodies stay as they are.
-                mThread.Abort();
+                // End only stops the thread; the simulator and bodies stay as they are. A .NET
+                // thread cannot be aborted: once its step is over it is left waiting for a start
+                // signal that no longer comes, and later steps run on the caller's thread.
+                EndUpdate();
+                mThread = null;
+                mEndSignal = null;
             }
         }
 
