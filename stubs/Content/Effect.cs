@@ -97,7 +97,9 @@ namespace ContentStub
 
 				// Shaders: 0 the pixel shader, 1 the vertex shader when there is one.
 				w.Write(matrices.Count == 0 ? 1 : 2);
-				WriteShader(w, false, PixelShader);
+				// Each effect's shaders end in its own name: MonoGame keeps one GL program for equal
+				// shader code, and a second effect would find it linked without its own attributes.
+				WriteShader(w, false, PixelShader + "// " + path + "\n");
 				w.Write((byte)1);	// samplers
 				w.Write((byte)0);	// 2D
 				w.Write((byte)0);	// texture slot
@@ -109,7 +111,7 @@ namespace ContentStub
 				w.Write((byte)0);	// attributes
 				if (matrices.Count > 0)
 				{
-					WriteShader(w, true, VertexShader(matrices.Count));
+					WriteShader(w, true, VertexShader(matrices.Count) + "// " + path + "\n");
 					w.Write((byte)0);	// samplers
 					w.Write((byte)1);	// constant buffers
 					w.Write((byte)0);

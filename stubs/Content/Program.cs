@@ -28,7 +28,8 @@
 //                       list order, is added only when some are listed (so an effect without one
 //                       keeps SpriteBatch's vertex shader, as a pixel-shader effect does).
 //                       Without technique=, one technique "Technique1" with one pass "Pass1".
-//   Models/Crate        Model                         a unit box: one mesh, one BasicEffect part
+//   Models/Crate        Model       [meshes=A,B]      a unit box: one mesh ("Box", or one box per name
+//                                                     given), one BasicEffect part each
 //   Text/Intro          string      "the text"
 //   Audio/Game.xgs      AudioEngine [categories=Music,Effects] [variables=Volume] [cuevariables=Rpm]
 //                       Global, Default and Music and XACT's own variables are always there.
@@ -83,7 +84,7 @@ namespace ContentStub
 						case "SoundEffect": WriteSoundEffect(path, rest); break;
 						case "Song": WriteSong(path, rest); break;
 						case "Effect": WriteEffect(path, rest); break;
-						case "Model": WriteModel(path); break;
+						case "Model": WriteModel(path, rest); break;
 						case "string": WriteString(path, rest); break;
 						case "AudioEngine": WriteAudioEngine(path, rest); break;
 						case "WaveBank": WriteWaveBank(path, WaveBankName(e)); break;
@@ -299,9 +300,11 @@ namespace ContentStub
 			WriteXnb(path, new[] { Readers + "StringReader" }, w => w.Write(string.Join(" ", fields)));
 		}
 
-		// A unit box centred on the origin: 24 VertexPositionNormalTexture vertices, 36 indices.
-		static void WriteModel(string path)
+		// A unit box centred on the origin: 24 VertexPositionNormalTexture vertices, 36 indices, drawn
+		// by each mesh named (all share the buffers and the effect).
+		static void WriteModel(string path, string[] fields)
 		{
+			var meshes = (Option(fields, "meshes") ?? "Box").Split(',');
 			var readers = new[] { Readers + "ModelReader", Readers + "StringReader", Readers + "VertexBufferReader",
 				Readers + "VertexDeclarationReader", Readers + "IndexBufferReader", Readers + "BasicEffectReader" };
 			WriteXnb(path, readers, w =>
@@ -312,21 +315,24 @@ namespace ContentStub
 				WriteIdentity(w);
 				w.Write((byte)0);	// no parent
 				w.Write(0u);	// no children
-				w.Write(1);	// meshes
-				w.Write7BitEncodedInt(2);
-				w.Write("Box");
-				w.Write((byte)1);	// parent bone: bone 0
-				w.Write(0f); w.Write(0f); w.Write(0f); w.Write(0.8660254f);	// bounding sphere
-				w.Write7BitEncodedInt(0);	// no tag
-				w.Write(1);	// parts
-				w.Write(0);	// vertex offset
-				w.Write(24);
-				w.Write(0);	// start index
-				w.Write(12);	// triangles
-				w.Write7BitEncodedInt(0);	// no tag
-				w.Write7BitEncodedInt(1);	// shared resources: vertex buffer, index buffer, effect
-				w.Write7BitEncodedInt(2);
-				w.Write7BitEncodedInt(3);
+				w.Write(meshes.Length);
+				foreach (var mesh in meshes)
+				{
+					w.Write7BitEncodedInt(2);
+					w.Write(mesh);
+					w.Write((byte)1);	// parent bone: bone 0
+					w.Write(0f); w.Write(0f); w.Write(0f); w.Write(0.8660254f);	// bounding sphere
+					w.Write7BitEncodedInt(0);	// no tag
+					w.Write(1);	// parts
+					w.Write(0);	// vertex offset
+					w.Write(24);
+					w.Write(0);	// start index
+					w.Write(12);	// triangles
+					w.Write7BitEncodedInt(0);	// no tag
+					w.Write7BitEncodedInt(1);	// shared resources: vertex buffer, index buffer, effect
+					w.Write7BitEncodedInt(2);
+					w.Write7BitEncodedInt(3);
+				}
 				w.Write((byte)1);	// root bone
 				w.Write7BitEncodedInt(0);	// no tag
 

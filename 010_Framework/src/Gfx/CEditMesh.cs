@@ -47,7 +47,7 @@ namespace Framework.Gfx
                 // 16-bit indices address at most 65536 vertices (0..65535), so 32-bit indices are
                 // chosen only when the highest index would be 65536 or more.
                 Type indexType = (maxIndexValue > 65535) ? typeof(int) : typeof(short);  // If there's enough vertices in the buffer, 32 bit indices will be used
-                mIndexBuffer = new IndexBuffer(CEngine.GetDevice(), indexType, indexCount, BufferUsage.WriteOnly);
+                mIndexBuffer = new IndexBuffer(CEngine.GetDevice(), indexType == typeof(int) ? IndexElementSize.ThirtyTwoBits : IndexElementSize.SixteenBits, indexCount, BufferUsage.WriteOnly);
             }
 
             // Starts with the default shader so rendering works before any SetShader call, and so

@@ -49,8 +49,7 @@ namespace Framework.Gfx
                 batch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState); // we do not want to write alpha values into the render target because the value is used by coronas as a mask during corona rendering
                 // Clamp addressing stops filtering from bleeding pixels from the opposite edge of
                 // the scene.
-                device.SamplerStates[0].AddressU = TextureAddressMode.Clamp;
-                device.SamplerStates[0].AddressV = TextureAddressMode.Clamp;
+                device.SamplerStates[0] = SamplerState.LinearClamp;
 
                 // prepare post processing effect source and shader
                 if (mShader != null)
@@ -63,8 +62,7 @@ namespace Framework.Gfx
                             // The second scene is bound to sampler 1 for the shader to read; it is
                             // ignored when no shader is set.
                             device.Textures[1] = sourceTexture2;
-                            device.SamplerStates[1].AddressU = TextureAddressMode.Clamp;
-                            device.SamplerStates[1].AddressV = TextureAddressMode.Clamp;
+                            device.SamplerStates[1] = SamplerState.LinearClamp;
                         }
                     }
                     mShader.BeginDraw();
