@@ -15,6 +15,8 @@ namespace FrameworkTests
         {
             new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
+            // One update a frame, as the game runs.
+            IsFixedTimeStep = false;
         }
 
         protected override void Initialize()
