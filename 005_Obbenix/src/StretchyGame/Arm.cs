@@ -32,6 +32,12 @@ namespace StretchyGame
         public static float pullToDistance = 200.0f;
         public static float holdAtDistance = 50.0f;
 
+        /// <summary>
+        /// The push on the hero, across the arm and forward, at full sway.
+        /// </summary>
+        public static float swayForce = 900.0f;
+        public static float handSize = 24.0f;
+
         // collision groups
 
         public const int CollisionGroup = 12345;
@@ -54,6 +60,26 @@ namespace StretchyGame
         private const int linkPainLimit = 60;
         private const float linkPainDistance = 40.0f;
         private int[] linkPain = new int[links];
+        private Geom grabGeom;
+        private WorldTile grabbedTile;
+        private Overlay overlay = new Overlay();
+
+        /// <summary>
+        /// Raised on each grab with the grab point snapped onto the tile.
+        /// </summary>
+        public event Action<Vector2> GrabEvent;
+
+        /// <summary>
+        /// Fully drawn in: retracting, and down to the links it keeps.
+        /// </summary>
+        public bool Retracted { get { return retracting && enabledLinks <= minEnabled; } }
+
+        public bool IsGrabbing { get { return grabbedTile != null; } }
+
+        /// <summary>
+        /// The tile held, or null.
+        /// </summary>
+        public WorldTile GrabbedTile { get { return grabbedTile; } }
 
         public Arm(Vector2 heroConnectPoint)
         {
@@ -72,6 +98,8 @@ namespace StretchyGame
 
                 Geom g = GeomFactory.Instance.CreateCircleGeom(bodies[i], width/2.0f, 6);
                 g.CollisionGroup = Arm.CollisionGroup; // only collides with stuff not on this group
+                g.CollisionCategories = CollisionCategoryOf.Grabbing;
+                g.CollidesWith = CollidableWith.Grabbing;
                 geoms.Add(g);
                 physics.Add(g);
             }
@@ -148,10 +176,20 @@ namespace StretchyGame
             bodies[links - 1].IsStatic = true; // don't care about joint slop here
 
             pullSpring.Enabled = true;
+
+            // The tip is put on the tile's surface, where the grab is reported.
+            grabbedTile = grabGeom.Tag as WorldTile;
+            if (grabbedTile != null)
+                bodies[links - 1].Position = grabbedTile.SnapGrabPosition(bodies[links - 1].Position);
+            Game1.grabSound?.Play();
+            GrabEvent?.Invoke(bodies[links - 1].Position);
         }
 
         private void UnGrab()
         {
+            if (IsGrabbing)
+                Game1.releaseSound?.Play();
+            grabbedTile = null;
             pullSpring.Enabled = false;
             bodies[links - 1].IsStatic = false;
         }
@@ -167,6 +205,7 @@ namespace StretchyGame
                 // Only sets a flag: the arm's bodies and joints are changed in Update, not during
                 // the simulator's collision pass.
                 wantGrab = true; // delay until update
+                grabGeom = hit;
             }
 
             // Returning true keeps the contact, so the tip still collides with what it hit.
@@ -243,11 +282,22 @@ namespace StretchyGame
             retractTimer = 0;
 
             ResetLinkPain();
+
+            // Null after death, so the arms retract silently.
+            Game1.throwSound?.Play();
         }
 
+        /// <summary>
+        /// Lets go of any grab; an arm already retracting is left as it is.
+        /// </summary>
         public void BeginRetract()
         {
             UnGrab();
+            wantGrab = false;
+            if (retracting)
+            {
+                return;
+            }
 
             for (int i = 0; i < links-1; ++i)
             {
@@ -284,7 +334,7 @@ namespace StretchyGame
                     ++linkPain[i];
                 }
                 // Pain only accumulates (reset only by Throw); after more than 60 strained updates
-                // this fires on every later update and keeps restarting the retract.
+                // this fires on every later update, and the arm stays retracting.
                 if (linkPain[i] > linkPainLimit)
                 {
                     BeginRetract();
@@ -305,7 +355,7 @@ namespace StretchyGame
             }
         }
 
-        public void Update(Obbenix.Geometry.Camera camera, PhysicsSimulator physics, double seconds)
+        public void Update(Obbenix.Geometry.Camera camera, PhysicsSimulator physics, double seconds, float sway)
         {
             HandleLinkPain();
 
@@ -365,11 +415,35 @@ namespace StretchyGame
                 pullSpring.RestLength = holdAtDistance + h * (retY - 0.5f * retY * retY);
             }
 
+            // Sway pushes the hero across the arm, the forward way, so a held hero swings on.
+            Vector2 across = VectorHelper.SafeNormalize(VectorHelper.Cartes.Rotate90CW(endPoint - startPoint));
+            hero.body.ApplyForce(across * Math.Sign(across.X) * swayForce * sway);
+        }
+
+        public void Rebase(Vector2 worldDelta)
+        {
+            foreach (var b in bodies) b.Position += worldDelta;
+        }
+
+        /// <summary>
+        /// The chain of enabled links, then the hand at its end: holding, thrown or relaxed.
+        /// </summary>
+        public void Draw(Obbenix.Geometry.Camera camera, RoundLineManager rlm, SpriteBatch sb, Texture2D handHold, Texture2D handThrow, Texture2D handRelax)
+        {
             var lineStyle = new LineStyle(Color.BlanchedAlmond, Color.Black, 8);
+            overlay.BeginFrame();
             for (int i = 0; i < enabledLinks-1; ++i)
             {
-                Game1.GlobalOverlay.Line(lineStyle, joints[i].WorldAnchor1, joints[i].WorldAnchor2);
+                overlay.Line(lineStyle, joints[i].WorldAnchor1, joints[i].WorldAnchor2);
             }
+            overlay.EndFrame(camera, rlm, sb, null);
+
+            Texture2D hand = IsGrabbing ? handHold : retracting ? handRelax : handThrow;
+            Vector2 tip = bodies[enabledLinks - 1].Position;
+            Vector2 direction = tip - bodies[Math.Max(enabledLinks - 2, 0)].Position;
+            sb.Begin();
+            sb.DrawWorld(hand, camera, tip, Alignment.MiddleCenter, direction.Angle(), new Vector2(handSize), Color.White);
+            sb.End();
         }
     }
 }

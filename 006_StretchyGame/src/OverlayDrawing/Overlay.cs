@@ -87,7 +87,7 @@ namespace OverlayDrawing {
                 // Positions are floored to whole pixels. The strip runs through the text's
                 // vertical middle with radius half the height, so 20-pixel text gets a strip
                 // covering it fully.
-                Vector2 worldPoint = camera.WorldToClient(text.position).Floor() - textOffset.Ceiling()
+                Vector2 worldPoint = VectorHelper.Floor(camera.WorldToClient(text.position)) - VectorHelper.Ceiling(textOffset)
                     + new Vector2(0, textSize.Y / 2); 
                 Vector2 worldEnd = worldPoint + new Vector2(textSize.X, 0);
                 textBackgroundLines.Add(worldPoint, worldEnd,
@@ -98,8 +98,8 @@ namespace OverlayDrawing {
 
             foreach(BufferedText text in textBuffer) {
                 Vector2 textSize = font.MeasureString(text.text);
-                sb.DrawString(font, text.text, camera.WorldToClient(text.position).Floor(), text.color, 0.0f,
-                    text.alignment.ForSprite(textSize).Ceiling(), 1.0f, SpriteEffects.None, 0.0f);
+                sb.DrawString(font, text.text, VectorHelper.Floor(camera.WorldToClient(text.position)), text.color, 0.0f,
+                    VectorHelper.Ceiling(text.alignment.ForSprite(textSize)), 1.0f, SpriteEffects.None, 0.0f);
             }
         }
 

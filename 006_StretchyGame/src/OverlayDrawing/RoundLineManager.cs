@@ -175,11 +175,11 @@ namespace OverlayDrawing
 				}
 			}
 
-			vb = new VertexBuffer(device, numVertices * bytesPerVertex, BufferUsage.None);
+			vb = new VertexBuffer(device, new VertexDeclaration(RoundLineVertex.VertexElements), numVertices, BufferUsage.None);
 			vb.SetData(vertices);
-			vdecl = new VertexDeclaration(device, RoundLineVertex.VertexElements);
+			vdecl = new VertexDeclaration(RoundLineVertex.VertexElements);
 
-			ib = new IndexBuffer(device, numIndices * sizeof(short), BufferUsage.None, IndexElementSize.SixteenBits);
+			ib = new IndexBuffer(device, IndexElementSize.SixteenBits, numIndices, BufferUsage.None);
 			ib.SetData(indices);
 		}
 

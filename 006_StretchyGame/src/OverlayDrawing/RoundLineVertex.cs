@@ -33,10 +33,10 @@ namespace OverlayDrawing
         /// </summary>
         public static VertexElement[] VertexElements = new VertexElement[]
         {
-            new VertexElement(0, 0 * sizeof(float), VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-            new VertexElement(0, 3 * sizeof(float), VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.Normal, 0),
-            new VertexElement(0, 5 * sizeof(float), VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
-            new VertexElement(0, 7 * sizeof(float), VertexElementFormat.Single, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 1),
+            new VertexElement(0 * sizeof(float), VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+            new VertexElement(3 * sizeof(float), VertexElementFormat.Vector2, VertexElementUsage.Normal, 0),
+            new VertexElement(5 * sizeof(float), VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
+            new VertexElement(7 * sizeof(float), VertexElementFormat.Single, VertexElementUsage.TextureCoordinate, 1),
         };
     }
 }

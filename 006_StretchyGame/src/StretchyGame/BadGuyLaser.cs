@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Range = Obbenix.Tweening.Range;
 
 namespace StretchyGame
 {
@@ -158,7 +159,7 @@ namespace StretchyGame
             var cameraRect = AABB.CreateBySize(camera.WorldCenter, beamSize);
 
             Vector2 normal = VectorHelper.Cartes.NormalFromAngle(angle);
-            Vector2 min, max, hit;
+            Vector2 min, max, hit = Vector2.Zero;
 
             // This is an assignment, not a comparison: BeamVisible needs both a ray hit on the box
             // and the aim-to-fire window.
@@ -279,11 +280,11 @@ namespace StretchyGame
             {
                 // Wrap tiles the laser texture along the beam's length. The sampler is put back to
                 // Clamp for the sprites drawn after it.
-                sb.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
+                sb.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
                 WorldSprite.DrawWorldLine(sb, beam, camera, BeamStart, BeamEnd,
                     FloatEaseExtensions.EaseInQuad(beamAlpha.Value).MapTo(10, 25),
                     ColorHelper.Alpha(Color.White, FloatEaseExtensions.EaseOutQuad(beamAlpha.Value).MapTo(0.1f, 1f)));
-                sb.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Clamp;
+                sb.GraphicsDevice.SamplerStates[0] = SamplerState.LinearClamp;
             }
 
             if (fireAnimation.IsBetween(animPulse))

@@ -12,7 +12,6 @@ using FarseerGames.FarseerPhysics.Mathematics;
 using Obbenix.Geometry;
 using Obbenix.Graphics;
 
-using ConditionalExtensions;
 
 namespace StretchyGame
 {

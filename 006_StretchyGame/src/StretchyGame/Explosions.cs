@@ -12,7 +12,6 @@ using System.IO;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using Obbenix;
-using Obbenix.Analysis;
 using FarseerGames.FarseerPhysics.Factories;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics;
@@ -361,9 +360,9 @@ namespace StretchyGame
                 }
             }
 
-            // Only the block pool has its pending changes processed here, both in Update and in
-            // Clear.
+            // Both pools have their pending changes processed here, as in Clear.
             this.blockPool.ProcessPending(this.physics);
+            this.girderPool.ProcessPending(this.physics);
         }
 
         public void Draw(SpriteBatch sb, Camera camera, Texture2D[] textures)
@@ -392,6 +391,7 @@ namespace StretchyGame
             this.inProgress.Clear();
 
             this.blockPool.ProcessPending(this.physics);
+            this.girderPool.ProcessPending(this.physics);
         }
 
         /// <summary>

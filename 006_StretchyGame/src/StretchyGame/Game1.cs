@@ -340,7 +340,8 @@ namespace StretchyGame
             distanceOffset -= positionShift.X;
             drawBestDistanceLocation += positionShift;
             mousePickSpring.Rebase(positionShift);
-            hero.Rebase(positionShift, tileShift);
+            if (hero != null)
+                hero.Rebase(positionShift, tileShift);
             if (badGuy != null)
                 badGuy.Rebase(positionShift, shift);
             continuousWorld.Rebase(shift);

@@ -26,16 +26,22 @@ namespace StretchyGame
         private Stack<T> pending = new Stack<T>();
 
         private CreateObjectDelegate create;
+        private int maxCount = int.MaxValue;
 
         public PhysicsObjectPool(CreateObjectDelegate create)
         {
             this.create = create;
         }
 
-        public PhysicsObjectPool(CreateObjectDelegate create, int startingPoolSize)
+        /// <summary>
+        /// The pool starts with initializationCount objects and keeps at most maxCount; objects
+        /// processed past that are dropped.
+        /// </summary>
+        public PhysicsObjectPool(CreateObjectDelegate create, int initializationCount = 0, int maxCount = int.MaxValue)
             : this(create)
         {
-            for (int i = 0; i < startingPoolSize; ++i)
+            this.maxCount = maxCount;
+            for (int i = 0; i < initializationCount; ++i)
             {
                 pool.Push(create());
             }
@@ -79,7 +85,8 @@ namespace StretchyGame
             {
                 var obj = pending.Pop();
                 obj.RemoveFromPhysicsSimulator(physics);
-                pool.Push(obj);
+                if (pool.Count < maxCount)
+                    pool.Push(obj);
             }
         }
     }

@@ -51,14 +51,14 @@ namespace StretchyGame
 
 	class PhysicsOverlay
 	{
-        static readonly LineStyle geomSensorStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Magenta.Alpha(0.5f), 1);
-        static readonly LineStyle geomStaticStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Blue, Microsoft.Xna.Framework.Graphics.Color.Black, 1);
-        static readonly LineStyle geomAwakeStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Red, Microsoft.Xna.Framework.Graphics.Color.Black, 1);
-        static readonly LineStyle geomRestStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Yellow, Microsoft.Xna.Framework.Graphics.Color.Black, 1);
-        static readonly LineStyle geomSleepStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Green, Microsoft.Xna.Framework.Graphics.Color.Black, 1);
+        static readonly LineStyle geomSensorStyle = new LineStyle(Color.Magenta.Alpha(0.5f), 1);
+        static readonly LineStyle geomStaticStyle = new LineStyle(Color.Blue, Color.Black, 1);
+        static readonly LineStyle geomAwakeStyle = new LineStyle(Color.Red, Color.Black, 1);
+        static readonly LineStyle geomRestStyle = new LineStyle(Color.Yellow, Color.Black, 1);
+        static readonly LineStyle geomSleepStyle = new LineStyle(Color.Green, Color.Black, 1);
 
-        static readonly LineStyle jointAngleStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Magenta.Alpha(0.6f), 4);
-        static readonly LineStyle jointLinearStyle = new LineStyle(Microsoft.Xna.Framework.Graphics.Color.Purple, Microsoft.Xna.Framework.Graphics.Color.White, 2);
+        static readonly LineStyle jointAngleStyle = new LineStyle(Color.Magenta.Alpha(0.6f), 4);
+        static readonly LineStyle jointLinearStyle = new LineStyle(Color.Purple, Color.White, 2);
 
 		Overlay overlay;
         public PhysicsOverlay(Overlay overlay)

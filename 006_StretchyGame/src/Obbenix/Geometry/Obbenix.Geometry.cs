@@ -202,7 +202,7 @@ namespace Obbenix.Geometry
         /// tileSizeX and tileSizeY are used as tile counts per axis, not tile sizes. This overload
         /// returns the slice indices without checking their range.
         /// </summary>
-        public static Point ResolveToTile(Vector2 position, AABB region, int tileSizeX, int tileSizeY)
+        public static Point ResolveToTile(this Vector2 position, AABB region, int tileSizeX, int tileSizeY)
         {
             return new Point(
                 ResolveToSlice(position.X, region.min.X, region.max.X, tileSizeX),

@@ -132,7 +132,7 @@ namespace Obbenix.Geometry
         {
             // Flooring snaps to whole pixels. Unlike the other overloads, rotation is passed
             // through without the coordinate-system sign flip.
-            var clientDrawPosition = camera.WorldToClient(position).Floor();
+            var clientDrawPosition = VectorHelper.Floor(camera.WorldToClient(position));
             var textureSizeFloat = new Vector2(texture.Width, texture.Height); 
             var drawOrigin = origin.ForSprite(textureSizeFloat);
             var drawScale = camera.WorldToClientDelta(size).Abs() / textureSizeFloat;
