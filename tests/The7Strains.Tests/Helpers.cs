@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Games.Tests;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -59,7 +61,45 @@ namespace The7Strains.Tests
             r.Press(Buttons.Start);
             r.WaitFor<SimplePlayMenuScreen>();
             r.Press(Buttons.Start);
+            r.WaitFor<LoadingScreen>();
             return r.WaitFor<GameScreen>(900);
+        }
+
+        /// <summary>Straight from the start to a game with these options and a player on each pad.</summary>
+        public static GameScreen Play(this GameRunner<The7StrainsGame> r, GameOptions options, params PlayerIndex[] pads)
+        {
+            string[] colors = { "Blue", "Green", "Orange", "Purple", "Red" };
+            r.Do(g =>
+            {
+                foreach (PlayerIndex pad in pads)
+                {
+                    PlayerOptions player = new PlayerOptions();
+                    player.PlayerIndex = pad;
+                    player.Gamertag = "Player" + ((int)pad + 1);
+                    player.ColorIndex = (int)pad;
+                    player.FontColor = Color.White;
+                    player.PlayerColorTexture = g.Content.Load<Texture2D>("Images/Players/Player" + colors[(int)pad]);
+                    player.PlayerIndexTexture = g.Content.Load<Texture2D>("Images/Players/PlayerIndex" + colors[(int)pad]);
+                    options.Players.Add(player);
+                }
+                LoadingScreen.Load(r.Screens(), true, null, new GameScreen(options));
+            });
+            return r.WaitFor<GameScreen>();
+        }
+
+        public static List<StrainGameAsset> Strains(GameScreen game)
+        {
+            return Field<List<StrainGameAsset>>(Field<StrainManager>(game, "strainManager"), "strains");
+        }
+
+        /// <summary>Once the player is vulnerable and a strain is alive, puts the strain beside the
+        /// player and steps until it has caught them.</summary>
+        public static void InfectByStrain(this GameRunner<The7StrainsGame> r, GameScreen game, PlayerGameAsset player)
+        {
+            Assert.True(r.StepUntil(g => player.IsVulnerable && Strains(game).Any(s => s.StrainState == StrainState.Alive), 600));
+            StrainGameAsset strain = Strains(game).First(s => s.StrainState == StrainState.Alive);
+            r.Do(g => strain.Position = player.Position + new Vector2(30, 0));
+            Assert.True(r.StepUntil(g => player.PlayerState == PlayerState.Infected, 300));
         }
 
         /// <summary>The value of a field, public or not, of the object or its base classes.</summary>

@@ -71,6 +71,107 @@ namespace The7Strains.Tests
         }
 
         [Fact]
+        public void LobbyJoinColourGuestTrialCapAndLeave()
+        {
+            using var r = Helpers.Start();
+            GameOptions options = r.ToLobbyWithPlayer();
+            PlayersMenuScreen lobby = (PlayersMenuScreen)r.Top();
+            PlayerOptions one = Assert.Single(options.Players);
+            Assert.Equal("Player1", one.Gamertag);
+            Assert.Equal(0, one.ColorIndex);
+            r.Press(Buttons.RightShoulder);
+            Assert.Equal(1, one.ColorIndex);
+
+            // Nobody is signed in on pad 2: B on the sign-in box gives it a guest name.
+            r.Do(g => lobby.HandleInput(Helpers.PadPress(PlayerIndex.Two, Buttons.A)));
+            MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(r.Top());
+            r.Do(g => box.HandleInput(Helpers.PadPress(PlayerIndex.Two, Buttons.B)));
+            PlayerOptions guest = options.Players.Single(p => p.PlayerIndex == PlayerIndex.Two);
+            Assert.True(guest.IsGuest);
+            Assert.Equal(0, guest.ColorIndex);
+            Assert.Contains(guest.Gamertag, Helpers.Field<string[]>(lobby, "guestPlayers"));
+            r.WaitFor<PlayersMenuScreen>();
+
+            // The trial stops at two players.
+            r.Do(g => lobby.HandleInput(Helpers.PadPress(PlayerIndex.Three, Buttons.A)));
+            Assert.Same(lobby, r.Top());
+            Assert.Equal(2, options.Players.Count);
+
+            r.Press(Buttons.B);
+            Assert.DoesNotContain(one, options.Players);
+        }
+
+        [Fact]
+        public void QuickAndAdvancedSetupKeepTheTrialLocksAndResetToDefaults()
+        {
+            using var r = Helpers.Start();
+            GameOptions o = r.ToLobbyWithPlayer();
+            r.Press(Buttons.Start);
+            r.WaitFor<SimplePlayMenuScreen>();
+            r.Press(Buttons.A);
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            Assert.Equal(2, o.RoundsOption);
+            Assert.Equal(2, o.DifficultyOption);
+
+            r.Press(Buttons.Y);
+            r.WaitFor<AdvancePlayMenuScreen>();
+            Assert.Equal(MenuMode.Advance, o.MenuMode);
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            r.WaitFor<GameOptionsMenuScreen>();
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            Assert.Equal(OnOff.Off, o.FriendlyFireOption);
+            r.Press(Buttons.B);
+
+            r.WaitFor<AdvancePlayMenuScreen>();
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            r.WaitFor<StrainSettingsFirstScreen>();
+            r.Press(Buttons.Y);                      // all strains: Tons wraps to None
+            r.Press(Buttons.Y);                      // then Few, but not the locked ones
+            Assert.Equal(GameQuantity.Few, o.StrainLevelOne);
+            Assert.Equal(GameQuantity.None, o.StrainLevelTwo);
+            Assert.Equal(GameQuantity.None, o.StrainLevelThree);
+            Assert.Equal(GameQuantity.None, o.StrainLevelFive);
+            r.Press(Buttons.A);
+            Assert.Equal(GameQuantity.Average, o.StrainLevelOne);
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);                      // strain 2 is locked
+            Assert.Equal(GameQuantity.None, o.StrainLevelTwo);
+            r.Press(Buttons.DPadUp);
+            r.Press(Buttons.DPadUp);                 // wraps to More...
+            r.Press(Buttons.A);
+            r.WaitFor<StrainSettingsSecondScreen>();
+            r.Press(Buttons.Y);
+            Assert.Equal(GameQuantity.Average, o.StrainLevelFour);
+            Assert.Equal(GameQuantity.None, o.StrainLevelFive);
+            r.Press(Buttons.B);
+            r.WaitFor<StrainSettingsFirstScreen>();
+            r.Press(Buttons.B);
+
+            r.WaitFor<AdvancePlayMenuScreen>();
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            r.WaitFor<MapSettingsMenuScreen>();
+            r.Press(Buttons.A);
+            Assert.Equal(2, o.GameBoardSizeOption);
+            r.Press(Buttons.B);
+
+            r.WaitFor<AdvancePlayMenuScreen>();
+            r.Press(Buttons.X);
+            r.WaitFor<MessageBoxScreen>();
+            r.Press(Buttons.A);
+            r.WaitFor<AdvancePlayMenuScreen>();
+            Assert.Equal(1, o.RoundsOption);
+            Assert.Equal(1, o.GameBoardSizeOption);
+            Assert.Equal(OnOff.On, o.FriendlyFireOption);
+            Assert.Equal(GameQuantity.Tons, o.StrainLevelOne);
+            Assert.Equal(GameQuantity.None, o.StrainLevelTwo);
+        }
+
+        [Fact]
         public void UnlockFullVersionNeverBuys()
         {
             using var r = Helpers.Start();
