@@ -32,7 +32,7 @@ namespace EasyStorage
         /// <summary>True once a storage device is chosen and connected.</summary>
         bool IsReady { get; }
 
-        /// <summary>Queues a write: the action fills the file's stream on another thread.</summary>
+        /// <summary>The action writes the file's bytes at once (what the game holds now); they reach the disk on a worker thread.</summary>
         void SaveAsync(string containerName, string fileName, Action<Stream> saveAction);
 
         bool FileExists(string containerName, string fileName);
@@ -124,12 +124,11 @@ namespace EasyStorage
         public void SaveAsync(string containerName, string fileName, Action<Stream> saveAction)
         {
             string path = GetPath(containerName, fileName);
+            MemoryStream bytes = new MemoryStream();
+            saveAction(bytes);
+            byte[] data = bytes.ToArray();
             lock (s_lock)
-                s_writes = s_writes.ContinueWith(previous =>
-                {
-                    using (FileStream stream = File.Create(path))
-                        saveAction(stream);
-                });
+                s_writes = s_writes.ContinueWith(previous => File.WriteAllBytes(path, data));
         }
 
         public bool FileExists(string containerName, string fileName)
