@@ -1,10 +1,7 @@
 // Drives GM_Game from its start through the virtual pad, and gives the blank scenes of
 // stubs/IceCream the little scene data some jobs rest on (fades that play once, the key frames
 // the code waits for, a floor, a boss).
-using System;
 using System.Linq;
-using System.Reflection;
-using Microsoft.Xna.Framework.Audio;
 using Games.Tests;
 using IceCream;
 using IceCream.SceneItems;
@@ -21,28 +18,12 @@ static class Play
     /// <summary>A new game, with the fades and the level-name banner playing once, as the scenes have them.</summary>
     public static GameRunner<GM_Game> Start()
     {
-        RestartSound();
         return new GameRunner<GM_Game>(() =>
         {
             GM_Game game = new GM_Game();
             Template("FadeDeath", "black");
             Template("LevelNameIntro");
             return game;
-        });
-    }
-
-    /// <summary>
-    /// A disposed Game shuts MonoGame's OpenAL controller down but leaves the sound system marked
-    /// initialized, so the next game's sounds would fail: mark it uninitialized and start it again.
-    /// </summary>
-    static void RestartSound()
-    {
-        Type soundEffect = typeof(SoundEffect);
-        FieldInfo state = soundEffect.GetField("_systemState", BindingFlags.Static | BindingFlags.NonPublic);
-        GameRunner<GM_Game>.OnGameThread(() =>
-        {
-            state.SetValue(null, Enum.ToObject(state.FieldType, 0));
-            return soundEffect.GetMethod("Initialize", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
         });
     }
 
