@@ -150,7 +150,7 @@ namespace IceCream.SceneItems
     /// <summary>
     /// An entity built of sub-items, animated by named animations. The current animation plays in
     /// loops; KeyFrameReached is raised as each key frame passes and EndOfAnimLoopReached at the end
-    /// of each loop, until the animation is stopped (or has played LoopMax loops).
+    /// of each loop (see CompositeAnimation for when it stops).
     /// </summary>
     public class CompositeEntity : SceneItem
     {
@@ -209,6 +209,8 @@ namespace IceCream.SceneItems
 
         private void StartAnimation(int index)
         {
+            if (index != _currentAnimationID)
+                SceneManager.Changed();
             _queuedAnimation = null;
             _currentAnimationID = index;
             Animations[index].Reset();
@@ -225,8 +227,12 @@ namespace IceCream.SceneItems
             });
             if (!loopEnded)
                 return;
-            if (EndOfAnimLoopReached != null)
-                EndOfAnimLoopReached(animation, EventArgs.Empty);
+            animation.EndLoop(this, () =>
+            {
+                if (EndOfAnimLoopReached != null)
+                    EndOfAnimLoopReached(animation, EventArgs.Empty);
+                return Animations[_currentAnimationID] == animation;
+            });
             if (_queuedAnimation != null && Animations[_currentAnimationID] == animation)
                 PlayAnimation(_queuedAnimation);
         }
@@ -255,7 +261,11 @@ namespace IceCream.SceneItems
 
     /// <summary>
     /// One animation of a composite entity. Its frames come from the missing scene files, so each
-    /// loop lasts a fixed short time; the key frames and loop count are what scene data would set.
+    /// loop lasts a fixed short time; the key frames and loop count (LoopMax) are what scene data
+    /// would set. Without a loop count, it loops while its loop ends go unanswered, and a loop end
+    /// the game answers by changing the scenes (registering or dropping an item, playing or stopping
+    /// an animation, loading, unloading or activating a scene, showing or hiding the item itself) is
+    /// its last: the scenes' fades and banners play once, a film leader's disc or an idle pose loops.
     /// </summary>
     public class CompositeAnimation
     {
@@ -269,6 +279,7 @@ namespace IceCream.SceneItems
         internal bool IsPlaying = true;
         private float _time;
         private int _loops;
+        private int _version;
 
         internal CompositeAnimation(string name)
         {
@@ -277,18 +288,45 @@ namespace IceCream.SceneItems
 
         public void Play()
         {
+            if (!IsPlaying)
+                Changed();
             IsPlaying = true;
         }
 
         public void Stop()
         {
+            if (IsPlaying)
+                Changed();
             IsPlaying = false;
         }
 
         public void Reset()
         {
+            if (_time != 0 || _loops != 0)
+                Changed();
             _time = 0;
             _loops = 0;
+        }
+
+        private void Changed()
+        {
+            _version++;
+            SceneManager.Changed();
+        }
+
+        /// <summary>
+        /// Raises the loop's end (raise returns whether this is still the item's animation); an
+        /// answer that changed the scenes or the item's visibility, not this animation, makes this
+        /// loop the last.
+        /// </summary>
+        internal void EndLoop(SceneItem item, Func<bool> raise)
+        {
+            int changes = SceneManager.Changes;
+            int version = _version;
+            bool visible = item.Visible;
+            bool current = raise();
+            if (current && version == _version && (changes != SceneManager.Changes || visible != item.Visible))
+                IsPlaying = false;
         }
 
         /// <summary>Moves the animation on, passing each key frame reached; true when a loop ended.</summary>
@@ -356,8 +394,13 @@ namespace IceCream.SceneItems
 
         public override void Update(float elapsedTime)
         {
-            if (_animation.Advance(elapsedTime, keyFrame => { }) && EndOfAnimLoopReached != null)
-                EndOfAnimLoopReached(this, EventArgs.Empty);
+            if (_animation.Advance(elapsedTime, keyFrame => { }))
+                _animation.EndLoop(this, () =>
+                {
+                    if (EndOfAnimLoopReached != null)
+                        EndOfAnimLoopReached(this, EventArgs.Empty);
+                    return true;
+                });
         }
 
         internal void DrawEffect(SpriteBatch spriteBatch)

@@ -21,9 +21,28 @@ namespace IceCream
     public static class SceneManager
     {
         private static List<IceScene> _scenes = new List<IceScene>();
+        private static IceScene _activeScene;
 
         public static GlobalDataHolder GlobalDataHolder { get; private set; }
-        public static IceScene ActiveScene { get; set; }
+
+        public static IceScene ActiveScene
+        {
+            get { return _activeScene; }
+            set
+            {
+                if (value != _activeScene)
+                    Changed();
+                _activeScene = value;
+            }
+        }
+
+        /// <summary>How many times the scenes have changed (see CompositeAnimation).</summary>
+        internal static int Changes { get; private set; }
+
+        internal static void Changed()
+        {
+            Changes++;
+        }
 
         internal static IEnumerable<IceScene> Scenes
         {
@@ -46,6 +65,7 @@ namespace IceCream
         {
             IceScene scene = new IceScene();
             _scenes.Add(scene);
+            Changed();
             if (ActiveScene == null)
                 ActiveScene = scene;
             return scene;
@@ -55,6 +75,7 @@ namespace IceCream
         {
             if (!_scenes.Remove(scene))
                 return;
+            Changed();
             scene.Unload();
             if (ActiveScene == scene)
                 ActiveScene = _scenes.LastOrDefault();
@@ -141,6 +162,7 @@ namespace IceCream
         {
             if (item.IsRegistered)
                 return;
+            SceneManager.Changed();
             item.SceneParent = this;
             item.IsRegistered = true;
             item.MarkForDelete = false;
@@ -174,6 +196,7 @@ namespace IceCream
 
         private void UnRegister(SceneItem item)
         {
+            SceneManager.Changed();
             item.IsRegistered = false;
             SceneItems.Remove(item);
             foreach (IceComponent component in item.Components.ToArray())

@@ -1,6 +1,6 @@
 // Drives GM_Game from its start through the virtual pad, and gives the blank scenes of
-// stubs/IceCream the little scene data some jobs rest on (fades that play once, the key frames
-// the code waits for, a floor, a boss).
+// stubs/IceCream the little scene data some jobs rest on (the key frames the code waits for, a
+// floor, a boss).
 using System.Linq;
 using Games.Tests;
 using IceCream;
@@ -15,14 +15,13 @@ using Zenvozo.Gameplay.Platforms;
 
 static class Play
 {
-    /// <summary>A new game, with the fades and the level-name banner playing once, as the scenes have them.</summary>
+    /// <summary>A new game; the death fade passes its "black" key frame, as the scenes have it.</summary>
     public static GameRunner<GM_Game> Start()
     {
         return new GameRunner<GM_Game>(() =>
         {
             GM_Game game = new GM_Game();
             Template("FadeDeath", "black");
-            Template("LevelNameIntro");
             return game;
         });
     }

@@ -72,10 +72,14 @@ public class StateMachineTests
         Assert.Null(Level.Current);
     }
 
-    /// <summary>Level 2, its intro skipped, and the hero through the boss door (what touching it calls) to a boss (scene data).</summary>
+    /// <summary>
+    /// Level 2 (its name banner playing once, as its scene has it), its intro skipped, and the hero
+    /// through the boss door (what touching it calls) to a boss (scene data).
+    /// </summary>
     static void ToSecondBoss(Games.Tests.GameRunner<GM_Game> r)
     {
         r.ToLevel();
+        r.Do(g => Play.Template("LevelNameIntro"));
         r.Do(g => g.StatesManager.ChangeStateTo(GameState.SwitchToNextLevel));
         Assert.True(r.Reach(GameState.Cutscene));
         Assert.Equal(2, r.Get(g => g.CurrentLevel));
