@@ -43,9 +43,9 @@ namespace Rebound
 			// StartTimer with the same id, from 0 to 4.
 			timer[id] = System.DateTime.Now.TimeOfDay - timer[id];
 		    // Only the largest reading since the last ResetTimers is kept.
-		    if (timer[id].Milliseconds > maxTimer[id])
+		    if (timer[id].TotalMilliseconds > maxTimer[id])
 		    {
-				maxTimer[id] = timer[id].Milliseconds;
+				maxTimer[id] = (float)timer[id].TotalMilliseconds;
 		    }
 	    }
 		public void Draw(GameTime gameTime)

@@ -4,12 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
-using FarseerPhysics;
-using FarseerPhysics.Dynamics;
-using FarseerPhysics.Collision;
-using FarseerPhysics.Factories;
-using FarseerPhysics.Dynamics.Contacts;
-using FarseerPhysics.Controllers;
 
 namespace Rebound
 {
