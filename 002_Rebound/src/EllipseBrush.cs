@@ -23,8 +23,6 @@ namespace Rebound
 
         public void Load(GraphicsDevice graphicsDevice)
         {
-            Color fill = Color.FromNonPremultiplied(color.R, color.G, color.B, color.A);
-            Color border = Color.FromNonPremultiplied(borderColor.R, borderColor.G, borderColor.B, borderColor.A);
             int width = 2 * xRadius, height = 2 * yRadius;
             Color[] data = new Color[width * height];
             for (int y = 0; y < height; y++)
@@ -34,7 +32,7 @@ namespace Rebound
                     float dx = x + 0.5f - xRadius, dy = y + 0.5f - yRadius;
                     // Inside the ellipse is filled; the last 1.5 pixels inward are the border.
                     if (Inside(dx, dy, xRadius, yRadius))
-                        data[y * width + x] = Inside(dx, dy, xRadius - 1.5f, yRadius - 1.5f) ? fill : border;
+                        data[y * width + x] = Inside(dx, dy, xRadius - 1.5f, yRadius - 1.5f) ? color : borderColor;
                 }
             }
             texture = new Texture2D(graphicsDevice, width, height);

@@ -162,10 +162,13 @@ namespace Rebound
                     standing++;
                     last = i;
                 }
+                // Back shows the physics outlines, with the camera's orthographic view that they
+                // line up with (a pixel is two physics units).
                 if (input.Pressed(players[i], Buttons.Back))
                 {
                     debugView = !debugView;
                     scenarioManager.DebugSwitch();
+                    camera.SwapProjection();
                 }
             }
             debug.Text(ragdolls[0].RotationString);
@@ -244,7 +247,8 @@ namespace Rebound
             foreach (AvatarDoll avatar in avatars)
                 avatar.Draw(camera.viewMatrix, camera.projectionMatrix, false);
 
-            spriteBatch.Begin();
+            // Colours with alpha are not premultiplied, as sprites were drawn in XNA 3.1.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             stateManager.DrawMenu(spriteBatch);
             if (state == State.TRAINING || state == State.FIGHTING)
                 stateManager.DrawTime(spriteBatch, scenarioManager.Items);
@@ -254,9 +258,9 @@ namespace Rebound
 
             if (debugView)
             {
-                // Physics units to the screen: half a pixel each, the stage's centre in the middle.
+                // Physics units to the screen as the orthographic camera shows them.
                 Vector3 center = scenarioManager.Center() * Scenario.SCALE;
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null,
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null,
                     Matrix.CreateTranslation(-center.X, center.Y, 0) * Matrix.CreateScale(0.5f) * Matrix.CreateTranslation(640, 360, 0));
                 scenarioManager.DrawDebug(spriteBatch);
                 foreach (Ragdoll ragdoll in ragdolls)

@@ -23,12 +23,10 @@ namespace Rebound
 
         public void Load(GraphicsDevice graphicsDevice)
         {
-            Color fill = Color.FromNonPremultiplied(color.R, color.G, color.B, color.A);
-            Color border = Color.FromNonPremultiplied(borderColor.R, borderColor.G, borderColor.B, borderColor.A);
             Color[] data = new Color[width * height];
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
-                    data[y * width + x] = (x == 0 || y == 0 || x == width - 1 || y == height - 1) ? border : fill;
+                    data[y * width + x] = (x == 0 || y == 0 || x == width - 1 || y == height - 1) ? borderColor : color;
             texture = new Texture2D(graphicsDevice, width, height);
             texture.SetData(data);
         }
