@@ -55,6 +55,10 @@ namespace Games.Tests
         /// <summary>Frames stepped since the start.</summary>
         public int Frames { get; private set; }
 
+        static readonly FieldInfo s_timer = typeof(Game).GetField("_gameTimer", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo s_previousTicks = typeof(Game).GetField("_previousTicks", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo s_accumulated = typeof(Game).GetField("_accumulatedElapsedTime", BindingFlags.NonPublic | BindingFlags.Instance);
+
         readonly object m_platform;
         readonly MethodInfo m_pumpEvents;
 
@@ -79,6 +83,13 @@ namespace Games.Tests
                 OnGameThread(() =>
                 {
                     m_pumpEvents?.Invoke(m_platform, null);
+                    // One fixed step a frame, however long the last frame took: the game forgets
+                    // the time since, else a slow frame under Xvfb is made up with extra Updates.
+                    if (Game.IsFixedTimeStep && s_timer?.GetValue(Game) is System.Diagnostics.Stopwatch timer)
+                    {
+                        s_previousTicks.SetValue(Game, timer.Elapsed.Ticks);
+                        s_accumulated.SetValue(Game, Game.TargetElapsedTime);
+                    }
                     Game.RunOneFrame();
                     Frames++;
                     return 0;
