@@ -188,10 +188,11 @@ namespace Rebound.Tests
             Assert.Equal(10, r.Get(g => agent(g).Length));
             Assert.True(r.Get(g => agent(g).All(x => x.Position.Y > 1000)));
             r.StepSeconds(1.1);
+            float top = r.Get(g => agent(g).Min(x => x.Position.Y));
             Assert.True(r.Get(g => agent(g).All(x => x.Position.Y < 0)));
-            // Thrown again while in play, it stays where it is.
+            // Thrown again while in play, it is not put back at the drop point: it falls on.
             r.StepSeconds(1);
-            Assert.True(r.Get(g => agent(g).All(x => x.Position.Y > -800)));
+            Assert.True(r.Get(g => agent(g).Min(x => x.Position.Y)) > top);
 
             r.Do(g => { foreach (Geom part in agent(g)) part.Body.Position += new Vector2(0, 2500); });
             r.Step(2);
