@@ -73,6 +73,10 @@ namespace Games.Tests
             m_platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(Game);
             m_pumpEvents = m_platform?.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
             Step();
+            // Run shows the window (made in the first frame) and RunOneFrame does not; a hidden
+            // window gets neither keys nor mouse moves.
+            var show = (Delegate)typeof(Game).Assembly.GetType("Sdl+Window")?.GetField("Show")?.GetValue(null);
+            Do(g => show?.DynamicInvoke(g.Window.Handle));
         }
 
         /// <summary>Runs <paramref name="frames"/> frames (each a fixed 1/60 s step unless the
@@ -90,7 +94,12 @@ namespace Games.Tests
                         s_previousTicks.SetValue(Game, timer.Elapsed.Ticks);
                         s_accumulated.SetValue(Game, Game.TargetElapsedTime);
                     }
-                    Game.RunOneFrame();
+                    // RunOneFrame calls BeginRun on every call; Run calls it once, so the frames
+                    // after the first are ticks.
+                    if (Frames == 0)
+                        Game.RunOneFrame();
+                    else
+                        Game.Tick();
                     Frames++;
                     return 0;
                 });
