@@ -133,6 +133,34 @@ namespace Rebound.Tests
         }
 
         [Fact]
+        public void FullGameFightsOnEveryStage()
+        {
+            Guide.SetTrialMode(false);
+            try
+            {
+                using GameRunner<Main> r = Start();
+                Choose(r, 1);
+                for (int stage = 0; stage < 4; stage++)
+                {
+                    for (int i = 0; i < stage; i++)
+                        Press(r, Buttons.DPadDown);
+                    Press(r, Buttons.A);
+                    Assert.True(r.StepUntil(g => g.stateManager.State == State.FIGHTING, 10));
+                    Assert.Equal(stage, r.Get(g => g.scenarioManager.ScenarioIndex));
+                    // Both fighters come down onto the stage and stay on it.
+                    r.StepSeconds(3);
+                    Assert.Equal(State.FIGHTING, StateOf(r));
+                    Press(r, Buttons.Start, Buttons.DPadDown, Buttons.A, Buttons.DPadDown, Buttons.A);
+                    Assert.Equal(State.STAGE_MENU, StateOf(r));
+                }
+            }
+            finally
+            {
+                Guide.SetTrialMode(true);
+            }
+        }
+
+        [Fact]
         public void TrainingThrowsBallsEverySecondAndEndsAfterThreeMinutes()
         {
             using GameRunner<Main> r = Start();
