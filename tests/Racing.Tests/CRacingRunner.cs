@@ -32,6 +32,36 @@ namespace RacingTests
             R = new GameRunner<Game1>(() => new Game1());
         }
 
+        static readonly FieldInfo s_previousTicks = typeof(Microsoft.Xna.Framework.Game).GetField("_previousTicks", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo s_gameTimer = typeof(Microsoft.Xna.Framework.Game).GetField("_gameTimer", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        /// <summary>Game time a frame stands for (0: the real time, as the game runs).</summary>
+        public int FrameMilliseconds;
+
+        /// <summary>Steps the game; with FrameMilliseconds set each frame is that long in game time,
+        /// so a race takes less of the test's time than of the player's.</summary>
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames && !R.Exited; i++)
+            {
+                if (FrameMilliseconds > 0)
+                    R.Do(g =>
+                    {
+                        var timer = (System.Diagnostics.Stopwatch)s_gameTimer.GetValue(g);
+                        if (timer != null)
+                            s_previousTicks.SetValue(g, timer.Elapsed.Ticks - TimeSpan.FromMilliseconds(FrameMilliseconds).Ticks);
+                    });
+                R.Step();
+            }
+        }
+
+        public bool StepUntil(Func<bool> condition, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+                Step();
+            return condition();
+        }
+
         public static bool IsOpen(string window)
         {
             CWindow w = CWindowManager.GetWindow(window);
@@ -40,7 +70,7 @@ namespace RacingTests
 
         public bool WaitFor(string window, int frames = 600)
         {
-            return R.StepUntil(g => IsOpen(window), frames);
+            return StepUntil(() => IsOpen(window), frames);
         }
 
         /// <summary>Presses a button and lets the game take it in.</summary>
