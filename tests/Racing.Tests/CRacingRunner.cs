@@ -89,6 +89,51 @@ namespace RacingTests
                 throw new Exception("no main menu");
         }
 
+        /// <summary>Main menu, then Play.</summary>
+        public void ToGameModeMenu()
+        {
+            ToMainMenu();
+            Press(Buttons.A);
+            if (!WaitFor("GameModeMenu"))
+                throw new Exception("no game mode menu");
+        }
+
+        /// <summary>From the race setup: down to an entry, and the spinner beside it to the left.</summary>
+        public void SetSpinner(int entry, int stepsLeft)
+        {
+            Press(Buttons.DPadDown, entry);
+            Press(Buttons.DPadLeft, stepsLeft);
+            Press(Buttons.DPadUp, entry);
+        }
+
+        /// <summary>Up from the first entry of the race setup (Car) wraps round to Start race.</summary>
+        public void StartRace()
+        {
+            Press(Buttons.DPadUp);
+            Press(Buttons.A);
+            if (!WaitFor("LoadingWindow") || !WaitFor("RaceWindow") || !StepUntil(() => !IsOpen("LoadingWindow"), 1200))
+                throw new Exception("no race");
+        }
+
+        /// <summary>The race of the race window that is open (or of the one named).</summary>
+        public static CRace Race(string window = "RaceWindow")
+        {
+            return (CRace)Field(CWindowManager.GetWindow(window), "mRace");
+        }
+
+        public static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        public static CDriver Human(CRace race)
+        {
+            for (int i = 0; i < race.GetResults().Size(); i++)
+                if (race.GetResults().Get(i).IsHuman())
+                    return race.GetResults().Get(i);
+            return null;
+        }
+
         public void Screenshot(string name)
         {
             R.Do(g =>
