@@ -24,6 +24,7 @@ namespace FrameworkTests
             base.Initialize();
             Framework.Gfx.CEngine.Init(GraphicsDevice, Content, 1);
             CReader.Init();
+            CReader.First().EnableGroup(TAction.EGroup.GUI, true);
             CWindowManager.Init(1280, 720, null, null);
         }
 

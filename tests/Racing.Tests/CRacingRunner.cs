@@ -123,7 +123,7 @@ namespace RacingTests
 
         public static object Field(object o, string name)
         {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+            return o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         public static CDriver Human(CRace race)
@@ -150,6 +150,8 @@ namespace RacingTests
 
         public void Dispose()
         {
+            // MonoGame's media player outlives the game: the next test starts it afresh.
+            R.Do(g => Microsoft.Xna.Framework.Media.MediaPlayer.Stop());
             R.Dispose();
             Guide.SetTrialMode(true);
         }
