@@ -107,7 +107,7 @@ namespace RacingTests
         public void SingleRaceEndsWhenTheBotsHaveDoneTheirLapsAndShowsTheResults()
         {
             using var t = new CRacingRunner();
-            t.FrameMilliseconds = 200;
+            t.FrameMilliseconds = 400;
             t.ToGameModeMenu();
             t.Press(Buttons.DPadDown);
             t.Press(Buttons.A);
