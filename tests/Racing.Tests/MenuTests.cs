@@ -77,6 +77,10 @@ namespace RacingTests
             t.Press(Buttons.A);
             Assert.True(t.WaitFor("BuyWindow"));
             Assert.False(CRacingRunner.IsOpen("MainMenu"));
+            // X would buy; this profile cannot, so it is offered a sign-in instead.
+            t.Press(Buttons.X);
+            Assert.True(t.WaitFor("ProfileCannotPurchaseDialog"));
+            t.Press(Buttons.B);
             t.Press(Buttons.B);
             Assert.True(t.WaitFor("StartWindow"));
         }

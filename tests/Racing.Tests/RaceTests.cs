@@ -67,7 +67,22 @@ namespace RacingTests
             t.R.Do(g => VirtualPad.SetTriggers(1, 0));
             t.Step(10);
             Assert.True(car.GetLinearVelocity() < speed - 3);
+
+            // Full throttle without steering: the walls keep the car by the road (the oval's
+            // outer walls stand 18 m out from its centre line), and its mark stays on the minimap.
+            t.R.Do(g => VirtualPad.SetTriggers(0, 1));
+            for (int i = 0; i < 12; i++)
+            {
+                t.Step(5);
+                TVector3 p = car.GetPosition();
+                Assert.InRange(p.mX, 1307f, 1693f);
+                Assert.InRange(p.mZ, 1432f, 1568f);
+            }
             t.R.Do(g => VirtualPad.SetTriggers(0, 0));
+            CWindow minimap = CWindowManager.GetChildWindow("RaceWindow", "Minimap");
+            TVector3 mark = ((CSprite)CRacingRunner.Field(CRacingRunner.Human(race), "mMinimapIcon")).GetPosition();
+            Assert.InRange(mark.mX, minimap.GetX(), minimap.GetX() + minimap.GetWidth());
+            Assert.InRange(mark.mY, minimap.GetY(), minimap.GetY() + minimap.GetHeight());
 
             // Start pauses: the race stands still until Continue.
             t.Press(Buttons.Start);

@@ -73,6 +73,16 @@ namespace RacingTests
             CCar car = CRacingRunner.Human(CRacingRunner.Race()).GetCar();
             Assert.Equal("models/car02", car.GetParams().mData.mModelName);
             Assert.False(car.GetGearBox().IsAutomatic());
+
+            // The manual box: B shifts up, A down.
+            t.FrameMilliseconds = 300;
+            t.Press(Buttons.A);
+            Assert.True(t.StepUntil(() => CRacingRunner.Race().GetState() == CRace.EState.RUNNING, 100));
+            t.Press(Buttons.B);
+            t.Press(Buttons.B);
+            Assert.Equal(3, car.GetGearBox().GetCurrentGear());
+            t.Press(Buttons.A);
+            Assert.Equal(2, car.GetGearBox().GetCurrentGear());
         }
     }
 }
