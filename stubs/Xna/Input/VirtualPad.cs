@@ -132,6 +132,10 @@ namespace Microsoft.Xna.Framework.Input
                 case 0x40000051: return Buttons.DPadDown | Buttons.LeftThumbstickDown;
                 case 0x40000050: return Buttons.DPadLeft | Buttons.LeftThumbstickLeft;
                 case 0x4000004F: return Buttons.DPadRight | Buttons.LeftThumbstickRight;
+                case 0x40000060: return Buttons.DPadUp;         // keypad 8, 2, 4, 6: the D-pad alone,
+                case 0x4000005A: return Buttons.DPadDown;       // for menus that take both it and
+                case 0x4000005C: return Buttons.DPadLeft;       // the stick
+                case 0x4000005E: return Buttons.DPadRight;
                 case '\r': return Buttons.Start;
                 case '\b': return Buttons.Back;
                 case 'z': return Buttons.A;
