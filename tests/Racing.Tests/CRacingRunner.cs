@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Xml.Serialization;
 using Framework.Gui;
 using Games.Tests;
 using Microsoft.Xna.Framework.GamerServices;
@@ -119,6 +120,25 @@ namespace RacingTests
         public static CRace Race(string window = "RaceWindow")
         {
             return (CRace)Field(CWindowManager.GetWindow(window), "mRace");
+        }
+
+        public static string Label(string window, string name)
+        {
+            return ((CLabel)CWindowManager.GetChildWindow(window, name)).GetText();
+        }
+
+        /// <summary>A save file of the profile.</summary>
+        public static T Load<T>(string file)
+        {
+            using (FileStream f = File.OpenRead(Path.Combine(SaveFolder, file)))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(f);
+        }
+
+        public static void Save<T>(string file, T data)
+        {
+            Directory.CreateDirectory(SaveFolder);
+            using (FileStream f = File.Create(Path.Combine(SaveFolder, file)))
+                new XmlSerializer(typeof(T)).Serialize(f, data);
         }
 
         public static object Field(object o, string name)

@@ -12,19 +12,6 @@ namespace RacingTests
 {
     public class OptionsTests
     {
-        static T Load<T>(string file)
-        {
-            using (FileStream f = File.OpenRead(Path.Combine(CRacingRunner.SaveFolder, file)))
-                return (T)new XmlSerializer(typeof(T)).Deserialize(f);
-        }
-
-        static void Save<T>(string file, T data)
-        {
-            Directory.CreateDirectory(CRacingRunner.SaveFolder);
-            using (FileStream f = File.Create(Path.Combine(CRacingRunner.SaveFolder, file)))
-                new XmlSerializer(typeof(T)).Serialize(f, data);
-        }
-
         static string Background(string window, string child)
         {
             return (string)CRacingRunner.Field(CWindowManager.GetChildWindow(window, child), "mBackgroundTextureName");
@@ -59,7 +46,7 @@ namespace RacingTests
             Assert.True(t.WaitFor("SavePreferencesDialog"));
             t.Press(Buttons.A);
             Assert.False(CRacingRunner.IsOpen("OptionsMenu"));
-            CPlayerProfile.TPreferences saved = Load<CPlayerProfile.TPreferences>("Preferences.sav");
+            CPlayerProfile.TPreferences saved = CRacingRunner.Load<CPlayerProfile.TPreferences>("Preferences.sav");
             Assert.Equal(9, saved.mSoundVolume);
             Assert.Equal(8, saved.mMusicVolume);
             Assert.Equal(1, saved.mSpeedFormat);
@@ -91,8 +78,8 @@ namespace RacingTests
             scores.mProRallyPoints = 2;
 
             using var t = new CRacingRunner();
-            Save("Trophies.sav", trophies);
-            Save("Scores.sav", scores);
+            CRacingRunner.Save("Trophies.sav", trophies);
+            CRacingRunner.Save("Scores.sav", scores);
             t.ToMainMenu();
 
             t.Press(Buttons.DPadDown, 2);

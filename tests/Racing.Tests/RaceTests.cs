@@ -11,11 +11,6 @@ namespace RacingTests
 {
     public class RaceTests
     {
-        static string Label(string window, string name)
-        {
-            return ((CLabel)CWindowManager.GetChildWindow(window, name)).GetText();
-        }
-
         [Fact]
         public void PracticeIsDrivenWithThePadAndPausedFromStart()
         {
@@ -43,8 +38,8 @@ namespace RacingTests
             float speed = car.GetLinearVelocity();
             Assert.True(speed > 10, "speed " + speed);
             Assert.True(car.GetGearBox().GetCurrentGear() > 1);
-            Assert.Equal(car.GetGearBox().GetCurrentGear().ToString(), Label("RaceWindow", "Gear"));
-            Assert.NotEqual("000", Label("RaceWindow", "Speed"));
+            Assert.Equal(car.GetGearBox().GetCurrentGear().ToString(), CRacingRunner.Label("RaceWindow", "Gear"));
+            Assert.NotEqual("000", CRacingRunner.Label("RaceWindow", "Speed"));
 
             // The stick steers the car round.
             float yaw = car.GetRotation().mYaw.ToDegrees(true);
@@ -135,7 +130,7 @@ namespace RacingTests
             Assert.Equal(1, CRaceWindow.GetRaceParams(false).mLaps);
             // The player and the three bots of the beginners.
             Assert.Equal(4, race.GetResults().Size());
-            Assert.Equal(" LAP  1/1", Label("RaceWindow", "Lap"));
+            Assert.Equal(" LAP  1/1", CRacingRunner.Label("RaceWindow", "Lap"));
             t.Press(Buttons.A);
 
             // A bot goes round the checkpoints in order; the lap counts when it is back at the line.
@@ -159,8 +154,8 @@ namespace RacingTests
             for (int i = 1; i < results.Size(); i++)
                 Assert.True(results.Get(i - 1).GetTotalRaceTime() <= results.Get(i).GetTotalRaceTime());
             Assert.True(CRacingRunner.Human(race) == results.Get(3));
-            Assert.StartsWith("1   " + results.Get(0).GetName(), Label("RaceResultsWindow", "Slot01"));
-            Assert.StartsWith("4   Player1", Label("RaceResultsWindow", "Slot04"));
+            Assert.StartsWith("1   " + results.Get(0).GetName(), CRacingRunner.Label("RaceResultsWindow", "Slot01"));
+            Assert.StartsWith("4   Player1", CRacingRunner.Label("RaceResultsWindow", "Slot04"));
             CRaceWindow.TResults res = ((CRaceWindow)CWindowManager.GetWindow("RaceWindow")).GetRaceResults();
             Assert.True(res.mRaceCompleted);
             Assert.Equal(new[] { 10, 8, 7, 5 }, res.mDriverPoints);

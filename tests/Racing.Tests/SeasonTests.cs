@@ -11,17 +11,6 @@ namespace RacingTests
 {
     public class SeasonTests
     {
-        static string Label(string window, string name)
-        {
-            return ((CLabel)CWindowManager.GetChildWindow(window, name)).GetText();
-        }
-
-        static T Load<T>(string file)
-        {
-            using (FileStream f = File.OpenRead(Path.Combine(CRacingRunner.SaveFolder, file)))
-                return (T)new XmlSerializer(typeof(T)).Deserialize(f);
-        }
-
         /// <summary>From the setup: the race, with the intro skipped, to the standings.</summary>
         static void RaceToStandings(CRacingRunner t, string standings)
         {
@@ -47,22 +36,22 @@ namespace RacingTests
 
                 // The first event: the points of the race, standings by points.
                 RaceToStandings(t, "ChampionshipResultsWindow");
-                Assert.Equal("RACE 1/2", Label("ChampionshipResultsWindow", "RaceNumber"));
-                Assert.EndsWith(" 10", Label("ChampionshipResultsWindow", "Slot01"));
-                Assert.StartsWith("4   Player1", Label("ChampionshipResultsWindow", "Slot04"));
-                Assert.EndsWith("  5", Label("ChampionshipResultsWindow", "Slot04"));
+                Assert.Equal("RACE 1/2", CRacingRunner.Label("ChampionshipResultsWindow", "RaceNumber"));
+                Assert.EndsWith(" 10", CRacingRunner.Label("ChampionshipResultsWindow", "Slot01"));
+                Assert.StartsWith("4   Player1", CRacingRunner.Label("ChampionshipResultsWindow", "Slot04"));
+                Assert.EndsWith("  5", CRacingRunner.Label("ChampionshipResultsWindow", "Slot04"));
 
                 // Saved: the progress, the score (5 beginner points, 10 each) and the hi-score.
                 t.Press(Buttons.A);
                 Assert.True(t.WaitFor("SaveProgressDialog"));
                 t.Press(Buttons.A);
                 Assert.True(t.WaitFor("HiScoresWindow"));
-                CChampionship.TSaveGameData saved = Load<CChampionship.TSaveGameData>("CampionshipCat0.sav");
+                CChampionship.TSaveGameData saved = CRacingRunner.Load<CChampionship.TSaveGameData>("CampionshipCat0.sav");
                 Assert.Equal(1, saved.mEventsCompleted);
                 Assert.Equal(4, saved.mDrivers.Length);
-                Assert.Equal(5, Load<CPlayerProfile.TScores>("Scores.sav").mBeginnerChampPoints);
-                Assert.StartsWith(" 1     Player1", Label("HiScoresWindow", "Slot1"));
-                Assert.EndsWith("50", Label("HiScoresWindow", "Slot1"));
+                Assert.Equal(5, CRacingRunner.Load<CPlayerProfile.TScores>("Scores.sav").mBeginnerChampPoints);
+                Assert.StartsWith(" 1     Player1", CRacingRunner.Label("HiScoresWindow", "Slot1"));
+                Assert.EndsWith("50", CRacingRunner.Label("HiScoresWindow", "Slot1"));
 
                 // The second event is set up; B leaves the season.
                 t.Press(Buttons.B);
@@ -84,12 +73,12 @@ namespace RacingTests
                 Assert.True(t.WaitFor("ContinueSavedGameDialog"));
                 t.Press(Buttons.A);
                 Assert.True(t.WaitFor("ChampionshipResultsWindow"));
-                Assert.EndsWith("  5", Label("ChampionshipResultsWindow", "Slot04"));
+                Assert.EndsWith("  5", CRacingRunner.Label("ChampionshipResultsWindow", "Slot04"));
                 t.Press(Buttons.A);
                 Assert.True(CRacingRunner.IsOpen("RacePreviewMenu"));
 
                 RaceToStandings(t, "ChampionshipResultsWindow");
-                Assert.EndsWith(" 10", Label("ChampionshipResultsWindow", "Slot04"));
+                Assert.EndsWith(" 10", CRacingRunner.Label("ChampionshipResultsWindow", "Slot04"));
 
                 // Over: fourth is no trophy; the position is kept and the trophies saved.
                 t.Press(Buttons.A);
@@ -102,8 +91,8 @@ namespace RacingTests
                 Assert.True(t.WaitFor("GameModeMenu"));
                 Assert.True(CRacingRunner.IsOpen("HiScoresWindow"));
                 Assert.True(CRacingRunner.IsOpen("TrophiesWindow"));
-                Assert.Equal(4, Load<CPlayerProfile.TTrophies>("Trophies.sav").mBeginnerChampPos);
-                Assert.Equal(10, Load<CPlayerProfile.TScores>("Scores.sav").mBeginnerChampPoints);
+                Assert.Equal(4, CRacingRunner.Load<CPlayerProfile.TTrophies>("Trophies.sav").mBeginnerChampPos);
+                Assert.Equal(10, CRacingRunner.Load<CPlayerProfile.TScores>("Scores.sav").mBeginnerChampPoints);
             }
         }
 
@@ -121,11 +110,11 @@ namespace RacingTests
             Assert.True(race.mReverseTrack);
 
             RaceToStandings(t, "RallyResultsWindow");
-            Assert.Equal("RACE 1/2", Label("RallyResultsWindow", "RaceNumber"));
+            Assert.Equal("RACE 1/2", CRacingRunner.Label("RallyResultsWindow", "RaceNumber"));
             // The leader's time, then the gaps behind it; the player, who did not drive, is last.
-            Assert.Matches(@"^1   \w+ +  00\d:\d\d\.\d\d\d$", Label("RallyResultsWindow", "Slot01"));
-            Assert.Matches(@"^2   \w+ +\+00\d:\d\d\.\d\d\d$", Label("RallyResultsWindow", "Slot02"));
-            Assert.StartsWith("4   Player1", Label("RallyResultsWindow", "Slot04"));
+            Assert.Matches(@"^1   \w+ +  00\d:\d\d\.\d\d\d$", CRacingRunner.Label("RallyResultsWindow", "Slot01"));
+            Assert.Matches(@"^2   \w+ +\+00\d:\d\d\.\d\d\d$", CRacingRunner.Label("RallyResultsWindow", "Slot02"));
+            Assert.StartsWith("4   Player1", CRacingRunner.Label("RallyResultsWindow", "Slot04"));
 
             t.Press(Buttons.A);
             Assert.True(t.WaitFor("SaveProgressDialog"));
