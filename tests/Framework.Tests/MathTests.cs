@@ -59,7 +59,7 @@ namespace FrameworkTests
         [Fact]
         public void SvgPathsBecomeMirroredSplinesLongestFirst()
         {
-            string file = Path.Combine(Path.GetTempPath(), "framework-tests.svg");
+            string file = Path.Combine(System.AppContext.BaseDirectory, "framework-tests.svg");
             File.WriteAllText(file,
                 "<svg xmlns:inkscape=\"http://www.inkscape.org/namespaces/inkscape\" width=\"100\" height=\"50\">" +
                 "<path inkscape:label=\"Bush,Tree\" d=\"M 0,0 L 10,0\"/>" +

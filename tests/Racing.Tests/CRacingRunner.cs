@@ -17,18 +17,21 @@ namespace RacingTests
     {
         public readonly GameRunner<Game1> R;
 
+        /// <summary>The data folder: in the test's output, so that runs of other checkouts at the
+        /// same time (each deletes its saves at the start of a test) do not share it.</summary>
+        static readonly string s_data = Path.Combine(AppContext.BaseDirectory, "racing-tests");
+
         /// <summary>The profile's storage container: the game's title under the data folder.</summary>
-        public static readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "racing-tests", "Games",
+        public static readonly string SaveFolder = Path.Combine(s_data, "Games",
             Assembly.GetEntryAssembly().GetName().Name, "Racing");
 
         /// <summary>Starts the game; the saves of an earlier start are kept only if asked.</summary>
         public CRacingRunner(bool keepSaves = false, bool trial = true)
         {
-            string data = Path.Combine(Path.GetTempPath(), "racing-tests");
-            if (!keepSaves && Directory.Exists(data))
-                Directory.Delete(data, true);
+            if (!keepSaves && Directory.Exists(s_data))
+                Directory.Delete(s_data, true);
             Directory.CreateDirectory(SaveFolder);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", s_data);
             Guide.SetTrialMode(trial);
             R = new GameRunner<Game1>(() => new Game1());
         }
