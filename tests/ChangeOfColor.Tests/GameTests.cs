@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using Games.Tests;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace ChangeOfColor.Tests
+{
+    /// <summary>The game's jobs, each from the start of the program, driven through the virtual pad.</summary>
+    public class GameTests
+    {
+        static GameTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "ChangeOfColor.Tests." + Environment.ProcessId));
+        }
+
+        static BaseScene Scene(GameRunner<ChangeOfColor_Game> r) { return r.Game.SceneHandler.CurrentScene as BaseScene; }
+
+        static bool Entered<T>(GameRunner<ChangeOfColor_Game> r, int frames = 3000) where T : BaseScene
+        {
+            return r.StepUntil(g => g.SceneHandler.CurrentScene is T && ((T)g.SceneHandler.CurrentScene).HasEntered, frames);
+        }
+
+        /// <summary>Splash, title, Start, and a new profile (Y) or the first saved one (A).</summary>
+        static GameRunner<ChangeOfColor_Game> StartToGallery(bool newProfile)
+        {
+            var r = new GameRunner<ChangeOfColor_Game>(() => new ChangeOfColor_Game());
+            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is Splash, 100));
+            Assert.True(Entered<Lobby>(r));
+            r.Press(Buttons.Start);
+            r.Step(100);
+            r.Press(Buttons.Start);
+            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0 && Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0) is ProfileLoginModal, 300));
+            r.Step(100);
+            r.Press(newProfile ? Buttons.Y : Buttons.A);
+            Assert.True(Entered<WorldScene>(r));
+            return r;
+        }
+
+        static void CloseDialogues(GameRunner<ChangeOfColor_Game> r)
+        {
+            r.Step(50);
+            for (int i = 0; i < 10 && Scene(r).ModalNode.NrOfChildren > 0; i++)
+            {
+                r.Press(Buttons.A);
+                r.Step(60);
+            }
+            Assert.Equal(0, Scene(r).ModalNode.NrOfChildren);
+        }
+
+        /// <summary>Gallery: the first painting, its first part.</summary>
+        static LevelScene EnterFirstLevel(GameRunner<ChangeOfColor_Game> r)
+        {
+            CloseDialogues(r);
+            r.Step(100);
+            r.Press(Buttons.A);
+            r.Step(60);
+            r.Press(Buttons.A);
+            Assert.True(Entered<LevelScene>(r));
+            LevelScene level = (LevelScene)Scene(r);
+            Assert.True(r.StepUntil(g => level.Alex != null && level.Alex.Body.Enabled, 600));
+            r.Step(100);
+            return level;
+        }
+
+        static void WalkTo(GameRunner<ChangeOfColor_Game> r, LevelScene level, float x)
+        {
+            float direction = Math.Sign(x - level.Alex.Body.Position.X);
+            r.Do(g => VirtualPad.SetThumbSticks(new Vector2(direction, 0), Vector2.Zero));
+            Assert.True(r.StepUntil(g => (x - level.Alex.Body.Position.X) * direction <= 0, 1000));
+            r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
+            r.Step(20);
+        }
+
+        /// <summary>Picks a colour and flicks a full-power ball along the right stick's aim.</summary>
+        static void Flick(GameRunner<ChangeOfColor_Game> r, Buttons colour, Vector2 aim)
+        {
+            r.Press(colour);
+            r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, aim));
+            r.Step(5);
+            r.Press(Buttons.RightShoulder);
+            r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
+            r.Step(90);
+        }
+
+        [Fact]
+        public void SplashTitleAndNewProfileReachTheGalleryWithTheMentorsWelcome()
+        {
+            using var r = StartToGallery(true);
+            Assert.True(Profile.LoggedIn);
+            Assert.Equal("New profile", Profile.Data.Name);
+            Assert.IsType<TutorialMessageBox>(Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0));
+        }
+
+        [Fact]
+        public void ALevelIsWalkedAndItsBeaconsAndGoalAreHitWithTheirColours()
+        {
+            using var r = StartToGallery(true);
+            LevelScene level = EnterFirstLevel(r);
+            float y = level.Alex.Body.Position.Y;
+            WalkTo(r, level, 250);
+            Assert.InRange(level.Alex.Body.Position.Y, y - 2, y + 2);
+            r.Press(Buttons.LeftShoulder);
+            r.Step(10);
+            Assert.True(level.Alex.Body.Position.Y < y - 10);
+            r.Step(60);
+
+            Flick(r, Buttons.B, new Vector2(0, 1));
+            Console.WriteLine("thrown " + level.NrOfThrownBalls + " red " + level.NrOfRedThrown + " progress " + level.ProgressionCounter);
+            Assert.Equal(1, level.ProgressionCounter);
+            WalkTo(r, level, 400);
+            Flick(r, Buttons.X, new Vector2(0, 1));
+            WalkTo(r, level, 550);
+            Flick(r, Buttons.A, new Vector2(0, 1));
+            Assert.Equal(3, level.ProgressionCounter);
+            WalkTo(r, level, 700);
+            Flick(r, Buttons.DPadUp, new Vector2(0, 1));
+            Assert.True(level.IsExiting);
+        }
+    }
+}
