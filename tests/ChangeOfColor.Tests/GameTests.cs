@@ -26,6 +26,8 @@ namespace ChangeOfColor.Tests
         static GameRunner<ChangeOfColor_Game> StartToGallery(bool newProfile)
         {
             var r = new GameRunner<ChangeOfColor_Game>(() => new ChangeOfColor_Game());
+            // The profile is static: a game before this one in the process may have logged in.
+            r.Do(g => Profile.LogOutProfile());
             Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is Splash, 100));
             Assert.True(Entered<Lobby>(r));
             r.Press(Buttons.Start);
@@ -41,10 +43,10 @@ namespace ChangeOfColor.Tests
         static void CloseDialogues(GameRunner<ChangeOfColor_Game> r)
         {
             r.Step(50);
-            for (int i = 0; i < 10 && Scene(r).ModalNode.NrOfChildren > 0; i++)
+            for (int i = 0; i < 20 && Scene(r).ModalNode.NrOfChildren > 0; i++)
             {
                 r.Press(Buttons.A);
-                r.Step(60);
+                r.Step(80);
             }
             Assert.Equal(0, Scene(r).ModalNode.NrOfChildren);
         }
@@ -90,6 +92,7 @@ namespace ChangeOfColor.Tests
             using var r = StartToGallery(true);
             Assert.True(Profile.LoggedIn);
             Assert.Equal("New profile", Profile.Data.Name);
+            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0, 300));
             Assert.IsType<TutorialMessageBox>(Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0));
         }
 
