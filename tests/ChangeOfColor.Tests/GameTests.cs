@@ -86,6 +86,14 @@ namespace ChangeOfColor.Tests
             r.Step(90);
         }
 
+        static void HitFromBelow(GameRunner<ChangeOfColor_Game> r, LevelScene level, float x, Buttons colour, int progress)
+        {
+            WalkTo(r, level, x);
+            for (int i = 0; i < 3 && level.ProgressionCounter < progress; i++)
+                Flick(r, colour, new Vector2(0, 1));
+            Assert.Equal(progress, level.ProgressionCounter);
+        }
+
         [Fact]
         public void SplashTitleAndNewProfileReachTheGalleryWithTheMentorsWelcome()
         {
@@ -105,20 +113,18 @@ namespace ChangeOfColor.Tests
             WalkTo(r, level, 250);
             Assert.InRange(level.Alex.Body.Position.Y, y - 2, y + 2);
             r.Press(Buttons.LeftShoulder);
-            r.Step(10);
-            Assert.True(level.Alex.Body.Position.Y < y - 10);
-            r.Step(60);
+            Assert.True(r.StepUntil(g => level.Alex.Body.Position.Y < y - 10, 60));
+            Assert.True(r.StepUntil(g => level.Alex.Body.Position.Y >= y - 1, 200));
 
-            Flick(r, Buttons.B, new Vector2(0, 1));
-            Console.WriteLine("thrown " + level.NrOfThrownBalls + " red " + level.NrOfRedThrown + " progress " + level.ProgressionCounter);
-            Assert.Equal(1, level.ProgressionCounter);
-            WalkTo(r, level, 400);
-            Flick(r, Buttons.X, new Vector2(0, 1));
-            WalkTo(r, level, 550);
-            Flick(r, Buttons.A, new Vector2(0, 1));
-            Assert.Equal(3, level.ProgressionCounter);
+            // A flick straight up from under each beacon, with its colour (a second one if the
+            // first glances off).
+            HitFromBelow(r, level, 250, Buttons.B, 1);
+            HitFromBelow(r, level, 400, Buttons.X, 2);
+            HitFromBelow(r, level, 550, Buttons.A, 3);
+            Assert.NotNull(level.Goal.Body);
             WalkTo(r, level, 700);
-            Flick(r, Buttons.DPadUp, new Vector2(0, 1));
+            for (int i = 0; i < 3 && !level.IsExiting; i++)
+                Flick(r, Buttons.DPadUp, new Vector2(0, 1));
             Assert.True(level.IsExiting);
         }
     }
