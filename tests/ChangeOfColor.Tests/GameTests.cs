@@ -105,9 +105,9 @@ namespace ChangeOfColor.Tests
         }
 
         [Fact]
-        public void ALevelIsWalkedAndItsBeaconsAndGoalAreHitWithTheirColours()
+        public void ALevelIsClearedWithItsBeaconsAndGoalAndTheScoreIsSavedToTheProfile()
         {
-            using var r = StartToGallery(true);
+            var r = StartToGallery(true);
             LevelScene level = EnterFirstLevel(r);
             float y = level.Alex.Body.Position.Y;
             WalkTo(r, level, 250);
@@ -117,15 +117,29 @@ namespace ChangeOfColor.Tests
             Assert.True(r.StepUntil(g => level.Alex.Body.Position.Y >= y - 1, 200));
 
             // A flick straight up from under each beacon, with its colour (a second one if the
-            // first glances off).
+            // first glances off), then black on the goal.
             HitFromBelow(r, level, 250, Buttons.B, 1);
             HitFromBelow(r, level, 400, Buttons.X, 2);
             HitFromBelow(r, level, 550, Buttons.A, 3);
             Assert.NotNull(level.Goal.Body);
             WalkTo(r, level, 700);
-            for (int i = 0; i < 3 && !level.IsExiting; i++)
+            for (int i = 0; i < 3 && !level.IsExiting && level.ModalNode.NrOfChildren == 0; i++)
                 Flick(r, Buttons.DPadUp, new Vector2(0, 1));
-            Assert.True(level.IsExiting);
+            Assert.True(r.StepUntil(g => level.ModalNode.NrOfChildren > 0, 600));
+            Assert.Equal("LevelClearedModal", level.ModalNode.GetNodeObjectFromChildrenAtIndex(0).GetType().Name);
+
+            // The cleared stats close to the gallery; the part's score is in the saved profile.
+            r.Step(100);
+            r.Press(Buttons.A);
+            Assert.True(Entered<WorldScene>(r));
+            int completion = Profile.Data.Paintings[0].PartData[0].Completion;
+            Assert.True(completion > 0);
+            r.Dispose();
+
+            r = StartToGallery(false);
+            Assert.Equal("New profile", Profile.Data.Name);
+            Assert.Equal(completion, Profile.Data.Paintings[0].PartData[0].Completion);
+            r.Dispose();
         }
     }
 }

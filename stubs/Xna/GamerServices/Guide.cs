@@ -44,23 +44,29 @@ namespace Microsoft.Xna.Framework.GamerServices
                 SignedInGamer.SignIn((PlayerIndex)i);
         }
 
-        static Action s_closedKeyboard;
+        static Action s_closedDialogs;
 
-        /// <summary>The keyboard "dialog" returns the default text. As with XNA's dialog, its
-        /// callback comes after the call has returned: on the next GamerServicesDispatcher.Update.</summary>
+        /// <summary>The keyboard "dialog" returns the default text.</summary>
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description,
             string defaultText, AsyncCallback callback, object state)
         {
-            IAsyncResult result = CompletedResult.Complete(defaultText, null, state);
+            return Closed(defaultText, callback, state);
+        }
+
+        /// <summary>As with XNA's dialogs, a dialog's callback comes after the call has returned:
+        /// on the next GamerServicesDispatcher.Update.</summary>
+        static IAsyncResult Closed(object value, AsyncCallback callback, object state)
+        {
+            IAsyncResult result = CompletedResult.Complete(value, null, state);
             if (callback != null)
-                s_closedKeyboard += () => callback(result);
+                s_closedDialogs += () => callback(result);
             return result;
         }
 
         internal static void RaiseClosedDialogs()
         {
-            Action closed = s_closedKeyboard;
-            s_closedKeyboard = null;
+            Action closed = s_closedDialogs;
+            s_closedDialogs = null;
             if (closed != null)
                 closed();
         }
@@ -73,12 +79,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>The one storage device is chosen at once.</summary>
         public static IAsyncResult BeginShowStorageDeviceSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
-            return CompletedResult.Complete(StorageDevice.Default, callback, state);
+            return Closed(StorageDevice.Default, callback, state);
         }
 
         public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
         {
-            return CompletedResult.Complete(StorageDevice.Default, callback, state);
+            return Closed(StorageDevice.Default, callback, state);
         }
 
         public static StorageDevice EndShowStorageDeviceSelector(IAsyncResult result)
