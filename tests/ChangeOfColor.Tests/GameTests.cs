@@ -141,5 +141,106 @@ namespace ChangeOfColor.Tests
             Assert.Equal(completion, Profile.Data.Paintings[0].PartData[0].Completion);
             r.Dispose();
         }
+
+        [Fact]
+        public void ThePauseMenuSavesTheMusicVolumeAndOpensTheCreditsAndTheTrialKeepsTheSecondPaintingShut()
+        {
+            using var r = StartToGallery(true);
+            CloseDialogues(r);
+            float volume = Profile.Data.MusicVolume;
+            r.Press(Buttons.Start);
+            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0, 100));
+            r.Step(30);
+            for (int i = 0; i < 4; i++)
+                r.Press(Buttons.DPadDown);
+            r.Press(Buttons.DPadLeft);
+            r.Press(Buttons.B);
+            Assert.True(Profile.Data.MusicVolume < volume);
+            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren == 0, 300));
+
+            // The second painting is not in the trial: the mentor says so.
+            r.Step(50);
+            r.Press(Buttons.DPadRight);
+            r.Step(30);
+            r.Press(Buttons.A);
+            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0, 100));
+            Assert.IsType<TutorialMessageBox>(Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0));
+            Assert.IsType<WorldScene>(Scene(r));
+            CloseDialogues(r);
+
+            r.Press(Buttons.Start);
+            r.Step(30);
+            for (int i = 0; i < 7; i++)
+                r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            Assert.True(Entered<Credits>(r));
+        }
+
+        /// <summary>A ball of a colour let go just above an object, as the hand lets one go.</summary>
+        static void Drop(GameRunner<ChangeOfColor_Game> r, LevelScene level, Color colour, BaseObject target)
+        {
+            int thrown = level.BallNode.NrOfChildren;
+            r.Do(g =>
+            {
+                ColorBall ball = new ColorBall();
+                ball.SetColor(colour);
+                level.AddToBallNode(ball);
+                ball.InitAsCustomShape(level.Physics);
+                ball.Body.Position = target.Body.Position - new Vector2(0, target.Sprite.Height);
+                ball.Thrown = true;
+            });
+            Assert.True(r.StepUntil(g => level.BallNode.NrOfChildren == thrown, 200));
+        }
+
+        [Fact]
+        public void RedLightensBlueWeighsGreenPushesYellowPullsAndBlackBindsTwoObjects()
+        {
+            using var r = StartToGallery(true);
+            LevelScene level = EnterFirstLevel(r);
+            r.Do(g => { level.CreateObject("RECTANGLE"); level.CreateObject("RECTANGLE"); });
+            BaseObject box = (BaseObject)level.LevelItemNode.GetNodeObjectFromChildrenAtIndex(level.LevelItemNode.NrOfChildren - 2);
+            BaseObject other = (BaseObject)level.LevelItemNode.GetNodeObjectFromChildrenAtIndex(level.LevelItemNode.NrOfChildren - 1);
+            r.Do(g => { box.Body.Position = new Vector2(300, 500); other.Body.Position = new Vector2(420, 500); });
+            r.Step(150);
+
+            Drop(r, level, Color.Red, box);
+            Assert.Equal(-level.Physics.Gravity * 0.5f, box.ColorForce);
+            Drop(r, level, Color.Blue, box);
+            Drop(r, level, Color.Blue, box);
+            Assert.Equal(level.Physics.Gravity * 0.5f, box.ColorForce);
+
+            // Green pushes the other box away from the hit, yellow pulls it back.
+            r.Step(100);
+            float x = other.Body.Position.X;
+            Drop(r, level, Color.Green, box);
+            r.Step(20);
+            Assert.True(other.Body.Position.X > x + 1);
+            r.Step(100);
+            x = other.Body.Position.X;
+            Drop(r, level, Color.Yellow, box);
+            r.Step(20);
+            Assert.True(other.Body.Position.X < x - 1);
+
+            // Black binds the next two objects it hits; D-pad down releases every bind.
+            Drop(r, level, Color.Black, box);
+            Assert.Empty(level.MentalBinders);
+            Drop(r, level, Color.Black, other);
+            Assert.Single(level.MentalBinders);
+            r.Press(Buttons.DPadDown);
+            Assert.Empty(level.MentalBinders);
+        }
+
+        [Fact]
+        public void BackRestartsTheLevelAndFallingOutOfItReloadsIt()
+        {
+            using var r = StartToGallery(true);
+            LevelScene level = EnterFirstLevel(r);
+            r.Press(Buttons.Back);
+            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is LevelScene l && l != level && l.HasEntered, 3000));
+            level = (LevelScene)Scene(r);
+            Assert.True(r.StepUntil(g => level.Alex != null && level.Alex.Body.Enabled, 600));
+            r.Do(g => level.Alex.Body.Position = new Vector2(400, level.LowerBounds + 50));
+            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is LevelScene l && l != level && l.HasEntered, 3000));
+        }
     }
 }
