@@ -68,7 +68,7 @@ namespace Games.Tests
         public GameRunner(Func<T> create)
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
-            Game = OnGameThread(() => { VirtualPad.Start(); RestartAudio(); return create(); });
+            Game = OnGameThread(() => { VirtualPad.Start(); return create(); });
             Game.Exiting += (s, e) => Exited = true;
             m_platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(Game);
             m_pumpEvents = m_platform?.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -77,17 +77,6 @@ namespace Games.Tests
             // window gets neither keys nor mouse moves.
             var show = (Delegate)typeof(Game).Assembly.GetType("Sdl+Window")?.GetField("Show")?.GetValue(null);
             Do(g => show?.DynamicInvoke(g.Window.Handle));
-        }
-
-        /// <summary>MonoGame shuts its audio down with a disposed game and would not start it
-        /// again: a later game of the same process has it started anew.</summary>
-        static void RestartAudio()
-        {
-            Type sound = typeof(Microsoft.Xna.Framework.Audio.SoundEffect);
-            Type controller = sound.Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController");
-            FieldInfo state = sound.GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-            if (controller?.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) == null && state != null)
-                state.SetValue(null, Enum.ToObject(state.FieldType, 0));
         }
 
         /// <summary>Runs <paramref name="frames"/> frames (each a fixed 1/60 s step unless the
