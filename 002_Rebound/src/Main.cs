@@ -218,9 +218,9 @@ namespace Rebound
         }
 
         /// <summary>
-        /// Copies the ragdoll's joints and place to its figure, as Items does for the agent.
+        /// Copies the ragdoll's joints and place to its figure (the fighters' and Items' agent's).
         /// </summary>
-        private static void Pose(AvatarDoll avatar, Ragdoll ragdoll)
+        internal static void Pose(AvatarDoll avatar, Ragdoll ragdoll)
         {
             avatar.BodyRotation = ragdoll.BodyRotation;
             avatar.HeadRotation = ragdoll.HeadRotation;
