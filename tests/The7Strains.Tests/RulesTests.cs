@@ -26,9 +26,10 @@ namespace The7Strains.Tests
             Assert.Equal(0, Helpers.Field<int>(puff, "currentFrame"));     // a puff stays on its one frame
             Assert.Equal(PlayerState.NotInfected, p[0].PlayerState);
 
+            r.Do(g => p[1].IsVulnerable = false);   // no roaming strain may catch player 2 first
             r.InfectByStrain(game, p[0]);
             Assert.Equal(PlayerState.NotInfected, p[1].PlayerState);
-            r.Do(g => p[0].Position = p[1].Position + new Vector2(15, 0));
+            r.Do(g => { p[1].IsVulnerable = true; p[0].Position = p[1].Position + new Vector2(15, 0); });
             Assert.True(r.StepUntil(g => p[1].PlayerState == PlayerState.Infected, 10));
             Assert.Equal(new[] { p[0], p[1] }, options.InfectedPlayers);
 
