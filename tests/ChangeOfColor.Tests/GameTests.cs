@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Games.Tests;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -17,53 +20,87 @@ namespace ChangeOfColor.Tests
 
         static BaseScene Scene(GameRunner<ChangeOfColor_Game> r) { return r.Game.SceneHandler.CurrentScene as BaseScene; }
 
+        static object TopModal(GameRunner<ChangeOfColor_Game> r)
+        {
+            MiveFen.GameObjects.MiveFen_Node modals = Scene(r).ModalNode;
+            return modals.NrOfChildren == 0 ? null : modals.GetNodeObjectFromChildrenAtIndex(modals.NrOfChildren - 1);
+        }
+
         static bool Entered<T>(GameRunner<ChangeOfColor_Game> r, int frames = 3000) where T : BaseScene
         {
             return r.StepUntil(g => g.SceneHandler.CurrentScene is T && ((T)g.SceneHandler.CurrentScene).HasEntered, frames);
         }
 
-        /// <summary>Splash, title, Start, and a new profile (Y) or the first saved one (A).</summary>
-        static GameRunner<ChangeOfColor_Game> StartToGallery(bool newProfile)
+        /// <summary>The menus run on game time: outside the levels the tests step it 50 ms a
+        /// frame (the game's own step is 10 ms), so splashes, fades and slides take fewer frames.</summary>
+        static void Speed(GameRunner<ChangeOfColor_Game> r, int milliseconds)
         {
-            var r = new GameRunner<ChangeOfColor_Game>(() => new ChangeOfColor_Game());
-            // The profile is static: a game before this one in the process may have logged in.
-            r.Do(g => Profile.LogOutProfile());
-            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is Splash, 100));
+            r.Do(g => g.TargetElapsedTime = TimeSpan.FromMilliseconds(milliseconds));
+        }
+
+        /// <summary>Start on "PRESS START" twice: the login panel slides in and lists the artists.</summary>
+        static void OpenLogin(GameRunner<ChangeOfColor_Game> r)
+        {
             Assert.True(Entered<Lobby>(r));
             r.Press(Buttons.Start);
-            r.Step(100);
+            r.Step(20);
             r.Press(Buttons.Start);
-            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0 && Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0) is ProfileLoginModal, 300));
-            r.Step(100);
-            r.Press(newProfile ? Buttons.Y : Buttons.A);
+            Assert.True(r.StepUntil(g => TopModal(r) is ProfileLoginModal, 100));
+            r.Step(30);
+        }
+
+        /// <summary>Splash, title, Start, and a new profile (Y) in the gallery.</summary>
+        static GameRunner<ChangeOfColor_Game> StartToGallery()
+        {
+            var r = new GameRunner<ChangeOfColor_Game>(() => new ChangeOfColor_Game());
+            // The profile is static: a game before this one in the process may have logged in
+            // and left the gallery at another painting.
+            r.Do(g => { Profile.LogOutProfile(); Profile.CurrentLevelIndex = 0; });
+            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is Splash, 100));
+            Speed(r, 50);
+            OpenLogin(r);
+            r.Press(Buttons.Y);
             Assert.True(Entered<WorldScene>(r));
             return r;
         }
 
         static void CloseDialogues(GameRunner<ChangeOfColor_Game> r)
         {
-            r.Step(50);
-            for (int i = 0; i < 20 && Scene(r).ModalNode.NrOfChildren > 0; i++)
+            Assert.True(r.StepUntil(g => TopModal(r) != null, 100));
+            for (int i = 0; i < 200 && TopModal(r) != null; i++)
             {
                 r.Press(Buttons.A);
-                r.Step(80);
+                r.Step(8);
             }
-            Assert.Equal(0, Scene(r).ModalNode.NrOfChildren);
+            Assert.Null(TopModal(r));
         }
 
         /// <summary>Gallery: the first painting, its first part.</summary>
         static LevelScene EnterFirstLevel(GameRunner<ChangeOfColor_Game> r)
         {
-            CloseDialogues(r);
-            r.Step(100);
             r.Press(Buttons.A);
-            r.Step(60);
+            r.Step(5);
             r.Press(Buttons.A);
-            Assert.True(Entered<LevelScene>(r));
-            LevelScene level = (LevelScene)Scene(r);
+            return EnterLevel<LevelScene>(r);
+        }
+
+        /// <summary>Once the level has entered it runs on the game's own step.</summary>
+        static T EnterLevel<T>(GameRunner<ChangeOfColor_Game> r, LevelScene previous = null) where T : LevelScene
+        {
+            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is T l && l != previous && l.HasEntered, 3000));
+            Speed(r, 10);
+            T level = (T)Scene(r);
             Assert.True(r.StepUntil(g => level.Alex != null && level.Alex.Body.Enabled, 600));
-            r.Step(100);
+            r.Step(60);
             return level;
+        }
+
+        static void Pause(GameRunner<ChangeOfColor_Game> r, int entry)
+        {
+            r.Press(Buttons.Start);
+            Assert.True(r.StepUntil(g => TopModal(r) is SettingsModal, 100));
+            for (int i = 0; i < entry; i++)
+                r.Press(Buttons.DPadDown);
         }
 
         static void WalkTo(GameRunner<ChangeOfColor_Game> r, LevelScene level, float x)
@@ -75,40 +112,140 @@ namespace ChangeOfColor.Tests
             r.Step(20);
         }
 
-        /// <summary>Picks a colour and flicks a full-power ball along the right stick's aim.</summary>
-        static void Flick(GameRunner<ChangeOfColor_Game> r, Buttons colour, Vector2 aim)
+        /// <summary>Picks a colour and flicks a full-power ball along the right stick's aim, once
+        /// the hand is free (a dialogue may have held a throw), and waits until it is free again.</summary>
+        static void Flick(GameRunner<ChangeOfColor_Game> r, LevelScene level, Buttons colour, Vector2 aim)
         {
+            Assert.True(r.StepUntil(g => !level.Alex.IsThrowing, 100));
+            int thrown = level.NrOfThrownBalls;
             r.Press(colour);
             r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, aim));
             r.Step(5);
             r.Press(Buttons.RightShoulder);
             r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
-            r.Step(90);
+            Assert.True(r.StepUntil(g => level.NrOfThrownBalls > thrown, 100));
+            r.StepUntil(g => !level.Alex.IsThrowing || TopModal(r) != null || level.IsExiting, 100);
         }
 
         static void HitFromBelow(GameRunner<ChangeOfColor_Game> r, LevelScene level, float x, Buttons colour, int progress)
         {
             WalkTo(r, level, x);
             for (int i = 0; i < 3 && level.ProgressionCounter < progress; i++)
-                Flick(r, colour, new Vector2(0, 1));
+            {
+                Flick(r, level, colour, new Vector2(0, 1));
+                r.StepUntil(g => level.ProgressionCounter >= progress, 60);
+            }
             Assert.Equal(progress, level.ProgressionCounter);
         }
 
-        [Fact]
-        public void SplashTitleAndNewProfileReachTheGalleryWithTheMentorsWelcome()
+        /// <summary>Reads the profile back from its save file.</summary>
+        static void Reload(GameRunner<ChangeOfColor_Game> r)
         {
-            using var r = StartToGallery(true);
-            Assert.True(Profile.LoggedIn);
-            Assert.Equal("New profile", Profile.Data.Name);
-            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0, 300));
-            Assert.IsType<TutorialMessageBox>(Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0));
+            string name = Profile.Data.Name;
+            Assert.True(r.Get(g => Profile.LoadProfile(name)));
         }
 
         [Fact]
-        public void ALevelIsClearedWithItsBeaconsAndGoalAndTheScoreIsSavedToTheProfile()
+        public void SplashTitleAndLoginCreateAProfileThenListCycleAndLoadTheSavedOnes()
         {
-            var r = StartToGallery(true);
+            using var r = StartToGallery();
+            Assert.True(Profile.LoggedIn);
+            Assert.Equal("New profile", Profile.Data.Name);
+            // The mentor welcomes a new profile.
+            Assert.True(r.StepUntil(g => TopModal(r) != null, 300));
+            Assert.IsType<TutorialMessageBox>(TopModal(r));
+            CloseDialogues(r);
+
+            // A second saved artist; the pause menu logs out to the title.
+            r.Do(g => Profile.CreateNewProfile("Second artist"));
+            Pause(r, 2);
+            r.Press(Buttons.A);
+            Assert.False(Profile.LoggedIn);
+            OpenLogin(r);
+            List<string> names = r.Get(g => { List<string> l = new List<string>(); Assert.True(Profile.GetSavedProfileNames(ref l)); return l; });
+            Assert.Equal(new[] { "New profile", "Second artist" }, names.OrderBy(n => n));
+
+            // Right, right (wraps to the first), left (wraps to the last): the second is loaded.
+            r.Press(Buttons.DPadRight);
+            r.Press(Buttons.DPadRight);
+            r.Press(Buttons.DPadLeft);
+            r.Press(Buttons.A);
+            Assert.True(Profile.LoggedIn);
+            Assert.Equal(names[1], Profile.Data.Name);
+            Assert.True(Entered<WorldScene>(r));
+        }
+
+        [Fact]
+        public void TheGalleryOpensAPaintingsPartAndKeepsLaterPaintingsShutInTheTrialAndUntilThePreviousIsCleared()
+        {
+            using var r = StartToGallery();
+            CloseDialogues(r);
+            // The second painting is not in the trial: the mentor says so.
+            r.Press(Buttons.DPadRight);
+            r.Step(10);
+            r.Press(Buttons.A);
+            CloseDialogues(r);
+            Assert.IsType<WorldScene>(Scene(r));
+            try
+            {
+                // Out of the trial it still waits for the first painting to be cleared.
+                r.Do(g => Guide.SetTrialMode(false));
+                r.Press(Buttons.A);
+                CloseDialogues(r);
+                Assert.IsType<WorldScene>(Scene(r));
+
+                // The first painting's second part; its parts all cleared, back in the gallery
+                // the second painting opens.
+                r.Press(Buttons.DPadLeft);
+                r.Step(10);
+                r.Press(Buttons.A);
+                r.Press(Buttons.DPadRight);
+                r.Press(Buttons.A);
+                EnterLevel<LevelScene>(r);
+                Assert.Equal(0, Profile.CurrentLevelIndex);
+                Assert.Equal(1, Profile.CurrentLevelPartIndex);
+                r.Do(g =>
+                {
+                    List<PaintingPartData> parts = Profile.GetPaintingData(0).PartData;
+                    for (int i = 0; i < parts.Count; i++)
+                    {
+                        PaintingPartData part = parts[i];
+                        part.Completion = 3;
+                        parts[i] = part;
+                    }
+                });
+                Pause(r, 1);
+                r.Press(Buttons.A);
+                Speed(r, 50);
+                Assert.True(Entered<WorldScene>(r));
+                r.Press(Buttons.DPadRight);
+                r.Step(10);
+                r.Press(Buttons.A);
+                r.Step(5);
+                r.Press(Buttons.A);
+                EnterLevel<LevelScene>(r);
+                Assert.Equal(1, Profile.CurrentLevelIndex);
+            }
+            finally
+            {
+                Guide.SetTrialMode(true);
+            }
+        }
+
+        [Fact]
+        public void ALevelRestartsReloadsAfterAFallAndIsClearedWithItsBeaconsAndGoalAndTheScoreIsSaved()
+        {
+            using var r = StartToGallery();
+            CloseDialogues(r);
             LevelScene level = EnterFirstLevel(r);
+
+            // Back restarts the level; falling out of it reloads it.
+            r.Press(Buttons.Back);
+            level = EnterLevel<LevelScene>(r, level);
+            r.Do(g => level.Alex.Body.Position = new Vector2(400, level.LowerBounds + 50));
+            level = EnterLevel<LevelScene>(r, level);
+
+            // Walk and jump.
             float y = level.Alex.Body.Position.Y;
             WalkTo(r, level, 250);
             Assert.InRange(level.Alex.Body.Position.Y, y - 2, y + 2);
@@ -117,63 +254,70 @@ namespace ChangeOfColor.Tests
             Assert.True(r.StepUntil(g => level.Alex.Body.Position.Y >= y - 1, 200));
 
             // A flick straight up from under each beacon, with its colour (a second one if the
-            // first glances off), then black on the goal.
+            // first glances off): each raises the music a layer. Then black on the goal.
             HitFromBelow(r, level, 250, Buttons.B, 1);
+            Assert.Equal(1, r.Game.DesiredMusicStage);
             HitFromBelow(r, level, 400, Buttons.X, 2);
             HitFromBelow(r, level, 550, Buttons.A, 3);
+            Assert.Equal(3, r.Game.DesiredMusicStage);
             Assert.NotNull(level.Goal.Body);
             WalkTo(r, level, 700);
-            for (int i = 0; i < 3 && !level.IsExiting && level.ModalNode.NrOfChildren == 0; i++)
-                Flick(r, Buttons.DPadUp, new Vector2(0, 1));
-            Assert.True(r.StepUntil(g => level.ModalNode.NrOfChildren > 0, 600));
-            Assert.Equal("LevelClearedModal", level.ModalNode.GetNodeObjectFromChildrenAtIndex(0).GetType().Name);
+            for (int i = 0; i < 3 && !level.IsExiting && TopModal(r) == null; i++)
+                Flick(r, level, Buttons.DPadUp, new Vector2(0, 1));
+            Assert.True(r.StepUntil(g => TopModal(r) != null, 600));
+            Assert.Equal("LevelClearedModal", TopModal(r).GetType().Name);
 
             // The cleared stats close to the gallery; the part's score is in the saved profile.
-            r.Step(100);
+            Speed(r, 50);
+            r.Step(20);
             r.Press(Buttons.A);
             Assert.True(Entered<WorldScene>(r));
             int completion = Profile.Data.Paintings[0].PartData[0].Completion;
             Assert.True(completion > 0);
-            r.Dispose();
-
-            r = StartToGallery(false);
-            Assert.Equal("New profile", Profile.Data.Name);
+            Reload(r);
             Assert.Equal(completion, Profile.Data.Paintings[0].PartData[0].Completion);
-            r.Dispose();
         }
 
         [Fact]
-        public void ThePauseMenuSavesTheMusicVolumeAndOpensTheCreditsAndTheTrialKeepsTheSecondPaintingShut()
+        public void ThePauseMenuSavesTheVolumesAndScreenScaleShowsTheControlsOpensTheCreditsAndExits()
         {
-            using var r = StartToGallery(true);
+            using var r = StartToGallery();
             CloseDialogues(r);
-            float volume = Profile.Data.MusicVolume;
-            r.Press(Buttons.Start);
-            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0, 100));
-            r.Step(30);
-            for (int i = 0; i < 4; i++)
-                r.Press(Buttons.DPadDown);
+            SaveData before = Profile.Data;
+            // Music, sound and screen scale down a step each; B closes and saves.
+            Pause(r, 4);
             r.Press(Buttons.DPadLeft);
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.DPadLeft);
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.DPadLeft);
+            Assert.Equal(before.ScreenScale - 0.01f, r.Game.ScreenPostProcess.Scale, 3);
             r.Press(Buttons.B);
-            Assert.True(Profile.Data.MusicVolume < volume);
-            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren == 0, 300));
+            Assert.True(r.StepUntil(g => TopModal(r) == null, 300));
+            Reload(r);
+            Assert.Equal(before.MusicVolume - 0.05f, Profile.Data.MusicVolume, 3);
+            Assert.Equal(before.SoundVolume - 0.05f, Profile.Data.SoundVolume, 3);
+            Assert.Equal(before.ScreenScale - 0.01f, Profile.Data.ScreenScale, 3);
 
-            // The second painting is not in the trial: the mentor says so.
-            r.Step(50);
-            r.Press(Buttons.DPadRight);
-            r.Step(30);
+            // The controls picture opens over the menu; Return to Game closes the menu.
+            Pause(r, 8);
             r.Press(Buttons.A);
-            Assert.True(r.StepUntil(g => Scene(r).ModalNode.NrOfChildren > 0, 100));
-            Assert.IsType<TutorialMessageBox>(Scene(r).ModalNode.GetNodeObjectFromChildrenAtIndex(0));
-            Assert.IsType<WorldScene>(Scene(r));
-            CloseDialogues(r);
+            Assert.IsType<ControlsModal>(TopModal(r));
+            r.Step(10);
+            r.Press(Buttons.A);
+            Assert.True(r.StepUntil(g => TopModal(r) is SettingsModal, 100));
+            for (int i = 0; i < 8; i++)
+                r.Press(Buttons.DPadUp);
+            r.Press(Buttons.A);
+            Assert.True(r.StepUntil(g => TopModal(r) == null, 300));
 
-            r.Press(Buttons.Start);
-            r.Step(30);
-            for (int i = 0; i < 7; i++)
-                r.Press(Buttons.DPadDown);
+            // Credits, then Exit game from their pause menu.
+            Pause(r, 7);
             r.Press(Buttons.A);
             Assert.True(Entered<Credits>(r));
+            Pause(r, 3);
+            r.Press(Buttons.A);
+            Assert.True(r.StepUntil(g => r.Exited, 10));
         }
 
         /// <summary>A ball of a colour let go just above an object, as the hand lets one go.</summary>
@@ -195,7 +339,8 @@ namespace ChangeOfColor.Tests
         [Fact]
         public void RedLightensBlueWeighsGreenPushesYellowPullsAndBlackBindsTwoObjects()
         {
-            using var r = StartToGallery(true);
+            using var r = StartToGallery();
+            CloseDialogues(r);
             LevelScene level = EnterFirstLevel(r);
             r.Do(g => { level.CreateObject("RECTANGLE"); level.CreateObject("RECTANGLE"); });
             BaseObject box = (BaseObject)level.LevelItemNode.GetNodeObjectFromChildrenAtIndex(level.LevelItemNode.NrOfChildren - 2);
@@ -228,19 +373,6 @@ namespace ChangeOfColor.Tests
             Assert.Single(level.MentalBinders);
             r.Press(Buttons.DPadDown);
             Assert.Empty(level.MentalBinders);
-        }
-
-        [Fact]
-        public void BackRestartsTheLevelAndFallingOutOfItReloadsIt()
-        {
-            using var r = StartToGallery(true);
-            LevelScene level = EnterFirstLevel(r);
-            r.Press(Buttons.Back);
-            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is LevelScene l && l != level && l.HasEntered, 3000));
-            level = (LevelScene)Scene(r);
-            Assert.True(r.StepUntil(g => level.Alex != null && level.Alex.Body.Enabled, 600));
-            r.Do(g => level.Alex.Body.Position = new Vector2(400, level.LowerBounds + 50));
-            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is LevelScene l && l != level && l.HasEntered, 3000));
         }
     }
 }
