@@ -64,9 +64,9 @@ namespace ChangeOfColor.Tests
             return r;
         }
 
-        static void CloseDialogues(GameRunner<ChangeOfColor_Game> r)
+        static void CloseDialogues(GameRunner<ChangeOfColor_Game> r, int wait = 100)
         {
-            Assert.True(r.StepUntil(g => TopModal(r) != null, 100));
+            Assert.True(r.StepUntil(g => TopModal(r) != null, wait));
             for (int i = 0; i < 200 && TopModal(r) != null; i++)
             {
                 r.Press(Buttons.A);
@@ -136,6 +136,20 @@ namespace ChangeOfColor.Tests
                 r.StepUntil(g => level.ProgressionCounter >= progress, 60);
             }
             Assert.Equal(progress, level.ProgressionCounter);
+        }
+
+        /// <summary>Sets Alex down under a point (the painted boxes on the floor block the way
+        /// there) and flicks straight up at it until it is hit.</summary>
+        static void HitFromUnder(GameRunner<ChangeOfColor_Game> r, LevelScene level, Vector2 target, Buttons colour, Func<bool> hit)
+        {
+            r.Do(g => level.Alex.Body.Position = new Vector2(target.X, level.Alex.Body.Position.Y - 60));
+            r.Step(60);
+            for (int i = 0; i < 3 && !hit(); i++)
+            {
+                Flick(r, level, colour, new Vector2(0, 1));
+                r.StepUntil(g => hit(), 100);
+            }
+            Assert.True(hit());
         }
 
         /// <summary>Reads the profile back from its save file.</summary>
@@ -230,6 +244,61 @@ namespace ChangeOfColor.Tests
             {
                 Guide.SetTrialMode(true);
             }
+        }
+
+        [Fact]
+        public void TheTutorialBenchLeadsThroughEveryLessonToTheGoalAndMarksTheTutorialFinished()
+        {
+            using var r = StartToGallery();
+            CloseDialogues(r);
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.A);
+            TutorialScene tutorial = EnterLevel<TutorialScene>(r);
+            CloseDialogues(r);
+
+            // Move left, right and jump.
+            r.Do(g => VirtualPad.SetThumbSticks(new Vector2(-1, 0), Vector2.Zero));
+            r.Step(30);
+            r.Do(g => VirtualPad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero));
+            r.Step(30);
+            r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
+            r.Press(Buttons.LeftShoulder);
+            CloseDialogues(r);
+
+            // Ten flicks, then five of each colour.
+            for (int i = 0; i < 10; i++)
+                Flick(r, tutorial, Buttons.B, new Vector2(0, 1));
+            CloseDialogues(r);
+            foreach (Buttons colour in new[] { Buttons.B, Buttons.X, Buttons.Y, Buttons.A })
+                for (int i = 0; i < 5; i++)
+                    Flick(r, tutorial, colour, new Vector2(i - 2, 1));
+            CloseDialogues(r);
+
+            // Three binds at once: the left and the right wall in turn (a bind wants two objects).
+            for (int i = 0; i < 12 && tutorial.MentalBinders.Count < 3; i++)
+            {
+                Flick(r, tutorial, Buttons.DPadUp, new Vector2(i % 2 == 0 ? -1 : 1, 1));
+                r.StepUntil(g => tutorial.BallNode.NrOfChildren == 0, 100);
+            }
+            CloseDialogues(r);
+
+            // The three beacons with their colours, then black on the goal.
+            r.Do(g => tutorial.RemoveMentalBinders());
+            HitFromUnder(r, tutorial, new Vector2(100, 400), Buttons.B, () => tutorial.ProgressionCounter == 1);
+            HitFromUnder(r, tutorial, new Vector2(400, 300), Buttons.X, () => tutorial.ProgressionCounter == 2);
+            HitFromUnder(r, tutorial, new Vector2(700, 400), Buttons.A, () => tutorial.ProgressionCounter == 3);
+            CloseDialogues(r, 400);
+            HitFromUnder(r, tutorial, tutorial.Goal.Body.Position, Buttons.DPadUp, () => !tutorial.Physics.Enabled);
+            CloseDialogues(r, 400);
+            // The cleared stats, then the gallery.
+            Assert.True(r.StepUntil(g => TopModal(r) != null, 400));
+            Assert.Equal("LevelClearedModal", TopModal(r).GetType().Name);
+            Speed(r, 50);
+            CloseDialogues(r);
+            Assert.True(Entered<WorldScene>(r));
+            Assert.True(Profile.Data.TutorialFinished);
+            Reload(r);
+            Assert.True(Profile.Data.TutorialFinished);
         }
 
         [Fact]
