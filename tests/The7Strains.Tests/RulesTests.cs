@@ -86,6 +86,8 @@ namespace The7Strains.Tests
             using var r = Helpers.Start();
             GameOptions options = new GameOptions();
             options.RockCapacityOption = 0;              // one rock
+            options.MountainsOption = 0;                 // nothing on the board to stop the throw
+            options.TreesOption = 0;
             GameScreen game = r.Play(options, PlayerIndex.One);
             PlayerGameAsset p = Helpers.Field<PlayerManager>(game, "playerManager").Players.Single();
             RockGameAsset[] rocks = Helpers.Field<TerrainManager>(game, "terrainManager").Rocks.Take(2).ToArray();
@@ -97,7 +99,8 @@ namespace The7Strains.Tests
             Assert.Same(rocks[0], Assert.Single(p.Rocks));
             Assert.False(rocks[1].IsHidden);
 
-            Assert.True(r.StepUntil(g => Helpers.Strains(game).Any(s => s.StrainState == StrainState.Alive), 400));
+            // The thrower is held out of reach: an infected thrower only frightens strains.
+            Assert.True(r.StepUntil(g => { p.IsVulnerable = false; return Helpers.Strains(game).Any(s => s.StrainState == StrainState.Alive); }, 400));
             StrainGameAsset strain = Helpers.Strains(game).First(s => s.StrainState == StrainState.Alive);
             r.Do(g =>
             {
@@ -105,7 +108,7 @@ namespace The7Strains.Tests
                 strain.Position = p.Position + new Vector2(50, -3);
                 VirtualPad.SetTriggers(1, 0);
             });
-            Assert.True(r.StepUntil(g => strain.StrainState != StrainState.Alive, 30));
+            Assert.True(r.StepUntil(g => { p.IsVulnerable = false; return strain.StrainState != StrainState.Alive; }, 30));
             r.Do(g => VirtualPad.SetTriggers(0, 0));
             Assert.Equal(StrainState.Dieing, strain.StrainState);
             Assert.Equal(strain.PointsForKill, p.StatsScore);
