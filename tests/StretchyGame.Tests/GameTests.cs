@@ -136,10 +136,11 @@ namespace StretchyGame.Tests
                 float centre = g.Camera.WorldTarget.X * F<float>(c, "paralax");
                 return circles[0].X < centre - 640 && circles[28].X > centre + 640;
             });
-            Shift(r, new Vector2(3000, 0));
+            // Further than any row of circles reaches (28 gaps of at most 180, at the slowest parallax).
+            Shift(r, new Vector2(13000, 0));
             r.Step();
             Assert.False(Covered(r.Game));
-            Assert.True(r.StepUntil(Covered, 60));
+            Assert.True(r.StepUntil(Covered, 200));
             Assert.Equal(new Vector2(hero.Position.X, 0), r.Game.Camera.WorldTarget);
             Assert.True(F<Vector2[]>(clouds[2], "circlePositions")[0].X > before[0].X);
         }
