@@ -127,14 +127,21 @@ namespace ChangeOfColor.Tests
             r.StepUntil(g => !level.Alex.IsThrowing || TopModal(r) != null || level.IsExiting, 100);
         }
 
+        /// <summary>Flicks straight up, up to three times (one may glance off), until hit.</summary>
+        static void FlickUpUntil(GameRunner<ChangeOfColor_Game> r, LevelScene level, Buttons colour, Func<bool> hit)
+        {
+            for (int i = 0; i < 3 && !hit(); i++)
+            {
+                Flick(r, level, colour, new Vector2(0, 1));
+                r.StepUntil(g => hit(), 100);
+            }
+            Assert.True(hit());
+        }
+
         static void HitFromBelow(GameRunner<ChangeOfColor_Game> r, LevelScene level, float x, Buttons colour, int progress)
         {
             WalkTo(r, level, x);
-            for (int i = 0; i < 3 && level.ProgressionCounter < progress; i++)
-            {
-                Flick(r, level, colour, new Vector2(0, 1));
-                r.StepUntil(g => level.ProgressionCounter >= progress, 60);
-            }
+            FlickUpUntil(r, level, colour, () => level.ProgressionCounter >= progress);
             Assert.Equal(progress, level.ProgressionCounter);
         }
 
@@ -144,12 +151,7 @@ namespace ChangeOfColor.Tests
         {
             r.Do(g => level.Alex.Body.Position = new Vector2(target.X, level.Alex.Body.Position.Y - 60));
             r.Step(60);
-            for (int i = 0; i < 3 && !hit(); i++)
-            {
-                Flick(r, level, colour, new Vector2(0, 1));
-                r.StepUntil(g => hit(), 100);
-            }
-            Assert.True(hit());
+            FlickUpUntil(r, level, colour, hit);
         }
 
         /// <summary>Reads the profile back from its save file.</summary>

@@ -28,12 +28,16 @@ namespace The7Strains.Tests
             TerrainManager terrain = Helpers.Field<TerrainManager>(game, "terrainManager");
             DeadZone[] blocks = Helpers.Field<List<MountainGameAsset>>(terrain, "mountains").Select(m => m.DeadZone)
                 .Concat(Helpers.Field<List<TreeGameAsset>>(terrain, "trees").Select(t => t.DeadZone)).ToArray();
+            bool Clear(Vector2 at)
+            {
+                Vector2 path = at - new Vector2(50, 0);   // the middle of the walk and the throw
+                return blocks.All(z => Vector2.Distance(z.Origin, path) > z.Radius + 60) &&
+                       terrain.Rocks.All(k => Vector2.Distance(k.PhysicalObject.Body.Position, path) > 80) &&
+                       Helpers.Strains(game).All(x => Vector2.Distance(x.Position, at) > 100);
+            }
             r.Do(g => p.Position = Enumerable.Range(0, board.Width / 20).SelectMany(x => Enumerable.Range(0, board.Height / 20)
                     .Select(y => new Vector2(x * 20, y * 20)))
-                .First(at => at.X > 150 && at.Y > 100 && at.X < board.Width - 100 && at.Y < board.Height - 100 &&
-                             blocks.All(z => Vector2.Distance(z.Origin, at - new Vector2(50, 0)) > z.Radius + 60) &&
-                             terrain.Rocks.All(k => Vector2.Distance(k.PhysicalObject.Body.Position, at - new Vector2(50, 0)) > 80) &&
-                             Helpers.Strains(game).All(x => Vector2.Distance(x.Position, at) > 100)));
+                .First(at => at.X > 150 && at.Y > 100 && at.X < board.Width - 100 && at.Y < board.Height - 100 && Clear(at)));
             Vector2 start = p.Position;
             r.Do(g => VirtualPad.SetThumbSticks(new Vector2(-1, 0), Vector2.Zero));
             r.Step(20);
