@@ -71,8 +71,10 @@ namespace Rebound
         protected override void Update(GameTime gameTime)
         {
             input.Update();
+            // StateManager ends a load on any event, so pad events are not handed on while loading.
             foreach (Event ev in input.Events)
-                stateManager.NextState(ev);
+                if (stateManager.State != State.LOAD_STAGE && stateManager.State != State.LOAD_TRAINING_STAGE)
+                    stateManager.NextState(ev);
 
             switch (stateManager.State)
             {

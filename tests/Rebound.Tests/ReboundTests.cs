@@ -133,6 +133,27 @@ namespace Rebound.Tests
         }
 
         [Fact]
+        public void AnotherButtonWithAStillLoadsTheStageAndItsFighters()
+        {
+            using GameRunner<Main> r = Start();
+            Choose(r, 1);
+            Press(r, Buttons.A | Buttons.DPadDown);
+            Assert.True(r.StepUntil(g => g.stateManager.State == State.FIGHTING, 10));
+            Assert.Equal(2, r.Get(g => g.ragdolls.Length));
+            Press(r, Buttons.Start, Buttons.DPadDown, Buttons.A);
+            Assert.Equal(State.MAIN_MENU, StateOf(r));
+
+            Choose(r, 0);
+            Press(r, Buttons.A | Buttons.B);
+            Assert.True(r.StepUntil(g => g.stateManager.State == State.TRAINING_MESSAGES, 10));
+            Assert.Equal(-1, r.Get(g => g.scenarioManager.ScenarioIndex));
+            while (StateOf(r) == State.TRAINING_MESSAGES)
+                Press(r, Buttons.A);
+            Assert.Equal(State.TRAINING, StateOf(r));
+            Assert.Equal(1, r.Get(g => g.ragdolls.Length));
+        }
+
+        [Fact]
         public void FullGameFightsOnEveryStage()
         {
             Guide.SetTrialMode(false);
