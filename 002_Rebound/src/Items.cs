@@ -242,7 +242,18 @@ namespace Rebound
 						ragdoll.Update();
 						// The avatar model copies every ragdoll joint and the position after the
 						// physics step, so it is drawn where the ragdoll is.
-						Main.Pose(avatar, ragdoll);
+						avatar.BodyRotation = ragdoll.BodyRotation;
+			            avatar.HeadRotation = ragdoll.HeadRotation;
+			            avatar.LeftUpperArmRotation = ragdoll.LeftUpperArmRotation;
+			            avatar.LeftArmRotation = ragdoll.LeftArmRotation;
+			            avatar.RightUpperArmRotation = ragdoll.RightUpperArmRotation;
+			            avatar.RightArmRotation = ragdoll.RightArmRotation;
+			            avatar.LeftThighRotation = ragdoll.LeftThighRotation;
+			            avatar.RightThighRotation = ragdoll.RightThighRotation;
+			            avatar.LeftCalfRotation = ragdoll.LeftCalfRotation;
+			            avatar.RightCalfRotation = ragdoll.RightCalfRotation;
+			            avatar.Position = ragdoll.Position;
+			            avatar.Update();
                         break;
 
                     default:

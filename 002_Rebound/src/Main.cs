@@ -220,9 +220,9 @@ namespace Rebound
         }
 
         /// <summary>
-        /// Copies the ragdoll's joints and place to its figure (the fighters' and Items' agent's).
+        /// Copies the ragdoll's joints and place to its figure, as Items does for the agent.
         /// </summary>
-        internal static void Pose(AvatarDoll avatar, Ragdoll ragdoll)
+        private static void Pose(AvatarDoll avatar, Ragdoll ragdoll)
         {
             avatar.BodyRotation = ragdoll.BodyRotation;
             avatar.HeadRotation = ragdoll.HeadRotation;
