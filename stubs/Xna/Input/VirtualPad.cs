@@ -136,8 +136,8 @@ namespace Microsoft.Xna.Framework.Input
                 case 0x4000005A: return Buttons.DPadDown;       // for menus that take both it and
                 case 0x4000005C: return Buttons.DPadLeft;       // the stick
                 case 0x4000005E: return Buttons.DPadRight;
-                case '\r': return Buttons.Start;
-                case '\b': return Buttons.Back;
+                case 'n': return Buttons.Start;                 // keys that no part's keyboard code
+                case '\b': return Buttons.Back;                 // reads (010's PC keys are never bound)
                 case 'z': return Buttons.A;
                 case 'x': return Buttons.B;
                 case 'c': return Buttons.X;
