@@ -50,7 +50,7 @@ namespace The7Strains
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             spriteBatch.Draw(howToPlayScreen, Vector2.Zero, new Color(Color.White, TransitionAlpha));
             spriteBatch.End();
 

@@ -54,7 +54,7 @@ namespace The7Strains
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             spriteBatch.Draw(gameControls, Vector2.Zero, new Color(Color.White, TransitionAlpha));
 

@@ -60,7 +60,7 @@ namespace The7Strains
                 ScreenManager.GraphicsDevice.Clear(Color.Black);
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             spriteBatch.Draw(farseerPhysicsTexture,
                              new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height / 2),

@@ -144,7 +144,7 @@ namespace The7Strains
                 Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // Draw the text.
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 spriteBatch.DrawString(font, message, textPosition, color);
                 spriteBatch.End();
             }

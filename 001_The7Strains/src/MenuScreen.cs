@@ -192,7 +192,7 @@ namespace The7Strains
             // above it and 55 px to the left.
             Vector2 position = new Vector2(viewport.Width / 2f, viewport.Height / 2f - 75);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             //draw 7strains logo
             spriteBatch.Draw(logo, new Vector2(position.X - 55, position.Y - 81), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(logo.Width / 2f, logo.Height / 2f), 1f, SpriteEffects.None, 0f);
 

@@ -130,7 +130,7 @@ namespace The7Strains
                 fadeColor.A = 0;
             }
             
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             spriteBatch.Draw(the7strainsLogo, new Vector2(viewport.Width / 2, viewport.Height / 2),
                     null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(the7strainsLogo.Width / 2, the7strainsLogo.Height / 2), 

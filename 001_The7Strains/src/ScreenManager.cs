@@ -170,7 +170,7 @@ namespace The7Strains
         public void FadeBackBufferToBlack(int alpha)
         {
             Viewport viewport = GraphicsDevice.Viewport;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             spriteBatch.Draw(
                 blankTexture,
                 new Rectangle(0, 0, viewport.Width, viewport.Height),

@@ -94,8 +94,8 @@ namespace The7Strains
         public override void HandleInput(InputState input)
         {
             PlayerIndex playerIndex;
-            // Y cycles a single bulk level and copies it onto all seven strains that the trial
-            // leaves unlocked.
+            // Y cycles a single bulk level and copies it onto all seven strains; in the trial the
+            // locked strains two, three and five are then set back to None.
             if (input.IsNewButtonPress(Buttons.Y, ControllingPlayer, out playerIndex))
             {
                 ScreenManager.AudioManager.PlaySound("MenuSelect");

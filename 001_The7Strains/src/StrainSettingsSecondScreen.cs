@@ -124,7 +124,7 @@ namespace The7Strains
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
             spriteBatch.Draw(instructions, new Vector2(ScreenManager.Game.GraphicsDevice.Viewport.Width / 2, ScreenManager.TitleSafe.Bottom - instructions.Height / 2),
                 null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(instructions.Width / 2, instructions.Height / 2), 1f, SpriteEffects.None, 0f);

@@ -1,6 +1,7 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -30,6 +31,30 @@ namespace The7Strains.Tests
             Assert.True(Helpers.Field<bool>(audio, "ambientSoundsPlaying"));
             r.Press(Buttons.A);
             Assert.Equal(PlayerIndex.One, r.WaitFor<MainMenuScreen>().ControllingPlayer);
+        }
+
+        [Fact]
+        public void TheTitlesPressStartIsBlendedByItsAlpha()
+        {
+            using var r = Helpers.Start();
+            PressStartScreen title = r.WaitFor<PressStartScreen>(900);
+            Assert.True(r.StepUntil(g => Helpers.Field<Color>(title, "fadeColor").A >= 100, 60));
+
+            // The title drawn alone over black, read back from below the logo: the text's
+            // blue (139) scaled by its alpha, as XNA 3.1 blended it.
+            int alpha = 0, blue = 0;
+            r.Do(g =>
+            {
+                alpha = Helpers.Field<Color>(title, "fadeColor").A;
+                g.GraphicsDevice.Clear(Color.Black);
+                title.Draw(new GameTime());
+                Viewport viewport = g.GraphicsDevice.Viewport;
+                Rectangle below = new Rectangle(0, viewport.Height * 3 / 4, viewport.Width, viewport.Height / 4);
+                Color[] pixels = new Color[below.Width * below.Height];
+                g.GraphicsDevice.GetBackBufferData(below, pixels, 0, pixels.Length);
+                blue = pixels.Max(p => p.B);
+            });
+            Assert.InRange(blue, 139 * alpha / 255 - 8, 139 * alpha / 255 + 8);
         }
 
         [Fact]

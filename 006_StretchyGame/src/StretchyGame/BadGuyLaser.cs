@@ -256,7 +256,7 @@ namespace StretchyGame
             bool drawHitPoint = BeamHitTarget;
             if (drawHitPoint)
             {
-                sb.Begin();
+                sb.Begin(SpriteBlendMode.AlphaBlend);
                 DrawSparkle(camera, sb, sparkle,
                     LastPointOnTarget, this.sparkleness.Value);
                 sb.End();

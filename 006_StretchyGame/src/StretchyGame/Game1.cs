@@ -533,7 +533,7 @@ namespace StretchyGame
 
             // Overlay.EndFrame calls DrawString, so the batch must already be begun around these
             // calls.
-            sb.Begin();
+            sb.Begin(SpriteBlendMode.AlphaBlend);
             overlay.BeginFrame();
             if (drawPhysicsOverlay)
                 physicsOverlay.FillOverlay(physics);

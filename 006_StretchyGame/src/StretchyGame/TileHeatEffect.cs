@@ -24,7 +24,7 @@ namespace StretchyGame
 			if (AABB.Intersect(ref clip, ref clipAround, out AABB drawArea))
 			{
 				// Opens its own batch, so the caller must not have one open.
-				sb.Begin();
+				sb.Begin(SpriteBlendMode.AlphaBlend);
 				WorldSprite.DrawWorldClipped(sb, mipCircle, camera, AABB.CreateBySize(radiateFrom, radius * textureSize * 2), drawArea, color);
 				sb.End();
 			}
