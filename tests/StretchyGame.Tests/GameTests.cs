@@ -160,15 +160,20 @@ namespace StretchyGame.Tests
             Assert.True(r.StepUntil(g => Texts(g).Contains("Click to continue..."), 70));
             Assert.True(r.StepUntil(g => MediaPlayer.State == MediaState.Stopped, 5));
 
-            // The hero's bodies go after ten seconds; a rebase after that leaves him be.
+            // The hero's bodies go after ten seconds; a rebase after that leaves him be, and B
+            // brings no cannon until the next run.
             r.Do(g => Set(g, "gameOverTimer", 10.5f));
             r.Step();
             Assert.Null(Hero(r.Game));
             Key(r, "r");
+            Key(r, "b");
+            Assert.Null(BadGuy(r.Game));
 
             Click(r, r.Game.Camera.WorldTarget);
             Assert.False(F<bool>(r.Game, "gameOver"));
             Assert.NotNull(Hero(r.Game));
+            Key(r, "b");
+            Assert.NotNull(BadGuy(r.Game));
             Assert.NotNull(Game1.throwSound);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
         }

@@ -415,7 +415,7 @@ namespace StretchyGame
             // drops any existing enemy.
             if (badGuy == null && continuousWorld.PreventAI)
                 allowBadGuy = true;
-            if (badGuy == null && allowBadGuy && ((!continuousWorld.PreventAI) || (Input.KeyWentDown(Keys.B))))
+            if (badGuy == null && allowBadGuy && hero != null && ((!continuousWorld.PreventAI) || (Input.KeyWentDown(Keys.B))))
                 badGuy = new BadGuy(continuousWorld, hero, explodingBlocks, Content);
             if (badGuy != null && !allowBadGuy)
                 badGuy = null;
