@@ -59,15 +59,15 @@ namespace ChristmasCombo.Tests
         Tinsel HeldTinsel => Field<Tinsel>(m_tree, "m_heldTinsel");
         Vector2 Cursor => Field<RenderSprite>(m_tree, "m_cursor").Position;
 
-        void Start()
+        void Start(Func<Game1> create = null)
         {
-            m_runner = new GameRunner<Game1>(() => new Game1());
+            m_runner = new GameRunner<Game1>(create ?? (() => new Game1()));
         }
 
         /// <summary>From the title to the decorator with its box open.</summary>
-        void StartDecorating()
+        void StartDecorating(Func<Game1> create = null)
         {
-            Start();
+            Start(create);
             m_runner.Press(Buttons.A);
             Assert.True(m_runner.StepUntil(g => Game1.PeekScreen() is TreeDecoratorScreen s && s.GetBox().IsFullyShown(), 600));
             m_tree = (TreeDecoratorScreen)Game1.PeekScreen();
@@ -258,6 +258,27 @@ namespace ChristmasCombo.Tests
                 m_runner.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
             }
             Assert.True(chimed);
+        }
+
+        [Fact]
+        public void Decorator_OnA4By3ScreenTheTreeIsCentredAndTheCursorStaysOnScreen()
+        {
+            // The back buffer Game1 takes where the display is not wide: 1280 units across show
+            // y = -96 to 864.
+            StartDecorating(() =>
+            {
+                Game1 game = new Game1();
+                GraphicsDeviceManager graphics = Field<GraphicsDeviceManager>(game, "graphics");
+                graphics.PreferredBackBufferWidth = 1024;
+                graphics.PreferredBackBufferHeight = 768;
+                return game;
+            });
+            Assert.Equal(new Vector2(512, 384), SceneRenderer.ToScreen(Field<RenderSprite>(m_tree, "m_tree").Position));
+
+            m_runner.Do(g => VirtualPad.SetThumbSticks(new Vector2(0, -1), Vector2.Zero));
+            m_runner.Step(90);
+            m_runner.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
+            Assert.InRange(SceneRenderer.ToScreen(Cursor + new Vector2(0, 40)).Y, 600, 768);
         }
 
         [Fact]

@@ -61,11 +61,12 @@ namespace Renderer
         }
 
         /// <summary>
-        /// The size of the projection space.
+        /// The screen's size as the screens lay out in it: 1280x720 on 16:9; on 4:3 the
+        /// projection shows y = -96 to 864, and 1280x768 puts half of it at the screen's middle.
         /// </summary>
         public static Vector2 GetScreenDim()
         {
-            return new Vector2(s_projectionRect.Width, s_projectionRect.Height);
+            return new Vector2(s_projectionRect.Width, s_projectionRect.Height + 2 * s_projectionRect.Y);
         }
 
         /// <summary>
