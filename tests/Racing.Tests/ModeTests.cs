@@ -60,10 +60,15 @@ namespace RacingTests
             t.Press(Buttons.A);
             Assert.True(t.WaitFor("Player2StartWindow"));
 
-            // Start on the first player's pad is not the second player joining.
+            // Start on the first player's pad is not the second player joining; B goes back.
             t.Press(Buttons.Start);
             t.Step(5);
             Assert.True(CRacingRunner.IsOpen("Player2StartWindow"));
+            t.Press(Buttons.B);
+            Assert.False(CRacingRunner.IsOpen("Player2StartWindow"));
+            Assert.True(CRacingRunner.IsOpen("GameModeMenu"));
+            t.Press(Buttons.A);
+            Assert.True(t.WaitFor("Player2StartWindow"));
 
             // There is one pad here: the second player's Start and B are handed to the windows.
             t.R.Do(g =>
