@@ -98,6 +98,7 @@ namespace RacingTests
             Assert.Equal(1, scene.GetSecondCameraId());
             Assert.Equal(scene.GetRenderTargetHeight() / 2 + 2, scene.GetSecondCamera().GetViewport().Y);
             Assert.NotNull(CWindowManager.GetChildWindow("SplitScreenRaceWindow", "Lap2"));
+            Assert.NotNull(CRacingRunner.Field(CWindowManager.GetChildWindow("SplitScreenRaceWindow", "Minimap"), "mBackgroundSprite"));
 
             // The first player drives.
             Assert.True(t.StepUntil(() => split.GetState() == CRace.EState.RUNNING, 200));

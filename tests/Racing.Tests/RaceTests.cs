@@ -64,7 +64,8 @@ namespace RacingTests
             Assert.True(car.GetLinearVelocity() < speed - 3);
 
             // Full throttle without steering: the walls keep the car by the road (the oval's
-            // outer walls stand 18 m out from its centre line), and its mark stays on the minimap.
+            // outer walls stand 18 m out from its centre line), and its mark stays on the minimap,
+            // whose panel shows from the first race on.
             t.R.Do(g => VirtualPad.SetTriggers(0, 1));
             for (int i = 0; i < 12; i++)
             {
@@ -78,6 +79,7 @@ namespace RacingTests
             TVector3 mark = ((CSprite)CRacingRunner.Field(CRacingRunner.Human(race), "mMinimapIcon")).GetPosition();
             Assert.InRange(mark.mX, minimap.GetX(), minimap.GetX() + minimap.GetWidth());
             Assert.InRange(mark.mY, minimap.GetY(), minimap.GetY() + minimap.GetHeight());
+            Assert.NotNull(CRacingRunner.Field(minimap, "mBackgroundSprite"));
 
             // Start pauses: the race stands still until Continue.
             t.Press(Buttons.Start);
