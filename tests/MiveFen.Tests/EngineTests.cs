@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MiveFen;
 using MiveFen.GameObjects;
+using MiveFen.Graphics;
 using MiveFen_Physics2D;
 using Xunit;
 
@@ -114,6 +115,21 @@ namespace MiveFen.Tests
             Assert.Equal(1, input.GetStateOfControll(1, FloatStates.RightTrigger), 2);
             r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
             r.Do(g => VirtualPad.SetTriggers(0, 0));
+        }
+
+        [Fact]
+        public void ASpriteSetToTopLeftAfterItsFirstAnimationCentredItDrawsFromItsCorner()
+        {
+            // As 007's controls picture and backgrounds: the animation aligns the sprite at its
+            // middle (the default), then the alignment is set to top-left before the updates.
+            var sprite = new MiveFen_Sprite(0, 0, 800, 600);
+            sprite.AddAnimation("BASE", new Animation { FrameWidth = 800, FrameHeight = 600, NrFrames = 1 });
+            sprite.ChangeAnimation("BASE");
+            Assert.Equal(new Vector2(400, 300), sprite.Origin);
+
+            sprite.Alignment = OriginStates.TopLeft;
+            sprite.Update(new GameTime());
+            Assert.Equal(Vector2.Zero, sprite.Origin);
         }
 
         [Fact]

@@ -687,7 +687,8 @@ namespace MiveFen.Graphics
             switch( alignment)
             {
                 case OriginStates.TOP_LEFT:
-                    //nothing, align at topleft (default)           
+                    //align at topleft (default)
+                    m_origin = new Vector2(0, 0);
                     break;
 
                 case OriginStates.TOP_MIDDLE:
