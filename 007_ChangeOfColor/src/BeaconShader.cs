@@ -50,7 +50,7 @@ namespace ChangeOfColor
             // with the beacon applied.
             ManagerManager.GameManager.GraphicsDevice.ResolveBackBuffer(m_resolveTexture);
 
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Deferred, SaveStateMode.None); //Standard 2DDraw
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Immediate, SaveStateMode.None); //Standard 2DDraw
 
             Effect.Parameters["Position"].SetValue(m_position);
             Effect.Parameters["Radius"].SetValue(m_radius);

@@ -60,7 +60,10 @@ namespace ContentStub
 
 		static void WriteEffect(string path, string[] fields)
 		{
-			var parameters = Bare(fields).Select(ParseParameter).ToList();
+			// "untinted": the pixel shader leaves out the vertex colour (for an effect whose real
+			// shader uses that colour only in part of what it draws).
+			var untinted = fields.Contains("untinted");
+			var parameters = Bare(fields).Where(f => f != "untinted").Select(ParseParameter).ToList();
 			var techniques = fields.Where(f => f.StartsWith("technique=")).Select(f => f.Substring(10).Split('/')).ToList();
 			if (techniques.Count == 0)
 				techniques.Add(new[] { "Technique1", "Pass1" });
@@ -99,7 +102,7 @@ namespace ContentStub
 				w.Write(matrices.Count == 0 ? 1 : 2);
 				// Each effect's shaders end in its own name: MonoGame keeps one GL program for equal
 				// shader code, and a second effect would find it linked without its own attributes.
-				WriteShader(w, false, PixelShader + "// " + path + "\n");
+				WriteShader(w, false, PixelShader(untinted) + "// " + path + "\n");
 				w.Write((byte)1);	// samplers
 				w.Write((byte)0);	// 2D
 				w.Write((byte)0);	// texture slot
@@ -197,7 +200,9 @@ namespace ContentStub
 			w.Write(bytes);
 		}
 
-		const string PixelShader = @"#ifdef GL_ES
+		static string PixelShader(bool untinted)
+		{
+			return @"#ifdef GL_ES
 precision mediump float;
 precision mediump int;
 #endif
@@ -206,9 +211,10 @@ varying vec4 vFrontColor;
 varying vec4 vTexCoord0;
 void main()
 {
-	gl_FragColor = texture2D(ps_s0, vTexCoord0.xy) * vFrontColor;
+	gl_FragColor = texture2D(ps_s0, vTexCoord0.xy)" + (untinted ? "" : " * vFrontColor") + @";
 }
 ";
+		}
 
 		static string VertexShader(int matrices)
 		{

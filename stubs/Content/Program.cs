@@ -20,13 +20,15 @@
 //   Music/Theme         Song        [ms]              Theme.xnb plus a silent Theme.ogg
 //   Effects/Glow        Effect      Amount:float Offset:float2 Tint:float4 World:float4x4
 //                                   Bones:float4x4[58] Lit:bool Count:int Map:texture
-//                                   [technique=Name[/Pass1,Pass2]]...
+//                                   [technique=Name[/Pass1,Pass2]]... [untinted]
 //                       parameter types: float, float2..4, floatRxC (float4x4 = matrix), bool, int,
 //                       texture (= texture2d), texturecube, texture3d; "[n]" makes an array. The
-//                       pixel shader draws the sampled texture times the vertex colour; a vertex
-//                       shader that multiplies the position by the listed float4x4 parameters, in
-//                       list order, is added only when some are listed (so an effect without one
-//                       keeps SpriteBatch's vertex shader, as a pixel-shader effect does).
+//                       pixel shader draws the sampled texture times the vertex colour (without
+//                       it when "untinted" is given, for a placeholder whose real shader tints only
+//                       part of what it draws); a vertex shader that multiplies the position by
+//                       the listed float4x4 parameters, in list order, is added only when some
+//                       are listed (so an effect without one keeps SpriteBatch's vertex shader,
+//                       as a pixel-shader effect does).
 //                       Without technique=, one technique "Technique1" with one pass "Pass1".
 //   Models/Crate        Model       [meshes=A,B]      a unit box: one mesh ("Box", or one box per name
 //                                                     given), one BasicEffect part each

@@ -26,6 +26,20 @@ namespace ChangeOfColor.Tests
             return modals.NrOfChildren == 0 ? null : modals.GetNodeObjectFromChildrenAtIndex(modals.NrOfChildren - 1);
         }
 
+        /// <summary>The share of the screen's pixels, drawn once, that are not dark.</summary>
+        static double LitShare(GameRunner<ChangeOfColor_Game> r)
+        {
+            double share = 0;
+            r.Do(g =>
+            {
+                typeof(Game).GetMethod("Draw", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(g, new object[] { new GameTime() });
+                Color[] pixels = new Color[g.GraphicsDevice.PresentationParameters.BackBufferWidth * g.GraphicsDevice.PresentationParameters.BackBufferHeight];
+                g.GraphicsDevice.GetBackBufferData(pixels);
+                share = pixels.Count(p => p.R + p.G + p.B > 300) / (double)pixels.Length;
+            });
+            return share;
+        }
+
         static bool Entered<T>(GameRunner<ChangeOfColor_Game> r, int frames = 3000) where T : BaseScene
         {
             return r.StepUntil(g => g.SceneHandler.CurrentScene is T && ((T)g.SceneHandler.CurrentScene).HasEntered, frames);
@@ -332,6 +346,8 @@ namespace ChangeOfColor.Tests
             HitFromBelow(r, level, 550, Buttons.A, 3);
             Assert.Equal(3, r.Game.DesiredMusicStage);
             Assert.NotNull(level.Goal.Body);
+            // The beacons' and the goal's shaders redraw the room without darkening it.
+            Assert.InRange(LitShare(r), 0.2, 1);
             WalkTo(r, level, 700);
             for (int i = 0; i < 3 && !level.IsExiting && TopModal(r) == null; i++)
                 Flick(r, level, Buttons.DPadUp, new Vector2(0, 1));
