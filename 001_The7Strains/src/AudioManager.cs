@@ -32,6 +32,7 @@ namespace The7Strains
         private int ambientTimer;
         private Cue ambientCue;
         private float ambientTrackVolume;
+        private float ambientDefaultVolume;
         private bool autoPlaying;
         private AutoPlayStep autoPlayStep;
         private bool autoPlaySwitchingOff;
@@ -53,6 +54,7 @@ namespace The7Strains
             // Both banks take the engine, so it must be created first. These are plain file paths,
             // not content manager asset names.
             audioEngine = new AudioEngine("Content/Audio/7strainsAudio.xgs");
+            ambientDefaultVolume = audioEngine.GetGlobalVariable("AmbientTrackVolume");
             waveBank = new WaveBank(audioEngine, "Content/Audio/WaveBank.xwb");
             soundBank = new SoundBank(audioEngine, "Content/Audio/SoundBank.xsb");
         }
@@ -263,6 +265,8 @@ namespace The7Strains
             // The guard keeps a second call from starting a second wind cue.
             if (!ambientSoundsPlaying)
             {
+                ambientTrackVolume = ambientDefaultVolume;
+                audioEngine.SetGlobalVariable("AmbientTrackVolume", ambientTrackVolume);
                 ambientCue = soundBank.GetCue("AmbientWind");
                 ambientCue.Play();
                 ambientSoundsPlaying = true;
