@@ -39,10 +39,11 @@ namespace The7Strains
                 float dist = 0;
                 float maxDist = 0;
 
+                origin = Vector2.Zero;
+
                 foreach (Vector2 position in Positions)
                 {
-                    // origin is added to without being reset here, so its value before the loop
-                    // affects the result.
+                    // origin is reset before the loop, so only the current positions are summed.
                     origin += position + PositionOffset;
                 }
 
