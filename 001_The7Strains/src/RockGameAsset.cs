@@ -131,7 +131,7 @@ namespace The7Strains
                     PhysicalObject.Body.LinearVelocity = new Vector2(PhysicalObject.Body.LinearVelocity.X * x, PhysicalObject.Body.LinearVelocity.Y * y);
                 }
             }
-            else
+            else if (gameAssetManager.HasPhysicsSimulator == true)
             {
                 // A rock that is not in flight is held motionless so players bumping it cannot
                 // push it around.
