@@ -181,7 +181,8 @@ namespace The7Strains
             {
                 if (Strain.StrainState == StrainState.Dead)
                 {
-                    strainsToRemove.Add(Strain);
+                    if (!strainsToRemove.Contains(Strain))
+                        strainsToRemove.Add(Strain);
                 }
                 else
                 {
@@ -428,9 +429,9 @@ namespace The7Strains
                     Vector2 lastTempPosition = Vector2.Zero;
                     while (true)
                     {
-                        if (GameBoard.CheckForValidTempPosition(tryForPosition.Value, deadZone.Radius))
+                        if (GameBoard.CheckForValidTempPosition(tryForPosition.Value + lastTempPosition, deadZone.Radius))
                         {
-                            tryPosition = tryForPosition.Value;
+                            tryPosition = tryForPosition.Value + lastTempPosition;
                             break;
                         }
                         lastTempPosition = new Vector2(lastTempPosition.X - 2f, lastTempPosition.Y + 2f);
@@ -477,7 +478,12 @@ namespace The7Strains
                         {
                             tryCount++;
                             if (tryCount >= 10)
+                            {
+                                lastStrain.PhysicalObject.Body.Enabled = false;
+                                lastStrain.PhysicalObject.Geometry.CollisionEnabled = false;
+                                lastStrain.PhysicalObject.Geometry.OnCollision -= lastStrain.OnCollision;
                                 return null;
+                            }
                         }
                     } while (true);
                 }
