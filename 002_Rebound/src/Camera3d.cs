@@ -46,7 +46,7 @@ namespace Rebound
 
             znear = minZoom / 4;
             targetoffset = minZoom;
-            zfar = minZoom * 8;
+            zfar = maxZoom * 8;
 
             fovy = (float)Math.PI / 4;
 
