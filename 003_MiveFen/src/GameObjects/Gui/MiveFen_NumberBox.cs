@@ -114,7 +114,7 @@ namespace MiveFen.GameObjects.Gui
 
         /// <summary>
         /// Digits are cut off, not rounded, using the current culture's separator. Example: 0.456
-        /// with 2 decimals shows "0.4", because the cut index includes the separator itself.
+        /// with 2 decimals shows "0.45".
         /// </summary>
         public virtual void UpdateText()
         {
@@ -123,12 +123,13 @@ namespace MiveFen.GameObjects.Gui
             if (val.Contains(decimalSeparator))
             {
                 int decimalIndex = val.LastIndexOf(decimalSeparator);
+                int cutIndex = m_numberDecimals > 0 ? decimalIndex + decimalSeparator.Length + m_numberDecimals : decimalIndex;
                 // No cut is needed when the string already has no more digits than requested.
-                if (decimalIndex + m_numberDecimals >= val.Length)
+                if (cutIndex >= val.Length)
                     //no need to modify since what he wants to show already matches the number
                     Text = m_value.ToString();
                 else
-                    Text = m_value.ToString().Remove(decimalIndex + m_numberDecimals);
+                    Text = m_value.ToString().Remove(cutIndex);
             }
             else
                 Text = val;
