@@ -130,7 +130,8 @@ namespace MiveFen.GameObjects.Gui
 
         public override void Update(GameTime gameTime)
         {
-            CheckSize();
+            if (m_font != null)
+                CheckSize();
             base.Update(gameTime);
         }
 
@@ -233,7 +234,7 @@ namespace MiveFen.GameObjects.Gui
         {
             Vector2 size = m_font.MeasureString(Text);
             var rect = new Rectangle((int)Position.X, (int)Position.Y, (int)size.X, (int)size.Y);
-            rect.Offset(new Point((int)m_origin.X, (int)m_origin.Y));
+            rect.Offset(new Point(-(int)m_origin.X, -(int)m_origin.Y));
             return rect;
         }
 
