@@ -68,7 +68,7 @@ namespace MiveFen.GameObjects
         public virtual void DrawSprite()
         {
             //only draw if you're in the camera view and you have a sprite
-            if (m_shouldDraw && ManagerManager.CameraManager.Current2DCamera.IsObjectWithinViewSpace(this)) 
+            if (m_shouldDraw && Sprite != null && ManagerManager.CameraManager.Current2DCamera.IsObjectWithinViewSpace(this)) 
             {
                 Vector3 pos, scale;
                 Quaternion rot;
