@@ -136,7 +136,12 @@ namespace MiveFen.Graphics
 
             // The frame size becomes the full back buffer, so the altered terrain is then treated
             // as one frame of that size.
-            a.SpriteSheet = m_renderTarget.GetTexture();
+            Texture2D rendered = m_renderTarget.GetTexture();
+            Color[] texels = new Color[rendered.Width * rendered.Height];
+            rendered.GetData(texels);
+            Texture2D sheet = new Texture2D(ManagerManager.GameManager.GraphicsDevice, rendered.Width, rendered.Height, false, rendered.Format);
+            sheet.SetData(texels);
+            a.SpriteSheet = sheet;
             a.FrameWidth = ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferWidth;
             a.FrameHeight = ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferHeight;
             toDraw.CurrentAnimation = a;
