@@ -85,6 +85,9 @@ namespace MiveFen.Graphics
             // The final draw uses alpha blending so only the glow's alpha shows, capped by
             // MaxAlpha in the shader.
             ManagerManager.GameManager.GraphicsDevice.Clear(Color.TransparentBlack);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Draw(m_backBuffer, Vector2.Zero, Color.White);
+            ManagerManager.GraphicsManager.SpriteBatch.End();
             ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
             ManagerManager.GraphicsManager.SpriteBatch.Draw(m_blur, Vector2.Zero, Color.White);
             ManagerManager.GraphicsManager.SpriteBatch.End();
