@@ -100,7 +100,7 @@ namespace MiveFen.Graphics
                 // Clears before redrawing. With blend mode None every pixel is overwritten anyway,
                 // so the clear only matters where the shader outputs nothing.
                 ManagerManager.GameManager.GraphicsDevice.Clear(Color.TransparentBlack);
-                ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 // The pass begins after SpriteBatch.Begin, so the pass's pixel shader replaces
                 // SpriteBatch's default one for this draw.
                 p.Begin();
