@@ -66,12 +66,12 @@ namespace MiveFen.Graphics
             ManagerManager.GameManager.GraphicsDevice.Textures[1] = m_refractText;
             // The scroll offset is set before the pass begins so the pass reads the current value.
             Effect.Parameters["DisplacementScroll"].SetValue(Displacement);
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             Effect.Begin();
             Effect.CurrentTechnique.Passes[0].Begin();
             toDraw.DrawSprite();
-            // SpriteBatch is ended while the pass is still active, because deferred mode only
-            // submits the sprites at End; ending the pass first would draw them without the
+            // SpriteBatch is ended while the pass is still active, because the batch may still
+            // submit sprites at End; ending the pass first would draw them without the
             // shader.
             ManagerManager.GraphicsManager.SpriteBatch.End();
             Effect.CurrentTechnique.Passes[0].End();
