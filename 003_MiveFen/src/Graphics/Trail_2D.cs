@@ -106,8 +106,7 @@ namespace MiveFen.Graphics
                     newSegment.Sprite.AddAnimation("TARGET_ANIMATION", objTarget.Sprite.CurrentAnimation);                    
                     newSegment.Sprite.ChangeAnimation("TARGET_ANIMATION");                    
                     newSegment.Sprite.Color = objTarget.Sprite.Color;
-                    // Fade and lifetime are passed on only in this branch. Segments built from
-                    // CustomAnimation keep the segment defaults.
+                    // Fade and lifetime are passed on here and in the CustomAnimation branch.
                     newSegment.ShouldFadeOut = m_shouldFadeOut;
                     newSegment.MaxLifeTime = m_trailSegmentLifeTime;
                 }
@@ -115,6 +114,8 @@ namespace MiveFen.Graphics
                 {
                     newSegment.Sprite.AddAnimation("TARGET_ANIMATION", m_customAnimation);
                     newSegment.Sprite.ChangeAnimation("TARGET_ANIMATION");
+                    newSegment.ShouldFadeOut = m_shouldFadeOut;
+                    newSegment.MaxLifeTime = m_trailSegmentLifeTime;
                 }
 
                 // The spawn point is stored in global space, so the segment stays where the target
