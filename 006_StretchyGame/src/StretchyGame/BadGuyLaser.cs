@@ -265,7 +265,7 @@ namespace StretchyGame
 
         public void Draw(Obbenix.Geometry.Camera camera, SpriteBatch sb)
         {
-            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred,
+            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate,
                     SaveStateMode.None);
             // Half of the 64x64 textures, so sprites turn about their center.
             Vector2 origin = new Vector2(32);
