@@ -62,6 +62,7 @@ namespace ChangeOfColor
         Color m_ballColor = Color.Blue;
         float m_jumpPower = 1;
         bool m_isMortal = true;
+        bool m_isDead = false;
 
         Geom m_head;
         Geom m_feet;
@@ -250,6 +251,7 @@ namespace ChangeOfColor
         public virtual void Spawn()
         {
             m_entering = true;
+            m_isDead = false;
             Sprite.ChangeAnimation("SPAWN");
         }
 
@@ -395,16 +397,16 @@ namespace ChangeOfColor
 
         public virtual bool OnCollision_Feet(Geom g1, Geom g2, ContactList contactList)
         {
+            if (g2.Tag is ColorBall)
+            {
+                return false;
+            }
             m_airborn = false;
             m_airbornCounter = 0;
             // The last geom touched by the feet is recorded. Only separation from that same geom
             // marks the player airborne, so leaving a second surface while still standing on
             // another does not.
             m_foothold = g2;
-            if (g2.Tag is ColorBall)
-            {
-                return false;
-            }
 
             // Landing faster than 800 units per second counts as a fatal fall.
             if (Body.LinearVelocity.Length() > 800)
@@ -426,10 +428,11 @@ namespace ChangeOfColor
         public virtual void Die()
         {
             // The immortal flag makes every death cause, including fatal landings, a no-op.
-            if (m_isMortal == false)
+            if (m_isMortal == false || m_isDead == true)
             {
                 return;
             }
+            m_isDead = true;
 
             // The player is flagged for removal and replaced by the parts at its current position.
             // Each part copies the facing so the pieces match the last frame.
