@@ -11,13 +11,14 @@ namespace ChangeOfColor
 {
     /// <summary>
     /// Maps gamepad buttons and sticks to hero actions for one player. The hero is looked up
-    /// lazily, so every action except RESTART, MENU and the two binder commands does nothing until
+    /// lazily, so every action except RESTART and START does nothing until
     /// a level scene exists.
     /// </summary>
     public class ButtonParser_Game : MiveFen_ButtonParser
     {
         private Alex m_alex = null;
         private float m_lastStoredPower = 0f;
+        private bool m_released = false;
 
         public Alex Alex
         {
@@ -133,7 +134,7 @@ namespace ChangeOfColor
                             // release, and the throw strength comes from the last stored value.
                             // For example, a stored 0.4 gives Clamp(0.8) = 0.8, and anything at
                             // 0.5 or above throws at full strength 1.
-                            if (m_lastStoredPower - power > 0.01f)
+                            if (!m_released && m_lastStoredPower - power > 0.01f)
                             {
                                 //Release
                                 m_alex.Aim(vecAiming, power);
@@ -143,12 +144,14 @@ namespace ChangeOfColor
                                 // release.
                                 m_alex.Throw(MathHelper.Clamp(m_lastStoredPower * 2, 0f, 1f));
 
-                                // Storing the new power prevents a second throw unless the trigger
-                                // keeps falling by more than 0.01 per frame.
+                                // A second throw waits until the trigger is pressed further again.
                                 m_lastStoredPower = power;
+                                m_released = true;
                             }
                             else
                             {
+                                if (power > m_lastStoredPower)
+                                    m_released = false;
                                 m_lastStoredPower = power;
                                 m_alex.Aim(vecAiming, power);
                             }
@@ -241,7 +244,7 @@ namespace ChangeOfColor
 
                 case "RELEASE_BINDERS":
                     {
-                        if (ManagerManager.ControllerManager.WasButtonPressed(Owner.PlayerGameIndex, assignedButton))
+                        if (ManagerManager.GameManager.SceneHandler.CurrentScene is LevelScene && ManagerManager.ControllerManager.WasButtonPressed(Owner.PlayerGameIndex, assignedButton))
                             ((LevelScene)ManagerManager.GameManager.SceneHandler.CurrentScene).RemoveMentalBinders();
 
                         break;
@@ -250,7 +253,7 @@ namespace ChangeOfColor
                 case "RELEASE_LASTBINDER":
                     {
                         // This cast has the same LevelScene requirement as RELEASE_BINDERS above.
-                        if (ManagerManager.ControllerManager.WasButtonPressed(Owner.PlayerGameIndex, assignedButton))
+                        if (ManagerManager.GameManager.SceneHandler.CurrentScene is LevelScene && ManagerManager.ControllerManager.WasButtonPressed(Owner.PlayerGameIndex, assignedButton))
                             ((LevelScene)ManagerManager.GameManager.SceneHandler.CurrentScene).RemoveLastBinder();
 
                         break;
@@ -258,7 +261,7 @@ namespace ChangeOfColor
 
                 case "MENU":
                     {
-                        if (ManagerManager.ControllerManager.WasButtonPressed(Owner.PlayerGameIndex, assignedButton))
+                        if (m_alex != null && ManagerManager.ControllerManager.WasButtonPressed(Owner.PlayerGameIndex, assignedButton))
                         {
                             ((SceneHandler)ManagerManager.GameManager.SceneHandler).AddModalNode(new SettingsModal());
                         }
