@@ -17,7 +17,7 @@ namespace ChangeOfColor
         {
             // The sprite batch must end before the pass ends so the sprite is drawn while the pass
             // is active.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Immediate, SaveStateMode.None);
 
             Effect.Begin();
             Effect.CurrentTechnique.Passes[0].Begin();
