@@ -141,8 +141,24 @@ namespace ChangeOfColor
          /// </summary>
          public static void ReplaceSprite(string name, MiveFen_Sprite newSprite)
          {
+             // Gathering is tried first so that a failure reaches the caller before the old entry
+             // and file are deleted.
+             new SpriteInfo().GatherInfo(newSprite);
+             bool hadOld = SpriteDatabaseContains(name);
+             SpriteInfo oldInfo = hadOld ? m_sprites[name] : new SpriteInfo();
              RemoveSpriteFromDatabase(name);
              AddSpriteToDatabase(name, newSprite);
+             string path = Path.Combine(Path.Combine(m_databaseRootName, m_spriteDatabaseName), name + ".sif");
+             if (!File.Exists(path))
+             {
+                 m_sprites.Remove(name);
+                 if (hadOld)
+                 {
+                     m_sprites.Add(name, oldInfo);
+                     SaveSpriteFile(path, oldInfo);
+                 }
+                 throw new IOException("Sprite file could not be written: " + path);
+             }
          }
 
          public static void RemoveSpriteFromDatabase(string name)
