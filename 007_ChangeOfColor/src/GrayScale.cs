@@ -14,9 +14,9 @@ namespace ChangeOfColor
         
         public override void Draw( MiveFen_Sprite toDraw )
         {
-            // The batch uses deferred sorting, so sprites are drawn at End while the effect pass
-            // is still active. For this reason End has to come before the pass ends.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin( toDraw.BlendMode, SpriteSortMode.Deferred, SaveStateMode.None );
+            // The batch uses immediate sorting, so its states are set at Begin and the effect pass
+            // begun afterwards applies to each sprite. End still has to come before the pass ends.
+            ManagerManager.GraphicsManager.SpriteBatch.Begin( toDraw.BlendMode, SpriteSortMode.Immediate, SaveStateMode.None );
 
 
             Effect.Begin();
