@@ -366,6 +366,7 @@ namespace ChangeOfColor
             if (base.ExitSequence(gameTime))
             {
                 ManagerManager.GraphicsManager.PostProcessShaders.Remove(m_shader);
+                m_shaderAdded = false;
                 return true;
             }
             return false;
