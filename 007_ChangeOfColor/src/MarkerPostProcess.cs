@@ -71,7 +71,7 @@ namespace ChangeOfColor
                     // Each pass clears the target and redraws the whole resolved frame, so the
                     // pass output replaces the frame instead of blending into it.
                     device.Clear(Color.TransparentBlack);
-                    ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                    ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                     pass.Begin();
                     ManagerManager.GraphicsManager.SpriteBatch.Draw(m_postProcessedTexture, Vector2.Zero, m_color);
                     ManagerManager.GraphicsManager.SpriteBatch.End();
