@@ -237,9 +237,16 @@ namespace ChangeOfColor
                     else if (tmp == 3) data.Completion = 3; // the whole level is colored
                 }
 
-                // The write-back indexes Paintings and PartData by position. This assumes the
-                // level and part indexes equal their list positions.
-                m_data.Paintings[m_currentLevelIndex].PartData[m_currentLevelPartIndex] = data;
+                // Write back into the entry whose level and part indexes match.
+                for (int i = 0; i < m_data.Paintings.Count; i++)
+                {
+                    if (m_data.Paintings[i].LevelIndex != m_currentLevelIndex) continue;
+                    List<PaintingPartData> parts = m_data.Paintings[i].PartData;
+                    for (int j = 0; j < parts.Count; j++)
+                    {
+                        if (parts[j].PartIndex == m_currentLevelPartIndex) parts[j] = data;
+                    }
+                }
             }
 
             // If the player declined to pick a storage device, the level is not saved.
@@ -546,6 +553,7 @@ namespace ChangeOfColor
                 ManagerManager.LogManager.Log(e.Message);
 
                 m_data = new SaveData();
+                m_data.Init();
 
                 m_data.Name = profilename;
                 return false;
@@ -615,6 +623,7 @@ namespace ChangeOfColor
                 ((SceneHandler)ManagerManager.GameManager.SceneHandler).AddModalNode(box);
 
                 m_data = new SaveData();
+                m_data.Init();
 
                 m_data.Name = profilename;
                 return false;
@@ -734,7 +743,8 @@ namespace ChangeOfColor
 
 
 
-                string file = Path.Combine(m_storageDevice.OpenContainer("Change of Color SaveData").Path, filename);
+                StorageContainer container = m_storageDevice.OpenContainer("Change of Color SaveData");
+                string file = Path.Combine(container.Path, filename);
 
 
                 // Open the file, creating it if necessary.
@@ -746,6 +756,8 @@ namespace ChangeOfColor
 
                 // Close the writer
                 stream.Close();
+
+                container.Dispose();
 
                 ManagerManager.LogManager.Log("Save data  succefully saved");
                 return true;
@@ -807,6 +819,8 @@ namespace ChangeOfColor
                 box.Closed += new EventHandler(box_Closed);
                 return;
             }
+
+            m_didNotPickDevice = false;
 
             // Completes the save that was waiting for the device.
             if (m_wasSaving)
