@@ -312,10 +312,9 @@ namespace ChangeOfColor
         /// </summary>
         private void KeyboardClosed(System.IAsyncResult result)
         {
-            string newName = string.Empty;
+            string newName = Microsoft.Xna.Framework.GamerServices.Guide.EndShowKeyboardInput(result);
             if (m_showingKeyboard)
             {
-                newName = Microsoft.Xna.Framework.GamerServices.Guide.EndShowKeyboardInput(result);
 
                 if (newName != null)
                 {
@@ -355,6 +354,10 @@ namespace ChangeOfColor
                     m_showingKeyboard = false;
                     m_isCreatingNewProfile = false;
                 }
+            }
+            else
+            {
+                m_isCreatingNewProfile = false;
             }
         }
 
