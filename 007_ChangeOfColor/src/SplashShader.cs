@@ -16,7 +16,7 @@ namespace ChangeOfColor
         private Color m_color = Color.Red;
         public Vector2 AtPosition { get { return m_atPosition; } set { m_atPosition = value; } }
         public Color Color { get { return m_color; } set { m_color = value; } }
-        private RenderTarget2D m_renderTarget;
+        private RenderTarget2D m_renderTarget, m_lastTarget;
         private float m_strength, m_length;
         public float Strength { get { return m_strength; } set { m_strength = value; } }
         public float Length { get { return m_length; } set { m_length = value; } }
@@ -25,6 +25,7 @@ namespace ChangeOfColor
             // The render target has the sprite's size at construction; the sprite is later drawn
             // to fill this target.
             m_renderTarget = new RenderTarget2D(ManagerManager.GameManager.GraphicsDevice, sprite.Width, sprite.Height, false, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.DiscardContents);
+            m_lastTarget = new RenderTarget2D(ManagerManager.GameManager.GraphicsDevice, sprite.Width, sprite.Height, false, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None, ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.DiscardContents);
         }
 
         public override void Init()
@@ -35,12 +36,20 @@ namespace ChangeOfColor
         public override void Draw(MiveFen_Sprite toDraw)
         {
             Animation anim = toDraw.CurrentAnimation;
+            // A later splash draws over the last one's result, so that target is read and the
+            // other one drawn into.
+            if (anim.SpriteSheet == m_renderTarget.GetTexture())
+            {
+                RenderTarget2D last = m_renderTarget;
+                m_renderTarget = m_lastTarget;
+                m_lastTarget = last;
+            }
 
             ManagerManager.GameManager.GraphicsDevice.SetRenderTarget(0, m_renderTarget);
             // Cleared to transparent so the previous frame doesn't show through.
             ManagerManager.GameManager.GraphicsDevice.Clear(Color.TransparentBlack);
 
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             Effect.Parameters["AtPosition"].SetValue(m_atPosition);
             Effect.Parameters["Strength"].SetValue(m_strength);
             Effect.Parameters["SpriteSize"].SetValue(new Vector2(toDraw.Width, toDraw.Height));
