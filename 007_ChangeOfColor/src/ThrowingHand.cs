@@ -136,14 +136,14 @@ namespace ChangeOfColor
                 Vector3 v = m_basePosition + m_offsetPosition; v.Normalize();
                 Vector3 r = Rotation;
                 r.Z = -(MathHelper.ToDegrees( v.Y * (float)Math.PI ) / 2f);
-                m_arrow.Rotation = r;
+                Rotation = r;
             }
             else
             {
                 Vector3 v = m_basePosition + m_offsetPosition; v.Normalize();
                 Vector3 r = Rotation;
                 r.Z = MathHelper.ToDegrees( v.Y * (float)Math.PI ) / 2f;
-                m_arrow.Rotation = r;
+                Rotation = r;
             }
         }
         
