@@ -620,9 +620,9 @@ namespace ChristmasCombo
                         os = new optionSet();
                         os.SaveVersion = 0;
 
-                        //testing purposes
-                        os.MusicVol = 10;
-                        os.SFXVol = 10;
+                        //current volume settings
+                        os.MusicVol = GetMusicVolume();
+                        os.SFXVol = GetSFXVolume();
 
                         //this is the steps we have to take to serialize
                         // 1. open a container
@@ -680,6 +680,8 @@ namespace ChristmasCombo
                             FileStream osFile = File.Open(OptionsPath, FileMode.Open);
                             XmlSerializer ser = new XmlSerializer(typeof(optionSet));
                             optionSet os = (optionSet)ser.Deserialize(osFile);
+                            SetMasterMusicVolume(os.MusicVol);
+                            SetMasterSFXVolume(os.SFXVol);
 
                             osFile.Close();
                         }
