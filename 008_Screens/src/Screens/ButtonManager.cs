@@ -185,7 +185,10 @@ namespace Screens
             // deselect calls are made.
             if (old != m_iActiveSelection)
             {
-                m_buttons[old].Deselect();
+                if (old >= 0)
+                {
+                    m_buttons[old].Deselect();
+                }
                 m_buttons[m_iActiveSelection].Select(false);
             }
         }
@@ -204,7 +207,10 @@ namespace Screens
 
             if (old != m_iActiveSelection)
             {
-                m_buttons[old].Deselect();
+                if (old >= 0)
+                {
+                    m_buttons[old].Deselect();
+                }
                 m_buttons[m_iActiveSelection].Select(false);
             }
         }
