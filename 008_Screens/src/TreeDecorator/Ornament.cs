@@ -294,7 +294,8 @@ namespace TreeDecorator
         public override void Show()
         {
             m_bIsGrowing = true;
-            // Restarts from zero even if a shrink was under way, but the shrink flag is not
+            m_bIsShrinking = false;
+            // Restarts from zero even if a shrink was under way, and the shrink flag is
             // cleared here.
             m_iShowTimer = 0;
         }
