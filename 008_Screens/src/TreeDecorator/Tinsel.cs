@@ -474,6 +474,7 @@ namespace TreeDecorator
         /// </summary>
         public override void Show()
         {
+            m_bIsShrinking = false;
             m_bIsGrowing = true;
             for (int i = 0; i < m_sprs.Count; i++)
             {
