@@ -94,6 +94,7 @@ public class CBotGuide
 				UpdateDestLane(lane);
 			}
 			mChangingLane = true;
+			mLaneChangeTime.Clear();
 			mLane = lane;
 		}
 	}
@@ -110,8 +111,8 @@ public class CBotGuide
 				mChangingLane = true;
 				break;
 			case ELane.CURRENT:
-				// Picks whichever of best or overtaking the bot is not already in. Only the mode
-				// is set here, and UpdatePosition sets the actual target lane.
+				// Picks whichever of best or overtaking the bot is not already in. The target
+				// lane is then taken from the chosen mode below.
 				if (CMathUtils.Round(mSourceLane) == mTrackGuide.GetSectionInfo(mCurrentSection).mBestLane) {
 					mLane = ELane.OVERTAKING;
 				} else {
@@ -120,6 +121,9 @@ public class CBotGuide
 				mChangingLane = true;
 				break;
 		}
+		mSourceLane = mInterpLane;
+		UpdateDestLane(mLane);
+		mLaneChangeTime.Clear();
 	}
 	
 	private bool UpdateDestLane(ELane lane)
