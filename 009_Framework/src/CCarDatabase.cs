@@ -116,7 +116,8 @@ public class CCarDatabase : CXmlFile
 		TRecord record = new TRecord ();
 		if (mDB.Enumerate (ref record)) {
 			mContent.Load<Model> (record.mModelName);
-			mContent.Load<Texture2D> (record.mNormalMap);
+			if (!string.IsNullOrEmpty (record.mNormalMap))
+				mContent.Load<Texture2D> (record.mNormalMap);
 			done = false;
 		}
 
