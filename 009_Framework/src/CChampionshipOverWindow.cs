@@ -83,6 +83,10 @@ public class CChampionshipOverWindow : CWindow
 			CWindowManager.SetDialogCallback(kSaveTrophiesDialog, OnSaveTrophiesResult);
 			CWindowManager.OpenWindow(kSaveTrophiesDialog);			
 		}		
+		else
+		{
+			CloseThis();
+		}
 	}
 
 	/// <summary>
