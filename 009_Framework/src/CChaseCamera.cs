@@ -276,11 +276,11 @@ public class CChaseCamera : CEntity
 
             // Maps 0 to 45 degrees off the sun onto 0 to 1; for example 22.5 degrees gives 0.5 and
             // an intensity of 2, and from 45 degrees on the intensity stays at 1.
-            degrees = CMathUtils.Clamp((4.0f * degrees) / 180.0f, 0, 1);
             if (mInverted)
             {
-                degrees = 1 - degrees;
+                degrees = 180 - degrees;
             }
+            degrees = CMathUtils.Clamp((4.0f * degrees) / 180.0f, 0, 1);
 
             mBloomShader.SetBloomIntensity(CMathUtils.Lerp(1, 3, 1 - degrees));
         }
