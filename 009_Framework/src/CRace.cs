@@ -569,6 +569,13 @@ public class CRace
         CChaseCamera chaseCam3 = CWorld.GetEntity(5) as CChaseCamera;
         CWorld.RemoveEntity(5);
         if (chaseCam3 != null) chaseCam3.Release();
+
+        for (int id = 2; id <= 6; id += 2)
+        {
+            CChaseCamera secondCam = CWorld.GetEntity(id) as CChaseCamera;
+            CWorld.RemoveEntity(id);
+            if (secondCam != null) secondCam.Release();
+        }
     }
 
     private void InitVegetation(CBezierSpline spline, CPlantDatabase.TRecord record, CTerrain.TParams param, Random randGen)
