@@ -217,7 +217,9 @@ namespace Framework.Gfx
                 // so the whole frustum lies in front of it.
                 float dist = CMathUtils.Abs(shadowCamFrustum.Near.D) + CMathUtils.Abs(shadowCamFrustum.Far.D);
 
-                mMatView = Matrix.CreateLookAt(pos - mShadowDirection.ToXnaVector3() * dist, pos, Vector3.Up);
+                Vector3 lightDir = mShadowDirection.ToXnaVector3();
+                Vector3 lightUp  = (lightDir.X == 0.0f && lightDir.Z == 0.0f) ? Vector3.Forward : Vector3.Up;
+                mMatView = Matrix.CreateLookAt(pos - lightDir * dist, pos, lightUp);
 
                 // calculate an orthographic projection by sizing a bounding box 
                 // to the frustum coordinates in light space
