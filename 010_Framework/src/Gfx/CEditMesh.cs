@@ -119,6 +119,7 @@ namespace Framework.Gfx
             mVertexBuffer.SetData<VertexPositionNormalTexture>(vertices);
 
             // Recalculate the bounding box since a new set of vertices will surely have another min and max point
+            mBBox = new BoundingBox(new Vector3(CMathUtils.LargeFloat()), new Vector3(-CMathUtils.LargeFloat()));
             for (int i = 0; i < vertices.Length; i++)
                 CMathUtils.AddPointToBBox(ref mBBox, vertices[i].Position);
 
@@ -131,6 +132,7 @@ namespace Framework.Gfx
             mVertexBuffer.SetData<VertexPositionColorTexture>(vertices);
 
             // Recalculate the bounding box since a new set of vertices will surely have another min and max point
+            mBBox = new BoundingBox(new Vector3(CMathUtils.LargeFloat()), new Vector3(-CMathUtils.LargeFloat()));
             for (int i = 0; i < vertices.Length; i++)
                 CMathUtils.AddPointToBBox(ref mBBox, vertices[i].Position);
 
