@@ -67,13 +67,12 @@ namespace Framework.Gfx
 
                 case SurfaceFormat.HalfSingle:
                 {
-                    ushort[] halfBuffer = new ushort[mHeightBuffer.Length];
+                    HalfSingle[] halfBuffer = new HalfSingle[mHeightBuffer.Length];
                     tex.GetData(halfBuffer);
                     for (int i = 0; i < halfBuffer.Length; ++i)
                     {
-                        // The raw 16-bit half bits are divided as an integer, not decoded as a
-                        // half float.
-                        mHeightBuffer[i] = halfBuffer[i] / 65535.0f;
+                        // The raw 16-bit half bits are decoded as a half float.
+                        mHeightBuffer[i] = halfBuffer[i].ToSingle();
                     }
                     break;
                 }
@@ -150,9 +149,11 @@ namespace Framework.Gfx
                 int y = mSizeY - CMathUtils.Round(pos.mZ);
                 
                 float height = GetPointHeight(x, y);
-                // This index is not clamped the way GetPointHeight clamps its coordinates, so the
-                // spline must stay inside the map.
-                pointsModified[x + y * mSizeX] = true;
+                // Cells outside the map are skipped here, as SetPointHeight skips them.
+                if (x >= 0 && x < mSizeX && y >= 0 && y < mSizeY)
+                {
+                    pointsModified[x + y * mSizeX] = true;
+                }
                 
                 if (pointHeight < 0.0f)
                 {
@@ -194,16 +195,21 @@ namespace Framework.Gfx
                     int newY = mSizeY - CMathUtils.Round(newPos.mZ);
 
                     SetPointHeight(newX, newY, height);
-                    // Side cells are not bounds-checked here, even though SetPointHeight skips
-                    // them; the road width must stay within the map.
-                    pointsModified[newX + newY * mSizeX] = true;
+                    // Side cells outside the map are skipped too.
+                    if (newX >= 0 && newX < mSizeX && newY >= 0 && newY < mSizeY)
+                    {
+                        pointsModified[newX + newY * mSizeX] = true;
+                    }
 
                     newPos = pos - norm * distanceStep * (float)i;
                     newX = mSizeX - CMathUtils.Round(newPos.mX);
                     newY = mSizeY - CMathUtils.Round(newPos.mZ);
 
                     SetPointHeight(newX, newY, height);
-                    pointsModified[newX + newY * mSizeX] = true;
+                    if (newX >= 0 && newX < mSizeX && newY >= 0 && newY < mSizeY)
+                    {
+                        pointsModified[newX + newY * mSizeX] = true;
+                    }
                 }
 
                 subTime += distanceStep;
@@ -306,9 +312,9 @@ namespace Framework.Gfx
             int halfSizeX = sourceSizeX / 2;
             int halfSizeY = sourceSizeY / 2;
 
-            // Length / 4 equals halfX × halfY only when both sizes are even. With odd sizes the
-            // buffer is larger, and the last row and column are dropped.
-            float[] newBuffer = new float[mHeightBuffer.Length / 4];
+            // The buffer holds halfX × halfY heights. With odd sizes the last row and column
+            // are dropped.
+            float[] newBuffer = new float[halfSizeX * halfSizeY];
 
             for (int h = 0; h < halfSizeY; ++h)
             {
