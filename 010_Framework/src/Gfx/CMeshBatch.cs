@@ -25,8 +25,8 @@ namespace Framework.Gfx
 
             int instances = positions.Size();
             int verticesPerInstance = meshPart.NumVertices;
-            // Assumes 16-bit indices: every two bytes of the index buffer is one index.
-            int indicesPerInstance = modelIndices.SizeInBytes / 2;
+            // Assumes 16-bit indices: each index of the mesh part takes two bytes in the index buffer.
+            int indicesPerInstance = meshPart.PrimitiveCount * 3;
 
             // Create mesh
             VertexElement[] elements = meshPart.VertexDeclaration.GetVertexElements();
@@ -56,7 +56,7 @@ namespace Framework.Gfx
 
             // 3. Fill indices data      
             short[] srcModelIndices = new short[indicesPerInstance];
-            modelIndices.GetData<short>(srcModelIndices);
+            modelIndices.GetData<short>(meshPart.StartIndex * 2, srcModelIndices, 0, indicesPerInstance);
 
             // With 16-bit indices each instance's offset must stay within short range; for example
             // 100 vertices per instance allows at most 327 instances (32700) before the cast
