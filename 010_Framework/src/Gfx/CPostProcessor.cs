@@ -46,7 +46,7 @@ namespace Framework.Gfx
                 GraphicsDevice device = CEngine.GetDevice();
 
                 // prepare scene rendering
-                batch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState); // we do not want to write alpha values into the render target because the value is used by coronas as a mask during corona rendering
+                batch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState); // we do not want to write alpha values into the render target because the value is used by coronas as a mask during corona rendering
                 // Clamp addressing stops filtering from bleeding pixels from the opposite edge of
                 // the scene.
                 device.SamplerStates[0] = SamplerState.LinearClamp;
