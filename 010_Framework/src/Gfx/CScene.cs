@@ -259,9 +259,9 @@ namespace Framework.Gfx
             if (param.mUseDepthBuffer)
             {
                 // A new depth buffer is created when none exists, the size differs from the back
-                // buffer, or the sample count changed. At back buffer size with a matching sample
-                // count the existing buffer, possibly the device's own, is reused.
-                if (mDepthBuffer == null || param.mWidth != backBufferWidth || param.mHeight != backBufferHeight || sampleType != mDepthBuffer.MultiSampleType)
+                // buffer or the existing buffer, or the sample count changed. At back buffer size with
+                // a matching size and sample count the existing buffer, possibly the device's own, is reused.
+                if (mDepthBuffer == null || param.mWidth != backBufferWidth || param.mHeight != backBufferHeight || param.mWidth != mDepthBuffer.Width || param.mHeight != mDepthBuffer.Height || sampleType != mDepthBuffer.MultiSampleType)
                 {
                     // Keeps the device's depth format when it has one, otherwise falls back to
                     // 24-bit depth with 8-bit stencil.
