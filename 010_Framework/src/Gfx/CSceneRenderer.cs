@@ -81,7 +81,7 @@ namespace Framework.Gfx
 				mPostProcessor.Render(mBatch);
 			}
 
-			if( mSprites.Size() > 0 )		// Don't sort if not required
+			if( mSprites.Size() > 0 || mSpriteCallback != null )		// Don't sort if not required
 			{
 				CEngine.EnableAlphaTest(true);
 				CSprite.SetBatch(mBatch);
