@@ -92,11 +92,11 @@ namespace Framework.Gfx {
 			//define cuantas hojas y el tamaño de cada una de ellas
 			int numSectorsX = 3;
 			int numSectorsZ = 3;
-			// The last sector takes the remainder: for 257 texels, sizes are 85, 85 and 87.
+			// The last sector takes the remainder: for 257 texels, sizes are 85, 85 and 86.
 			int sizeSectorX = mHeightMap.GetSizeX() / numSectorsX;
-			int sizeLastSectorX = mHeightMap.GetSizeX() - (numSectorsX-1)*sizeSectorX;
+			int sizeLastSectorX = mHeightMap.GetSizeX() - 1 - (numSectorsX-1)*sizeSectorX;
 			int sizeSectorZ = mHeightMap.GetSizeY() / numSectorsZ;
-			int sizeLastSectorZ = mHeightMap.GetSizeY() - (numSectorsZ-1)*sizeSectorZ;
+			int sizeLastSectorZ = mHeightMap.GetSizeY() - 1 - (numSectorsZ-1)*sizeSectorZ;
 
 			TSectorParams sector;
 			sector.mY0 = 0;
@@ -115,10 +115,10 @@ namespace Framework.Gfx {
 					sector.mX0 = sector.mX1;
 					// After the last column this sets X1 past the map, but the loop ends before it
 					// is used.
-					sector.mX1 = sector.mX0 + ((i<numSectorsX-1) ? sizeSectorX : sizeLastSectorX);
+					sector.mX1 = sector.mX0 + ((i+1<numSectorsX-1) ? sizeSectorX : sizeLastSectorX);
 				}
 				sector.mY0 = sector.mY1;
-				sector.mY1 = sector.mY0 + ((j<numSectorsZ-1) ? sizeSectorZ : sizeLastSectorZ);
+				sector.mY1 = sector.mY0 + ((j+1<numSectorsZ-1) ? sizeSectorZ : sizeLastSectorZ);
 			}
 		}
 		//--------------------------------------------------------------------
