@@ -74,7 +74,7 @@ namespace Framework.Logic
             mBatch.GetShader().SetParticleScale(param.mScale);
             mBatch.GetShader().SetParticleDuration(param.mParticleDuration);
 
-            mEmissionInterval = new TTime(1000 / param.mParticlesPerSecond);
+            mEmissionInterval = new TTime(param.mParticlesPerSecond > 0 ? 1000 / param.mParticlesPerSecond : 0);
             mEmissionTimer = new TTime();
             mEnabled = false;
 
@@ -124,14 +124,17 @@ namespace Framework.Logic
             lastIndex = 0;
             //emission
             mEmissionTimer += elapsed;
-            if (mEmissionTimer >= mEmissionInterval)
+            if (mParams.mParticlesPerSecond > 0 && mEmissionTimer >= mEmissionInterval)
             {
                 //compute number of particles to create this time
                 //emission timer remainder
                 TTime remainder = mEmissionTimer - mEmissionInterval;
                 //1 particle for each emitter interval
                 //+ extra particles that could be added cause elapsed > emission interval
-                int amount = 1 + remainder.ToMilliseconds() / mEmissionInterval.ToMilliseconds();
+                int intervalMs = mEmissionInterval.ToMilliseconds();
+                int amount = intervalMs > 0
+                    ? 1 + remainder.ToMilliseconds() / intervalMs
+                    : 1 + remainder.ToMilliseconds() * mParams.mParticlesPerSecond / 1000;
                 // Clearing instead of subtracting drops the leftover fraction of an interval.
                 mEmissionTimer.Clear();
                 //address particle buffer, set its properties and activate it
