@@ -506,7 +506,7 @@ namespace Framework.Online
 					localGamer.ReceiveData( mPacketReader, out sender );
 					
 					// discard messages sent by local player
-					if ( !sender.IsLocal )
+					if ( sender != null && !sender.IsLocal )
 					{
 						// Wire layout: an Int32 message type, then a Boolean source flag, then the
 						// body that Unpack reads.
