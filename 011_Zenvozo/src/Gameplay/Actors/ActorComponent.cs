@@ -833,7 +833,7 @@ namespace Zenvozo.Gameplay.Actors {
                 float angle = System.Math.Abs(MathHelper.WrapAngle((float)System.Math.Atan2((double)contactList[i].Normal.Y, (double)contactList[i].Normal.X)));
                                 
                 // GroundUp angle = -PI/2
-                if (angle.IsWithinValue(MathHelper.ToRadians(90), MathHelper.ToRadians(90) - errorAngle)) {
+                if (angle.IsWithinValue(MathHelper.ToRadians(90), errorAngle)) {
                     IsOnGround = true;
                     _wasCollidingWithGround = true;
 
