@@ -263,7 +263,7 @@ namespace Zenvozo.Gameplay.Actors.Bosses
             }
             else if (AttackPattern == 3)
             {
-                IsReverse = true;
+                IsReverse = !_goRight;
                 DoWalk(_goRight);
             }
         }
