@@ -111,9 +111,9 @@ namespace Zenvozo.Gameplay.Levels
                 this.UpdateLivesString();
             }
 
-            // Health fraction maps to 0..150; full health gives 150, half of 3 gives (int)(150 *
-            // 0.333) = 49.
-            int hpx = (int)(150 * ((float)lvl.Zenvozo.Health / (float)lvl.Zenvozo.MaxHealth));
+            // Health is inverted like hair: hpx is the empty part, so full health gives 0 and
+            // empty gives 150.
+            int hpx = 150 - (int)(150 * ((float)lvl.Zenvozo.Health / (float)lvl.Zenvozo.MaxHealth));
             // Hair is inverted: hpxHair is the empty part, so full hair gives 0 and empty gives
             // 150.
             int hpxHair = 150 - (int)(150 * ((float)lvl.Zenvozo.HairNergy / (float)lvl.Zenvozo.HairNergyMax));
