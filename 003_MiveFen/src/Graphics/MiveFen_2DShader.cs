@@ -115,7 +115,7 @@ namespace MiveFen.Graphics
 
             ManagerManager.GameManager.GraphicsDevice.Clear(Color.TransparentBlack);
             // Blend mode None copies the sprite's texels into the target instead of blending them.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
 
             Effect.Parameters["AtPosition"].SetValue(m_positionToChangeAt);
             Effect.Parameters["Radius"].SetValue(m_radius);
