@@ -71,7 +71,7 @@ namespace MiveFen.Graphics
             foreach (EffectPass pass in Effect.CurrentTechnique.Passes)
             {
                 ManagerManager.GameManager.GraphicsDevice.Clear(Color.TransparentBlack);
-                ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 pass.Begin();
                 ManagerManager.GraphicsManager.SpriteBatch.Draw(m_blur, Vector2.Zero, Color.White);
                 ManagerManager.GraphicsManager.SpriteBatch.End();
