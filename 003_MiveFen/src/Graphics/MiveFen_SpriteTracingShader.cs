@@ -31,9 +31,8 @@ namespace MiveFen.Graphics
         public override void Draw(MiveFen_Sprite toDraw)
         {
             // The pass begins after SpriteBatch.Begin so that its pixel shader overrides
-            // SpriteBatch's. The batch then ends inside the pass, so the deferred draw is issued
-            // while the pass is active.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Deferred, SaveStateMode.None);
+            // SpriteBatch's. The batch draws at once in Immediate mode, while the pass is active.
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Immediate, SaveStateMode.None);
 
             Effect.Parameters["TracerColor"].SetValue(m_tracerColor.ToVector4());
             Effect.Parameters["SpriteSize"].SetValue(new Vector2(toDraw.Width, toDraw.Height));
