@@ -49,14 +49,12 @@ namespace MiveFen.Graphics
             ManagerManager.GameManager.GraphicsDevice.Textures[1] = TopTerrainTexture;
             ManagerManager.GameManager.GraphicsDevice.Textures[2] = BottomTerrainTexture;
 
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             // The effect begins after SpriteBatch.Begin so that its pass replaces the default
             // sprite pixel shader.
             Effect.Begin();
             Effect.CurrentTechnique.Passes[0].Begin();            
             toDraw.DrawSprite();
-            // In Deferred mode nothing reaches the device until End, so the pass must stay active
-            // until after SpriteBatch.End.
             ManagerManager.GraphicsManager.SpriteBatch.End();
             Effect.CurrentTechnique.Passes[0].End();
             Effect.End();
