@@ -55,8 +55,8 @@ namespace MiveFen.Graphics
         public override void Draw(MiveFen_Sprite toDraw)
         {
             // Unlike the refraction shader, Begin comes before the texture and time are set;
-            // either order works because nothing is submitted until End.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            // either order works because nothing is submitted before the pass begins.
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             // The normal map uses sampler slot 1, leaving slot 0 for the sprite texture that
             // SpriteBatch binds.
             ManagerManager.GameManager.GraphicsDevice.Textures[1] = m_normalMap;
@@ -66,7 +66,6 @@ namespace MiveFen.Graphics
             Effect.Begin();
             Effect.CurrentTechnique.Passes[0].Begin();
             toDraw.DrawSprite();
-            // End must come before the pass ends, since deferred sprites are only drawn at End.
             ManagerManager.GraphicsManager.SpriteBatch.End();
             Effect.CurrentTechnique.Passes[0].End();
             Effect.End();
