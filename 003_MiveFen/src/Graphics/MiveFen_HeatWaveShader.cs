@@ -37,13 +37,13 @@ namespace MiveFen.Graphics
         }
 
         /// <summary>
-        /// The sprite batch begins before the effect and the pass, so the effect is applied when
-        /// the batch is flushed at End.
+        /// The sprite batch begins before the effect and the pass, so the pass's shader replaces
+        /// the batch's own for the sprites drawn at once in Immediate mode.
         /// </summary>
         public override void Draw(MiveFen_Sprite toDraw)
         {
             //start the sprite batch
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             //set all the parameters
             Effect.Parameters["Time"].SetValue((float)Time);
