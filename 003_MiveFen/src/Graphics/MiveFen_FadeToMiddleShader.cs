@@ -21,9 +21,7 @@ namespace MiveFen.Graphics
 
         public override void Draw(MiveFen_Sprite toDraw)
         {
-            // The batch must end before the pass ends so the queued sprites are drawn with the
-            // effect active.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             Effect.Parameters["Time"].SetValue(m_time);
             Effect.Begin();
