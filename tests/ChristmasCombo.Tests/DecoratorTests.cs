@@ -162,6 +162,8 @@ namespace ChristmasCombo.Tests
             Assert.Equal(count + 1, Ornaments.Count);
             Ornament placed = Ornaments.Last();
             Assert.Equal(at, placed.GetHangingPosition());
+            // On the tree's ornament layer (from depth 1 up), under the box's items and the cursor.
+            Assert.InRange(placed.Sprite.GetRenderSprite().Depth, 1f, 2f);
             Assert.True(placed.DangleMode);
             Assert.True(m_tree.HasChangedSinceLastSave());
 
