@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MiveFen;
 using MiveFen.GameObjects;
+using MiveFen.GameObjects.Gui;
 using MiveFen.Graphics;
 using MiveFen_Physics2D;
 using Xunit;
@@ -115,6 +116,19 @@ namespace MiveFen.Tests
             Assert.Equal(1, input.GetStateOfControll(1, FloatStates.RightTrigger), 2);
             r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
             r.Do(g => VirtualPad.SetTriggers(0, 0));
+        }
+
+        [Fact]
+        public void ASceneDrawsANodeWithoutASpriteAndUpdatesATextWithoutAFont()
+        {
+            // A bare 2D node draws nothing; a text node built bare gets its font later.
+            using var r = new GameRunner<MiveFen_Game>(() => new MiveFen_Game());
+            var scene = new MiveFen_Scene();
+            scene.Root2D.AddNodeObjectToChildren(new MiveFen_2D_Object());
+            scene.Root2D.AddNodeObjectToChildren(new MiveFen_TextNode());
+            r.Do(g => { g.SceneHandler = new MiveFen_SceneHandler(); g.SceneHandler.ChangeScene(scene, false); });
+            r.Step(3);
+            Assert.Same(scene, r.Game.SceneHandler.CurrentScene);
         }
 
         [Fact]
