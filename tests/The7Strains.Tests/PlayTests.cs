@@ -86,7 +86,17 @@ namespace The7Strains.Tests
                 r.Step();
                 Assert.Equal(GameState.RoundOver, Helpers.Field<GameState>(game, "gameState"));
                 Assert.Equal(round, options.PlayerStats.Single().StatsScore.Count);
+                if (round == 1)
+                {
+                    // A squashed strain ends its dying in the very frame that Start begins the next
+                    // round: it is let go once, so no level's count drops below zero.
+                    StrainGameAsset squashed = Helpers.Strains(game).First(s => s.StrainState == StrainState.Alive);
+                    r.Do(g => squashed.MorphToStrainDeath(squashed.StrainLevel));
+                    Assert.True(r.StepUntil(g => Helpers.Field<int>(squashed, "strainStateTimer") + 16 > 50 * (Helpers.Field<int>(squashed, "numberOfFrames") + 1), 60));
+                }
                 r.Press(Buttons.Start);
+                if (round == 1)
+                    Assert.Equal(new int[7], Helpers.Field<StrainManager>(game, "strainManager").NumberOfStrains);
                 if (round < 3)
                     Assert.Equal(PlayerState.NotInfected, p.PlayerState);
             }
