@@ -1,4 +1,5 @@
 using System.Linq;
+using FarseerGames.FarseerPhysics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -64,6 +65,13 @@ namespace The7Strains.Tests
             }
             Assert.Equal(new[] { 31, 0, 0, 0, 0, 0, 0 }, strains.NumberOfStrains);
             Assert.Equal(31, strains.StrainCount);
+
+            // On a board with no room left a new strain is dropped and leaves no collider behind.
+            GameBoard board = Helpers.Field<GameBoard>(game, "gameBoard");
+            r.Do(g => board.AddDeadZone(new DeadZone { Origin = Vector2.Zero, Radius = board.Width + board.Height }));
+            r.Do(g => Assert.Null(strains.StrainFactory(StrainLevel.One, 1, null)));
+            Assert.DoesNotContain(Helpers.Field<PhysicsSimulator>(game, "physicsSimulator").GeomList,
+                x => x.CollisionEnabled && x.Tag is StrainGameAsset s && !Helpers.Strains(game).Contains(s));
         }
 
         [Fact]
