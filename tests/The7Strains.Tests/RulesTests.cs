@@ -66,12 +66,18 @@ namespace The7Strains.Tests
             Assert.Equal(new[] { 31, 0, 0, 0, 0, 0, 0 }, strains.NumberOfStrains);
             Assert.Equal(31, strains.StrainCount);
 
-            // On a board with no room left a new strain is dropped and leaves no collider behind.
+            // A strain asked for at a taken spot is placed a little aside.
             GameBoard board = Helpers.Field<GameBoard>(game, "gameBoard");
+            Vector2 spot = new Vector2(board.Width / 2, board.Height / 2);
+            r.Do(g => board.UpdateTempDeadZones(new[] { new DeadZone { Origin = spot, Radius = 1 } }));
+            r.Do(g => Assert.NotNull(strains.StrainFactory(StrainLevel.One, 1, spot)));
+
+            // On a board with no room left a new strain is dropped and leaves no collider behind.
+            PhysicsSimulator physics = Helpers.Field<PhysicsSimulator>(game, "physicsSimulator");
+            int colliders = physics.GeomList.Count(x => x.CollisionEnabled && x.Tag is StrainGameAsset);
             r.Do(g => board.AddDeadZone(new DeadZone { Origin = Vector2.Zero, Radius = board.Width + board.Height }));
             r.Do(g => Assert.Null(strains.StrainFactory(StrainLevel.One, 1, null)));
-            Assert.DoesNotContain(Helpers.Field<PhysicsSimulator>(game, "physicsSimulator").GeomList,
-                x => x.CollisionEnabled && x.Tag is StrainGameAsset s && !Helpers.Strains(game).Contains(s));
+            Assert.Equal(colliders, physics.GeomList.Count(x => x.CollisionEnabled && x.Tag is StrainGameAsset));
         }
 
         [Fact]
