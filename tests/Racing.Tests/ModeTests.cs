@@ -2,6 +2,7 @@ using Framework;
 using Framework.Gfx;
 using Framework.Gui;
 using Framework.Input;
+using Framework.Logic;
 using Games.Tests;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -107,6 +108,15 @@ namespace RacingTests
             t.R.Do(g => VirtualPad.SetTriggers(0, 0));
             CDriver first = split.GetResults().Get(0).GetCar().GetParams().mInputReader == CReader.First() ? split.GetResults().Get(0) : split.GetResults().Get(1);
             Assert.True(first.GetCar().GetLinearVelocity() > 5);
+
+            // Restart makes the second player's cameras anew and releases the old ones.
+            CChaseCamera second = (CChaseCamera)CWorld.GetEntity(2);
+            t.Press(Buttons.Start);
+            t.Press(Buttons.DPadDown, 2);
+            t.Press(Buttons.A);
+            Assert.Equal(CRace.EState.WAITING, split.GetState());
+            Assert.NotSame(second, CWorld.GetEntity(2));
+            Assert.Null(second.GetCamera());
 
             t.Press(Buttons.Start);
             t.Press(Buttons.DPadUp);

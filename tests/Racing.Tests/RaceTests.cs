@@ -135,8 +135,18 @@ namespace RacingTests
             Assert.Equal(" LAP  1/1", CRacingRunner.Label("RaceWindow", "Lap"));
             t.Press(Buttons.A);
 
-            // A bot goes round the checkpoints in order; the lap counts when it is back at the line.
+            // A bot that overtakes heads for the other lane at once.
             CDriver bot = race.GetResults().Get(1);
+            CBotGuide guide = (CBotGuide)CRacingRunner.Field(bot, "mGuide");
+            TVector3 before = guide.GetPosition();
+            t.R.Do(g =>
+            {
+                guide.ChangeLane();
+                guide.Advance(new TTime(500), 0, 0);
+            });
+            Assert.True((guide.GetPosition() - before).Length() > 1);
+
+            // A bot goes round the checkpoints in order; the lap counts when it is back at the line.
             int checkpoints = CRacingRunner.Field(race, "mTrack") is CTrack track ? track.GetCheckPointList().GetListSize() : 0;
             int last = bot.GetNextCheckPointIndex();
             Assert.True(t.StepUntil(() =>

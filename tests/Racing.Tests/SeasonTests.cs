@@ -97,6 +97,22 @@ namespace RacingTests
         }
 
         [Fact]
+        public void WithSavingOffAClosesTheSeasonsEndWindow()
+        {
+            using var t = new CRacingRunner(trial: false);
+            t.ToGameModeMenu();
+            t.R.Do(g =>
+            {
+                CProfileManager.Global().GetProfile().EnableSaving(false);
+                CWindowManager.OpenWindow("ChampionshipOverWindow");
+            });
+            Assert.True(t.WaitFor("ChampionshipOverWindow"));
+            t.Press(Buttons.A);
+            Assert.True(t.StepUntil(() => !CRacingRunner.IsOpen("ChampionshipOverWindow")));
+            Assert.False(CRacingRunner.IsOpen("SaveTrophiesDialog"));
+        }
+
+        [Fact]
         public void RallyStandingsGoByTotalTime()
         {
             using var t = new CRacingRunner(trial: false);
