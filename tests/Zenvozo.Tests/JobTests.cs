@@ -124,6 +124,7 @@ public class JobTests
         ZenvozoActorComponent hero = r.ToLevel(floor: true);
         Sprite hairBar = r.Item<Sprite>("HUD_HairBar");
         Assert.Equal(156, hairBar.SourceRectangle.Value.Height);
+        Assert.Equal(156, r.Item<Sprite>("HUD_HealthBar").SourceRectangle.Value.Height);
 
         float x = hero.Owner.Position.X;
         r.Hold(new Vector2(1, 0), 20);
