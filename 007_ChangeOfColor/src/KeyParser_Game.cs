@@ -111,11 +111,11 @@ namespace ChangeOfColor
                         (ManagerManager.GameManager.SceneHandler as SceneHandler).Reload();
                     break;
                 case "RELEASE_BINDERS":
-                    if (ManagerManager.ControllerManager.WasKeyPressed(assignedKey))
+                    if (ManagerManager.GameManager.SceneHandler.CurrentScene is LevelScene && ManagerManager.ControllerManager.WasKeyPressed(assignedKey))
                         (ManagerManager.GameManager.SceneHandler.CurrentScene as LevelScene).RemoveMentalBinders();
                     break;
                 case "RELEASE_LASTBINDER":
-                    if (ManagerManager.ControllerManager.WasKeyPressed(assignedKey))
+                    if (ManagerManager.GameManager.SceneHandler.CurrentScene is LevelScene && ManagerManager.ControllerManager.WasKeyPressed(assignedKey))
                         (ManagerManager.GameManager.SceneHandler.CurrentScene as LevelScene).RemoveLastBinder();
                     break;
                 case "MENU":
