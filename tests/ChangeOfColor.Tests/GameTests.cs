@@ -366,6 +366,33 @@ namespace ChangeOfColor.Tests
         }
 
         [Fact]
+        public void ATriggerLetGoSlowlyThrowsOneBallAndTheBindButtonsDoNothingWhileTheGalleryComesBack()
+        {
+            using var r = StartToGallery();
+            CloseDialogues(r);
+            LevelScene level = EnterFirstLevel(r);
+            int thrown = level.NrOfThrownBalls;
+            r.Do(g => { VirtualPad.SetThumbSticks(Vector2.Zero, new Vector2(0, 1)); VirtualPad.SetTriggers(0, 1); });
+            r.Step(20);
+            for (int i = 59; i >= 0; i--)
+            {
+                r.Do(g => VirtualPad.SetTriggers(0, i / 60f));
+                r.Step();
+            }
+            r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
+            r.Step(100);
+            Assert.Equal(thrown + 1, level.NrOfThrownBalls);
+
+            // Until the gallery has entered, the level's buttons are still read.
+            Pause(r, 1);
+            r.Press(Buttons.A);
+            Assert.True(r.StepUntil(g => g.SceneHandler.CurrentScene is WorldScene, 600));
+            r.Press(Buttons.DPadDown);
+            r.Press(Buttons.DPadLeft);
+            Assert.True(Entered<WorldScene>(r));
+        }
+
+        [Fact]
         public void ThePauseMenuSavesTheVolumesAndScreenScaleShowsTheControlsOpensTheCreditsAndExits()
         {
             using var r = StartToGallery();
@@ -440,6 +467,14 @@ namespace ChangeOfColor.Tests
             Drop(r, level, Color.Blue, box);
             Drop(r, level, Color.Blue, box);
             Assert.Equal(level.Physics.Gravity * 0.5f, box.ColorForce);
+            // Each splash paints over the box's last picture, which stays drawn.
+            Assert.InRange(r.Get(g =>
+            {
+                Microsoft.Xna.Framework.Graphics.Texture2D sheet = box.Sprite.CurrentAnimation.SpriteSheet;
+                Color[] pixels = new Color[sheet.Width * sheet.Height];
+                sheet.GetData(pixels);
+                return pixels.Count(p => p.A > 0) / (double)pixels.Length;
+            }), 0.9, 1);
 
             // Green pushes the other box away from the hit, yellow pulls it back.
             r.Step(100);
