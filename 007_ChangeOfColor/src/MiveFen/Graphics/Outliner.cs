@@ -21,7 +21,7 @@ namespace MiveFen.Graphics
         {
             // The effect pass is begun after SpriteBatch.Begin and ended after SpriteBatch.End, so
             // the sprites drawn in between use the outline shader.
-            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Deferred, SaveStateMode.None);
+            ManagerManager.GraphicsManager.SpriteBatch.Begin(toDraw.BlendMode, SpriteSortMode.Immediate, SaveStateMode.None);
             Effect.Begin();
             Effect.CurrentTechnique.Passes[0].Begin();
 
