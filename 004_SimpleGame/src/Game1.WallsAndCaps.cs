@@ -220,7 +220,7 @@ namespace SimpleGame
         /// Writes the unlocked upgrades and the caps of each level to the save stream, one value per line.
         /// </summary>
         /// <param name="stream">Usually FileStream.</param>
-        void h(Stream stream) {
+        void WriteSaveData(Stream stream) {
             // Disposing the writer also closes the passed stream, so the caller cannot use it
             // afterwards.
             using (StreamWriter writer = new StreamWriter(stream)) {
