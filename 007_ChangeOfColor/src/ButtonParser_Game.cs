@@ -34,7 +34,7 @@ namespace ChangeOfColor
 
         public override void Init()
         {
-            // The button assigned to LEFT and RIGHT is never read; movement comes from the RightX
+            // The button assigned to LEFT and RIGHT is never read; movement comes from the LEFT_THUMBSTICK_X
             // axis. DPadLeft is also shared with RELEASE_LASTBINDER, and Start with MENU.
             Commands.Add("LEFT", Buttons.DPadLeft);
             Commands.Add("RIGHT", Buttons.DPadRight);
@@ -73,22 +73,22 @@ namespace ChangeOfColor
             {
                 case "LEFT":
                     {
-                        // RightX between -0.2 and 0.2 is treated as a dead zone. The raw negative
+                        // LEFT_THUMBSTICK_X between -0.2 and 0.2 is treated as a dead zone. The raw negative
                         // value is passed on, so the axis strength sets the speed.
-                        if (ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightX) < -0.2f)
+                        if (ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.LEFT_THUMBSTICK_X) < -0.2f)
                         {
                             if (m_alex != null)
-                                m_alex.MoveLeft(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightX));
+                                m_alex.MoveLeft(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.LEFT_THUMBSTICK_X));
                         }
                         break;
                     }
 
                 case "RIGHT":
                     {
-                        if (ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightX) > 0.2f)
+                        if (ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.LEFT_THUMBSTICK_X) > 0.2f)
                         {
                             if (m_alex != null)
-                                m_alex.MoveRight(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightX));
+                                m_alex.MoveRight(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.LEFT_THUMBSTICK_X));
                         }
                         
                         break;
@@ -125,10 +125,10 @@ namespace ChangeOfColor
                     {
                         if (m_alex != null)
                         {
-                            // X comes from RightY and Y from the negated LeftY, so the two axes
-                            // are read from different sticks. Only the vertical axis is inverted.
-                            Vector2 vecAiming = new Vector2(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightY), -ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.LeftY));
-                            float power = ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightTrigger);
+                            // X comes from RIGHT_THUMBSTICK_X and Y from the negated RIGHT_THUMBSTICK_Y, so both axes
+                            // are read from the right stick. Only the vertical axis is inverted.
+                            Vector2 vecAiming = new Vector2(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RIGHT_THUMBSTICK_X), -ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RIGHT_THUMBSTICK_Y));
+                            float power = ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RIGHT_TRIGGER);
 
                             // A trigger drop of more than 0.01 since the last frame counts as a
                             // release, and the throw strength comes from the last stored value.
@@ -166,7 +166,7 @@ namespace ChangeOfColor
                         {
                             // The vector uses the same axes as AIM. A zero vector is not
                             // normalized, because normalizing it would give NaN components.
-                            Vector2 vecAiming = new Vector2(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RightY), -ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.LeftY));
+                            Vector2 vecAiming = new Vector2(ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RIGHT_THUMBSTICK_X), -ManagerManager.ControllerManager.GetStateOfControll(Owner.PlayerGameIndex, FloatStates.RIGHT_THUMBSTICK_Y));
 
                             if (m_alex != null)
                             {

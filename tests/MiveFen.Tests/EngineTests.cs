@@ -109,11 +109,11 @@ namespace MiveFen.Tests
             r.Do(g => VirtualPad.SetTriggers(0, 1));
             r.Step(3);
             MiveFen_ControllerManager input = ManagerManager.ControllerManager;
-            Assert.Equal(-1, input.GetStateOfControll(1, FloatStates.RightX), 2);
+            Assert.Equal(-1, input.GetStateOfControll(1, FloatStates.LEFT_THUMBSTICK_X), 2);
             Assert.Equal(-1, input.GetStateOfControll(1, FloatStates.LEFTSTICK_X), 2);
-            Assert.Equal(1, input.GetStateOfControll(1, FloatStates.RightY), 2);
-            Assert.Equal(-1, input.GetStateOfControll(1, FloatStates.LeftY), 2);
-            Assert.Equal(1, input.GetStateOfControll(1, FloatStates.RightTrigger), 2);
+            Assert.Equal(1, input.GetStateOfControll(1, FloatStates.RIGHT_THUMBSTICK_X), 2);
+            Assert.Equal(-1, input.GetStateOfControll(1, FloatStates.RIGHT_THUMBSTICK_Y), 2);
+            Assert.Equal(1, input.GetStateOfControll(1, FloatStates.RIGHT_TRIGGER), 2);
             r.Do(g => VirtualPad.SetThumbSticks(Vector2.Zero, Vector2.Zero));
             r.Do(g => VirtualPad.SetTriggers(0, 0));
         }

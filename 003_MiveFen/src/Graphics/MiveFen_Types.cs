@@ -48,12 +48,9 @@ namespace MiveFen
         RIGHT_THUMBSTICK_Y,
         LEFT_THUMBSTICK_X,
         LEFT_THUMBSTICK_Y,
-        // The names the game's code uses: the left stick moves (RightX), the right stick aims
-        // (RightY is its X, LeftY its Y).
+        // The names the game's code uses for the left stick.
         LEFTSTICK_X = LEFT_THUMBSTICK_X, LEFTSTICK_Y = LEFT_THUMBSTICK_Y,
-        LeftThumbstickX = LEFT_THUMBSTICK_X, LeftThumbstickY = LEFT_THUMBSTICK_Y,
-        RightX = LEFT_THUMBSTICK_X, RightY = RIGHT_THUMBSTICK_X, LeftY = RIGHT_THUMBSTICK_Y,
-        RightTrigger = RIGHT_TRIGGER
+        LeftThumbstickX = LEFT_THUMBSTICK_X, LeftThumbstickY = LEFT_THUMBSTICK_Y
     }
 
     /// <summary>
