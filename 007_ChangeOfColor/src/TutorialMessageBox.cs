@@ -42,7 +42,7 @@ namespace ChangeOfColor
             m_mentor.Sprite.ChangeAnimation(m_expressions[m_messageIndex]);
             m_text = new MiveFen_TextNode(m_messages[m_messageIndex], "Content", "Fonts/MenuFont_Small", 450);
             m_text.Alignment = OriginStates.Centre;
-            m_text.ToWideAction = IfToWideAction.UpScale;
+            m_text.ToWideAction = IfToWideAction.NEWLINE;
             m_text.Color = Color.Black;
             m_text.Position = new Vector3(-50, 0, 0);
             AddNodeObjectToChildren(m_text);

@@ -25,7 +25,6 @@ namespace MiveFen.GameObjects.Gui
         /// <summary>
         /// The sentence is left as it is.
         /// </summary>
-        DONOTHING,
-        UpScale = NEWLINE
+        DONOTHING
     }
 }
