@@ -459,10 +459,10 @@ namespace MiveFen.GameObjects
             // rotation. A zero scale component produces infinities or NaN.
             Vector3 pos = globalPos - GlobalMatrix.Translation;
 
-            Vector3 dummy1;
-            Quaternion dummy2;
+            Vector3 translation;
+            Quaternion rotation;
             Vector3 scal;
-            GlobalMatrix.Decompose(out scal, out dummy2, out dummy1);
+            GlobalMatrix.Decompose(out scal, out rotation, out translation);
 
             pos.X = pos.X / scal.X;
             pos.Y = pos.Y / scal.Y;
