@@ -77,7 +77,7 @@ namespace MiveFen.Graphics
           false,
           ManagerManager.GameManager.GraphicsDevice.PresentationParameters.BackBufferFormat,
           DepthFormat.None,
-          (int)ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.DiscardContents);
+          ManagerManager.GameManager.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.DiscardContents);
 
 
 

@@ -184,7 +184,7 @@ namespace MiveFen.GameObjects.Gui
                     break;
                 case IfToWideAction.SCALE:
                     // Example: a max width of 100 with text 250 wide gives an X scale of 0.4.
-                    float newScale = (float)(m_maxWidth / actualWidth);
+                    float newScale = m_maxWidth / actualWidth;
                     Scale = new Vector3(newScale, Scale.Y, Scale.Z);
                     break;
             }           
@@ -194,7 +194,7 @@ namespace MiveFen.GameObjects.Gui
         {
             // Text wrapped onto more lines grows taller, so the height limit then squashes only
             // the Y scale.
-            float newScale = (float)(m_maxHeight / actualHeight);
+            float newScale = m_maxHeight / actualHeight;
             Scale = new Vector3(Scale.X, newScale, Scale.Z);
         }
 
