@@ -261,8 +261,7 @@ namespace MiveFen.GameObjects
             // GetKeyFromID when idIsParsed is false.
             try
             {
-                MiveFen_Node objectToReturn = m_children[nodeID];
-                return objectToReturn;
+                return m_children[nodeID];
             }
             catch (Exception e)
             {

@@ -137,8 +137,7 @@ namespace MiveFen.Graphics
         /// </summary>
         public virtual Trail_2D_Segment AddSegment()
         {
-            Trail_2D_Segment segment = new Trail_2D_Segment();
-            return segment;
+            return new Trail_2D_Segment();
         }
     }
 }

@@ -95,8 +95,7 @@ namespace MiveFen.Managers
         public float AngleBetween(Vector2 vector1, Vector2 vector2)
         {
             // This gives the direction from vector2 to vector1 in radians, in the range -pi to pi.
-            float angle = (float)Math.Atan2((vector1.Y- vector2.Y),(vector1.X-vector2.X));
-            return angle;
+            return (float)Math.Atan2((vector1.Y- vector2.Y),(vector1.X-vector2.X));
         }
 
         public virtual void PostProcess()

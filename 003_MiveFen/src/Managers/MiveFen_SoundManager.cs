@@ -107,13 +107,11 @@ namespace MiveFen.Managers
         /// </summary>
         public virtual Cue GetCue(string cueName)
         {
-            Cue foundCue = null;
             foreach (SoundBank sB in m_soundBanks)
             {
                 try
                 {
-                    foundCue = sB.GetCue(cueName);
-                    return foundCue;
+                    return sB.GetCue(cueName);
                 }
                 catch (Exception e)
                 {

@@ -140,8 +140,7 @@ namespace MiveFen.Tools
 
         public virtual MiveFen_Node CreateObject(NodePackage pack)
         {
-            MiveFen_Node node = null;
-            return node;
+            return null;
         }
 
     }
