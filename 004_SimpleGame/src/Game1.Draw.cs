@@ -429,7 +429,7 @@ namespace SimpleGame
                     {
                         DrawFan(-50, 500, Vector2.Zero, 0.5f);
                     }
-                    else if (level == TOTALLEVELS)
+                    else if (level == 15)
                     {
                         DrawFan(-1450, 500, Vector2.Zero, 0.5f);
                     }
@@ -608,7 +608,7 @@ namespace SimpleGame
                     {
                         DrawFan(2000 - cameraposition + 650, 500, Vector2.Zero, 0.5f);
                     }
-                    else if (level == TOTALLEVELS)
+                    else if (level == 15)
                     {
                         DrawFan(600 - cameraposition + 650, 500, Vector2.Zero, 0.5f);
                     }
@@ -785,7 +785,7 @@ namespace SimpleGame
                     {
                         DrawFan(2000, 500, Vector2.Zero, 0.5f);
                     }
-                    else if (level == TOTALLEVELS)
+                    else if (level == 15)
                     {
                         DrawFan(600, 500, Vector2.Zero, 0.5f);
                     }

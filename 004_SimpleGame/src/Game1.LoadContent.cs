@@ -699,10 +699,7 @@ namespace SimpleGame
 					
 				}
 				
-				// This is a plain if, not part of an else chain. If TOTALLEVELS equals another
-				// level number tested here, both blocks run, and the later one overwrites
-				// CapPosition and adds its own caps and walls.
-				if (level == TOTALLEVELS)
+				if (level == 15)
 				{
 					CapPosition[0] = new Vector2(700, 503);
 					CapPosition[1] = new Vector2(500, 560);

@@ -848,12 +848,12 @@ namespace SimpleGame
                             if (training == true)
                             {
                                 // With setting 4 on, the stick sets power by hand while aiming.
-                                // Power moves one step each time timer passes TOTALLEVELS
+                                // Power moves one step each time timer passes 15
                                 // milliseconds and is kept within 1 to 99.
                                 if (setting[4] == 1)
                                 {
                                     timer = (timer + gameTime.ElapsedGameTime.Milliseconds);
-                                    if (timer > TOTALLEVELS)
+                                    if (timer > 15)
                                     {
                                         timer = 0;
                                         if (power < 99)
@@ -988,7 +988,7 @@ namespace SimpleGame
                                 if (setting[4] == 1)
                                 {
                                     timer = (timer + gameTime.ElapsedGameTime.Milliseconds);
-                                    if (timer > TOTALLEVELS)
+                                    if (timer > 15)
                                     {
                                         timer = 0;
                                         if (power > 1)
@@ -1373,7 +1373,7 @@ namespace SimpleGame
                         {
                             faneffect(2000, 2200, true);
                         }
-                        else if (level == TOTALLEVELS)
+                        else if (level == 15)
                         {
                             faneffect(600, 2200, true);
                         }
@@ -1423,13 +1423,13 @@ namespace SimpleGame
                             #region Working out how to clock power
                             // While aiming, the power meter sweeps by itself unless setting 4
                             // gives manual power, and a computer turn always sweeps. Each step
-                            // moves power by one once timer passes TOTALLEVELS ms. Direction is
+                            // moves power by one once timer passes 15 ms. Direction is
                             // tested before the step, so power runs from 0 to 100: at 100 it turns
                             // down, at 0 it turns up.
                             if (setting[4] == 0 || computergo)
                             {
                                 timer = (timer + gameTime.ElapsedGameTime.Milliseconds);
-                                if (timer > TOTALLEVELS)
+                                if (timer > 15)
                                 {
                                     timer = 0;
                                     if (power < 1)
