@@ -20,10 +20,6 @@ using EasyStorage;
 
 namespace SimpleGame {  // the namespace must be the same as the name of the project
     public partial class Game1 : Microsoft.Xna.Framework.Game {
-        /// <summary>
-        /// The per-level cap count array is sized with a literal 15, so changing this constant
-        /// alone leaves that array at its old length.
-        /// </summary>
         private const int TOTALLEVELS = 15;
 
         GraphicsDeviceManager graphics;
@@ -101,7 +97,7 @@ namespace SimpleGame {  // the namespace must be the same as the name of the pro
         float cuestickX;
         float cuestickY;
 
-        Texture2D[] textureFrame = new Texture2D[15];
+        Texture2D[] textureFrame = new Texture2D[TOTALLEVELS];
         Texture2D[] upgradeFrame = new Texture2D[7];
 
         /// <summary>
@@ -258,7 +254,7 @@ namespace SimpleGame {  // the namespace must be the same as the name of the pro
         Vector2 PingpongballOrigin;
 
         // --- CAPS
-        int[] numOfCapsPerLevel = new int[15];
+        int[] numOfCapsPerLevel = new int[TOTALLEVELS];
         /// <summary>
         /// The unlocked array has the same length as upgradeFrame.
         /// </summary>
