@@ -136,7 +136,7 @@ namespace SimpleGame
 
         void setDot() {
             // Once 500 dots are stored, further ball positions are dropped until resetDots runs.
-            if (currentDot < 500) {
+            if (currentDot < totaldots) {
                 DotPosition[currentDot] = new Vector2(PingpongballGeom.Position.X, PingpongballGeom.Position.Y);
                 currentDot++;
             }
@@ -153,7 +153,7 @@ namespace SimpleGame
                         // screen space.
                         spriteBatch.Draw(dot, new Vector2(DotPosition[i].X + X, DotPosition[i].Y) * scale + Position, null, new Color(200, 200, 200, 200), 0f, new Vector2(10, 10), scale, SpriteEffects.None, 0f);
                     }
-                    if (i < 499) {
+                    if (i < totaldots - 1) {
                         i++;
                     } else { break; }
                 } while (DotPosition[i] != Vector2.Zero);
