@@ -1071,11 +1071,11 @@ namespace SimpleGame
                         // Result panel: past the front section it is placed 250 px left of the
                         // ball's x, shifted by 650 minus the raw camera position. At the front it
                         // is fixed at (400, 50).
-                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - (int)cameraposition + 650, 50), Color.White);
+                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - cameraposition + 650, 50), Color.White);
                     }
                     else if (cameraposition > 650)
                     {
-                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - (int)cameraposition + 650, 50), Color.White);
+                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - cameraposition + 650, 50), Color.White);
                     }
                     else
                     {
@@ -1236,11 +1236,11 @@ namespace SimpleGame
                     //PAUSE SCREEN
                     if (cameraposition > 2700)
                     {
-                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - (int)cameraposition + 650, 50), Color.White);
+                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - cameraposition + 650, 50), Color.White);
                     }
                     else if (cameraposition > 650)
                     {
-                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - (int)cameraposition + 650, 50), Color.White);
+                        spriteBatch.Draw(finishedscreen, new Vector2(PingpongballGeom.Position.X - 250 - cameraposition + 650, 50), Color.White);
                     }
                     else
                     {

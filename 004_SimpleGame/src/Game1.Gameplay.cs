@@ -775,7 +775,7 @@ namespace SimpleGame
             }
             if (training)
             {
-                spriteBatch.Draw(cuestickTexture, new Vector2((float)cuestickX, (float)cuestickY) * MapScale + Position, null, Color.White, cuestickGeom.Rotation, cuestickOrigin, MapScale, SpriteEffects.None, 1f);
+                spriteBatch.Draw(cuestickTexture, new Vector2(cuestickX, cuestickY) * MapScale + Position, null, Color.White, cuestickGeom.Rotation, cuestickOrigin, MapScale, SpriteEffects.None, 1f);
 
             }
             if (level == 1)
@@ -1034,7 +1034,7 @@ namespace SimpleGame
         }
         void DrawWalls(int X, int Y, int number, float scale, Vector2 Position)
         {
-            spriteBatch.Draw(WallTexture[number], new Vector2((float)X, (float)Y) * scale + Position, null, Color.White, 0f, WallOrigin[number], scale, SpriteEffects.None, 0f);
+            spriteBatch.Draw(WallTexture[number], new Vector2(X, Y) * scale + Position, null, Color.White, 0f, WallOrigin[number], scale, SpriteEffects.None, 0f);
         }
         void setupCaps()
         {

@@ -1479,19 +1479,19 @@ namespace SimpleGame
                                 {
                                     if (player1drink == 1)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink1;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink1;
                                     }
                                     else if (player1drink == 2)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink2;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink2;
                                     }
                                     else if (player1drink == 3)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink3;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink3;
                                     }
                                     else if (player1drink == 4)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink4;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink4;
                                     }
                                     
                                 }
@@ -1499,57 +1499,57 @@ namespace SimpleGame
                                 {
                                     if (player2drink == 1)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink1;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink1;
                                     }
                                     else if (player2drink == 2)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink2;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink2;
                                     }
                                     else if (player2drink == 3)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink3;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink3;
                                     }
                                     else if (player2drink == 4)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink4;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink4;
                                     }
                                 }
                                 else if ((playerturn == 3 && !computer2) || (playerturn == 4 && !computer2 && computer4))
                                 {
                                     if (player3drink == 1)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink1;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink1;
                                     }
                                     else if (player3drink == 2)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink2;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink2;
                                     }
                                     else if (player3drink == 3)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink3;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink3;
                                     }
                                     else if (player3drink == 4)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink4;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink4;
                                     }
                                 }
                                 else if ((playerturn == 4 && !computer4) || (playerturn == 3 && !computer4 && computer2))
                                 {
                                     if (player4drink == 1)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink1;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink1;
                                     }
                                     else if (player4drink == 2)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink2;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink2;
                                     }
                                     else if (player4drink == 3)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink3;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink3;
                                     }
                                     else if (player4drink == 4)
                                     {
-                                        cuestickBody.Rotation = cuestickBody.Rotation + (float)drink4;
+                                        cuestickBody.Rotation = cuestickBody.Rotation + drink4;
                                     }
                                 }
                                 else
