@@ -964,73 +964,73 @@ namespace SimpleGame
         }
         int GetNumberOfWalls(int ForThisLevel)
         {
-            int bannumber = 0;
+            int numberofwalls = 0;
             // This returns the number of wall bodies the current level uses. Level 1, levels 7 and
             // 13, and any unlisted level give 0. DrawMiniMap loops to this count over WallBody,
             // and checkcollisions reads the same count of WallGeom entries.
             if (level == 2)
             {
-                bannumber = 1;
+                numberofwalls = 1;
             }
             else if (level == 3)
             {
-                bannumber = 1;
+                numberofwalls = 1;
             }
             else if (level == 4)
             {
-                bannumber = 1;
+                numberofwalls = 1;
 
             }
             else if (level == 5)
             {
-                bannumber = 4;
+                numberofwalls = 4;
             }
             else if (level == 6)
             {
-                bannumber = 2;
+                numberofwalls = 2;
             }
             else if (level == 7)
             {
-                bannumber = 0;
+                numberofwalls = 0;
             }
             else if (level == 8)
             {
-                bannumber = 2;
+                numberofwalls = 2;
             }
             else if (level == 9)
             {
-                bannumber = 3;
+                numberofwalls = 3;
             }
             else if (level == 10)
             {
-                bannumber = 1;
+                numberofwalls = 1;
             }
             else if (level == 11)
             {
-                bannumber = 2;
+                numberofwalls = 2;
             }
             else if (level == 12)
             {
-                bannumber = 2;
+                numberofwalls = 2;
             }
             else if (level == 13)
             {
-                bannumber = 0;
+                numberofwalls = 0;
             }
             else if (level == 14)
             {
-                bannumber = 2;
+                numberofwalls = 2;
             }
             else if (level == 15)
             {
-                bannumber = 1;
+                numberofwalls = 1;
             }
             else if (level == 16)
             {
-                bannumber = 1;
+                numberofwalls = 1;
             }
 
-            return bannumber;
+            return numberofwalls;
         }
         void DrawWalls(int X, int Y, int number, float scale, Vector2 Position)
         {
