@@ -196,7 +196,7 @@ namespace StretchyGame
             Vector2 clientPos = WorldPositionUnderMouse();
             // The column is offset by WorldBeginX, so GetTile, SetTile and FireOn receive the
             // world's own column index, not one relative to the bounding box.
-            Point result = clientPos.ResolveToTile(continuousWorld.WorldBoundingBox, 48, 7);
+            Point result = clientPos.ResolveToTile(continuousWorld.WorldBoundingBox, ContinuousWorld.worldWidthTiles, ContinuousWorld.sliceHeightTiles);
             result.X += continuousWorld.WorldBeginX;
 
             return result;
@@ -334,8 +334,8 @@ namespace StretchyGame
         private void DoRebase()
         {
             int shift = -continuousWorld.CurrentSlice;
-            int tileShift = shift * 12;
-            Vector2 positionShift = new Vector2(shift * 1344f, 0);
+            int tileShift = shift * ContinuousWorld.sliceWidthTiles;
+            Vector2 positionShift = new Vector2(shift * ContinuousWorld.sliceWidth, 0);
             // Offsets the X shift so that offset plus X, the shown distance, is unchanged.
             distanceOffset -= positionShift.X;
             drawBestDistanceLocation += positionShift;

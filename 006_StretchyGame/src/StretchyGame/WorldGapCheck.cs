@@ -79,7 +79,7 @@ namespace StretchyGame
             //If we're on the ceiling, then we don't need to go anywhere.
             int rx = world.Reachability(x, top);
             // 14 is treated as the ceiling, so the next column counts as reached.
-            if (rx == 14)
+            if (rx == ContinuousWorld.notReachable)
                 return 1;
             bool hasMomentum = !SharpTurnToColumn(world, x, difficulty, top);
             for (int dx = 1; dx <= 6; dx++)
@@ -118,7 +118,7 @@ namespace StretchyGame
             int nx = x + dx;
             int minY = world.PathBottom(nx) + 2;
             // y runs from minY to 6, then drops until the jump is crossable.
-            int y = Game1.RNG.Next(minY, 7);
+            int y = Game1.RNG.Next(minY, ContinuousWorld.sliceHeightTiles);
 
             int rx = world.ReachabilityTop(x); 
 
@@ -167,7 +167,7 @@ namespace StretchyGame
             for (; dx > 0; dx--)
             {
                 //We have to be sure to anchor hanging on the ground. These are too hard to pre-swing-launch over.
-                if (world.ReachabilityTop(x + dx) != 14) break;
+                if (world.ReachabilityTop(x + dx) != ContinuousWorld.notReachable) break;
             }
 
             if (dx <= 0)
