@@ -611,7 +611,7 @@ namespace StretchyGame
 			int lastReachableTop = notReachable;
 			int lastReachableBottom = notReachable;
 
-			var bottomLineOffset = new Vector2(0, 112 * 0.42f);
+			var bottomLineOffset = new Vector2(0, tileSize * 0.42f);
 			for (int x = WorldBeginX; x < WorldEndX; ++x)
 			{
 				var y = PathBottom(x);

@@ -130,7 +130,7 @@ namespace StretchyGame
                     // Maps editor units (0..size) onto a 112-unit tile and then centres it on the
                     // origin. For example, editor (5,5) becomes (112,112) and then (56,56), and
                     // editor (0,0) becomes (-56,-56).
-                    v *= new Vector2(112) / size;
+                    v *= new Vector2(WorldTile.tileSize) / size;
                     v -= new Vector2(56);
 
                     list.Add(v);
@@ -299,7 +299,7 @@ namespace StretchyGame
 
                 // The texture index for a piece is its index plus the shape set's offset into the
                 // shared array.
-                sb.DrawWorld(textures[i + this.Shapes.TextureOffset], camera, position, Alignment.MiddleCenter, rotation, new Vector2(112), color);
+                sb.DrawWorld(textures[i + this.Shapes.TextureOffset], camera, position, Alignment.MiddleCenter, rotation, new Vector2(WorldTile.tileSize), color);
             }
         }
     }

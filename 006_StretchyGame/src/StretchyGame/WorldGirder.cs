@@ -64,7 +64,7 @@ namespace StretchyGame
             { 
                 // We don't include the Y offset here, as this is used for
                 //  collision calculations with Hero grab point.
-                return AABB.CreateBySize(body.Position, new Vector2(112, GirderHeight));
+                return AABB.CreateBySize(body.Position, new Vector2(WorldTile.tileSize, GirderHeight));
             }
         }
 
