@@ -188,7 +188,7 @@ namespace Obbenix.Geometry
 			// The coordinate system's integer value is used directly as a Y factor, so the
 			// members' numbers decide the axis flip. Client Y is also negated against projection
 			// Y.
-			worldToClientScale = new Vector2(1.0f, -(float)(int)worldCoordinateSystem) * scale;
+			worldToClientScale = new Vector2(1.0f, -(int)worldCoordinateSystem) * scale;
 			worldToProjectionScale = new Vector2(scale * (2.0f / viewportSize.X), scale * (2.0f / viewportSize.Y) * (int)worldCoordinateSystem);
 
 			// This relies on worldToProjectionScale computed above. The bounds are the world
