@@ -36,7 +36,7 @@ namespace StretchyGame
 
         Texture2D handHold, handThrow, handRelax;
         Texture2D tile;
-        Texture2D[] brokenTiles = new Texture2D[10];
+        Texture2D[] brokenTiles = new Texture2D[TileExplosionInfo.textureCount];
         Texture2D cloudBit;
 
         bool zoomOut = false;
