@@ -210,10 +210,7 @@ namespace SimpleGame
             randnum = new Random();
             // max is exclusive. A new Random is seeded from the clock on every call, so calls made
             // within the same clock tick return the same number.
-            int random = randnum.Next(min, max);
-
-
-            return random;
+            return randnum.Next(min, max);
         }
         public void checkcollisions()
         {
