@@ -829,8 +829,8 @@ namespace Screens
 
                 if (deco is Ornament)
                 {
-                    // The held copy is drawn at depth -1 and, given a null simulator, is kept out
-                    // of the physics world.
+                    // The held copy takes the sprite's own size (width -1), is drawn at depth 500
+                    // and, given a null simulator, is kept out of the physics world.
                     m_heldOrnament = new Ornament((Ornament)deco,m_cursor.Position, -1f, 500, null);
                     m_heldOrnament.Show();
                 }
