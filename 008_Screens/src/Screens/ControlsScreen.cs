@@ -26,7 +26,7 @@ namespace Screens
         {
             // The ornament's arguments pass straight to the Ornament constructor; it starts 200
             // above screen centre and begins showing at once.
-            m_ornament = new Ornament(9001, SceneRenderer.GetScreenDim() / 2 - new Vector2(0, 200),
+            m_ornament = new Ornament(GraphicGrabber.MENU_CONTROLS_INDEX, SceneRenderer.GetScreenDim() / 2 - new Vector2(0, 200),
                 3000, 600, sim);
             m_ornament.Show();
         }

@@ -69,7 +69,7 @@ namespace Screens
             m_bIsTrueFalse = istruefalse;
             m_returnData = returnData;
             m_bClosingPause = false;
-            m_menuOrnament = new Ornament(9000, new Vector2(500, 200), 2000,
+            m_menuOrnament = new Ornament(GraphicGrabber.MENU_ORNAMENT_INDEX, new Vector2(500, 200), 2000,
                 361.0f, sim);
             m_menuOrnament.Show();
 

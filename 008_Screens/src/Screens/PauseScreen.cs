@@ -68,7 +68,7 @@ namespace Screens
             m_bClosingPause = false;
             m_parent = parentScreen;
             
-            m_menuOrnament = new Ornament(9000, new Vector2(500, 200), 2000, 361.0f, sim);
+            m_menuOrnament = new Ornament(GraphicGrabber.MENU_ORNAMENT_INDEX, new Vector2(500, 200), 2000, 361.0f, sim);
             m_menuOrnament.Show();
 
             m_highlight = SpriteManager.GetSprite("images/treeDecorator/menuOrnamentHighlight", m_menuOrnament.Position, 2001);

@@ -34,23 +34,23 @@ namespace Screens
                 SceneRenderer.GetScreenDim() / 2, -10.0f);
             // Each ornament hangs from its own static anchor on a string, and Show starts its grow
             // animation from zero.
-            m_ornaments.Add(new TreeDecorator.Ornament(9002, 
+            m_ornaments.Add(new TreeDecorator.Ornament(TreeDecorator.GraphicGrabber.CREDIT_ME, 
                 SceneRenderer.GetScreenDim() / 2 + new Vector2(220, -250),
                 1.0f, 400, m_simulation));
             m_ornaments.Last().Show();
-            m_ornaments.Add(new TreeDecorator.Ornament(9006,
+            m_ornaments.Add(new TreeDecorator.Ornament(TreeDecorator.GraphicGrabber.ADVERT,
                 SceneRenderer.GetScreenDim() / 2 + new Vector2(220, -110),
                 1.0f, 300, m_simulation));
             m_ornaments.Last().Show();
-            m_ornaments.Add(new TreeDecorator.Ornament(9003,
+            m_ornaments.Add(new TreeDecorator.Ornament(TreeDecorator.GraphicGrabber.CREDIT_MUSIC,
                 SceneRenderer.GetScreenDim() / 2 + new Vector2(220, 150),
                 1.0f, 400, m_simulation));
             m_ornaments.Last().Show();
-            m_ornaments.Add(new TreeDecorator.Ornament(9005,
+            m_ornaments.Add(new TreeDecorator.Ornament(TreeDecorator.GraphicGrabber.TITLE,
                 SceneRenderer.GetScreenDim() / 2 + new Vector2(-170, -200),
                 1.0f, 361, m_simulation));
             m_ornaments.Last().Show();
-            m_ornaments.Add(new TreeDecorator.Ornament(9004,
+            m_ornaments.Add(new TreeDecorator.Ornament(TreeDecorator.GraphicGrabber.PRESS_A,
                 SceneRenderer.GetScreenDim() / 2 + new Vector2(-170, 150),
                 1.0f, 200, m_simulation));
             m_ornaments.Last().Show();

@@ -90,7 +90,7 @@ namespace TreeDecorator
                 jointPos = BodyFactory.Instance.CreateRectangleBody(simulation, 1.0f, 1.0f, 1);
                 jointPos.Position = pos;
                 jointPos.IsStatic = true;
-                if (m_iGraphicId != 9000)
+                if (m_iGraphicId != GraphicGrabber.MENU_ORNAMENT_INDEX)
                 {
                     b.LinearDragCoefficient = 1;
                 }
