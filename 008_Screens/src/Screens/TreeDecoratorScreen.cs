@@ -619,7 +619,7 @@ namespace Screens
                 {
                     m_heldTinsel.Update(gameTime);
 
-                    m_heldTinsel.Position = m_cursor.Position + new Vector2(40, 40) + new Vector2(25,7.5f) / 2;
+                    m_heldTinsel.Position = m_cursor.Position + new Vector2(40, 40) + new Vector2(Tinsel.PIECE_WIDTH, Tinsel.PIECE_HEIGHT) / 2;
                 }
 
                 if (m_bLoading)
