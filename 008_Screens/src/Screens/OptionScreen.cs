@@ -108,7 +108,7 @@ namespace Screens
         void PositionHighlight()
         {
             m_highlight.GetSpriteImage().Height = SELECTION_HEIGHT;
-            m_highlight.GetSpriteImage().Y = (int)(VerticalPosition(m_iVerticalIndex+4) - (float)(SELECTION_HEIGHT / 2.0f));
+            m_highlight.GetSpriteImage().Y = (int)(VerticalPosition(m_iVerticalIndex+4) - SELECTION_HEIGHT / 2.0f);
             m_highlight.SurfaceScale = m_menuOrnament.GrowthScaleSize() * new Vector2(m_highlight.GetSpriteImage().Width, m_highlight.GetSpriteImage().Height);
             m_highlight.Rotation = m_menuOrnament.Sprite.Rotation;
             m_highlight.Position = GetOrnamentRelativePosition(m_iVerticalIndex+4, new Vector2());

@@ -164,7 +164,7 @@ namespace Screens
         {
             m_highlight.GetSpriteImage().Height = SELECTION_HEIGHT;
             // The highlight is centred on the selected row. For row 2: 85 + 36*2 - 18 = 139.
-            m_highlight.GetSpriteImage().Y = (int)(VerticalPosition(m_iVerticalIndex) - (float)(SELECTION_HEIGHT / 2.0f));
+            m_highlight.GetSpriteImage().Y = (int)(VerticalPosition(m_iVerticalIndex) - SELECTION_HEIGHT / 2.0f);
             // Scaled by the ornament's growth so the highlight keeps the same size relative to the
             // ornament while it grows and shrinks.
             m_highlight.SurfaceScale = m_menuOrnament.GrowthScaleSize() * new Vector2(m_highlight.GetSpriteImage().Width, m_highlight.GetSpriteImage().Height);

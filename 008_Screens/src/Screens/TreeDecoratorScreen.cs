@@ -324,7 +324,7 @@ namespace Screens
 
                         SetHelpers();
                     }
-                    if (ControlManager.PressedButton((int)ControlManager.ActiveMenuIndex, Buttons.B))
+                    if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.B))
                     {
                         // Back first cancels whatever is held, discarding a tinsel that has only
                         // been started. Only when nothing is held does it remove the decoration
@@ -347,16 +347,16 @@ namespace Screens
                         SetHelpers();
                     }
 
-                    if (ControlManager.PressedButton((int)ControlManager.ActiveMenuIndex, Buttons.LeftShoulder))
+                    if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.LeftShoulder))
                     {
                  
                         box.PrevPage();
                     }
-                    if (ControlManager.PressedButton((int)ControlManager.ActiveMenuIndex, Buttons.RightShoulder))
+                    if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.RightShoulder))
                     {
                         box.NextPage();
                     }
-                    if (ControlManager.PressedButton((int)ControlManager.ActiveMenuIndex, Buttons.Y) || ControlManager.KeyPressed(Keys.RightShift))
+                    if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.Y) || ControlManager.KeyPressed(Keys.RightShift))
                     {
                         if (m_heldOrnament != null)
                         {
@@ -365,7 +365,7 @@ namespace Screens
                         SetHelpers();
                     }
 
-                    if (ControlManager.HoldingButton((int)ControlManager.ActiveMenuIndex, Buttons.RightTrigger)|| ControlManager.KeyHeld(Keys.P))
+                    if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Buttons.RightTrigger)|| ControlManager.KeyHeld(Keys.P))
                     {
                         if (m_heldOrnament != null)
                         {
@@ -378,7 +378,7 @@ namespace Screens
                         }
                     }
 
-                    if (ControlManager.HoldingButton((int)ControlManager.ActiveMenuIndex, Buttons.LeftTrigger) || ControlManager.KeyHeld(Keys.O))
+                    if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Buttons.LeftTrigger) || ControlManager.KeyHeld(Keys.O))
                     {
                         if (m_heldOrnament != null)
                         {
@@ -392,7 +392,7 @@ namespace Screens
                     }
                 }
 
-                if (ControlManager.PressedButton((int)ControlManager.ActiveMenuIndex, Buttons.X) || ControlManager.KeyPressed(Keys.Enter))
+                if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.X) || ControlManager.KeyPressed(Keys.Enter))
                 {
                     if (box.IsFullyHidden())
                     {
@@ -413,7 +413,7 @@ namespace Screens
                     SetHelpers();
                 }
 
-                if(ControlManager.PressedBackButton((int)ControlManager.ActiveMenuIndex))
+                if(ControlManager.PressedBackButton(ControlManager.ActiveMenuIndex))
                 {
                     ControlsScreen controlScreen = new ControlsScreen(m_simulation);
 
@@ -697,19 +697,19 @@ namespace Screens
             Vector2 moveAmount = new Vector2();
 
 
-            float x = ControlManager.HoldingLeft((int)ControlManager.ActiveMenuIndex);
+            float x = ControlManager.HoldingLeft(ControlManager.ActiveMenuIndex);
             // Dead zone: stick input up to 0.15 is dropped and the rest is rescaled to 0..1, so
             // 0.15 gives 0, 0.575 gives 0.5 and 1 gives 1. Math.Min keeps inputs below 0.15 from
             // going negative.
             x = (x - Math.Min(0.15f, x)) / 0.85f;
-            float y = ControlManager.HoldingUp((int)ControlManager.ActiveMenuIndex);
+            float y = ControlManager.HoldingUp(ControlManager.ActiveMenuIndex);
             y = (y - Math.Min(0.15f, y)) / 0.85f;
 
             moveAmount -= new Vector2(x, y) * 1000 * gameTime.FractionOfSecond;
 
-            x = ControlManager.HoldingRight((int)ControlManager.ActiveMenuIndex);
+            x = ControlManager.HoldingRight(ControlManager.ActiveMenuIndex);
             x = (x - Math.Min(0.15f, x)) / 0.85f;
-            y = ControlManager.HoldingDown((int)ControlManager.ActiveMenuIndex);
+            y = ControlManager.HoldingDown(ControlManager.ActiveMenuIndex);
             y = (y - Math.Min(0.15f, y)) / 0.85f;
             // Right and down input is squared before scaling, while left and up input is used
             // linearly, so the two directions respond differently to partial stick deflection.
@@ -855,7 +855,7 @@ namespace Screens
 
             // The cursor counts as on the tree only where the tree pixel is not fully transparent.
             // Indices outside the array count as off the tree.
-            return (index >= 0 && index < m_treeColorData.Count() && m_treeColorData[index].A > (byte)0);
+            return (index >= 0 && index < m_treeColorData.Count() && m_treeColorData[index].A > 0);
         }
 
         private void DropActiveOrnament()

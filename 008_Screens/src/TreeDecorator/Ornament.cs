@@ -263,7 +263,7 @@ namespace TreeDecorator
         public float GrowthScaleSize()
         {
             // The sine ramp reaches its end after 300 ms, whatever GROW_TIME is.
-            float t = (float)Math.Min(1.0f, m_iShowTimer / 300.0f);
+            float t = Math.Min(1.0f, m_iShowTimer / 300.0f);
             t = (float)(Math.Sin(SINE_STOP * t) / Math.Sin(2.07f));
             return t;
         }
@@ -275,7 +275,7 @@ namespace TreeDecorator
 
         private void ScaleAround()
         {
-            float t = (float)Math.Min(1.0f, m_iShowTimer / 300.0f);
+            float t = Math.Min(1.0f, m_iShowTimer / 300.0f);
             t = (float)(Math.Sin(SINE_STOP * t) / Math.Sin(2.07f));
             // Only the width is animated; the height is left to the sprite.
             m_spr.WidthScale = t * growSize.X;
