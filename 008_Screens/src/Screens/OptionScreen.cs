@@ -135,8 +135,7 @@ namespace Screens
             }
             else
             {
-                string str = m_CountText;
-                SceneRenderer.DrawString(fonts.Overlook_28, str, GetOrnamentRelativePosition(2, -new Vector2(SceneRenderer.GetStringWidth(fonts.Overlook_28, str), 0) * m_menuOrnament.GrowthScaleSize() / 2), Color.Black, new Vector2(m_menuOrnament.GrowthScaleSize()), true, m_menuOrnament.Sprite.Rotation);
+                SceneRenderer.DrawString(fonts.Overlook_28, m_CountText, GetOrnamentRelativePosition(2, -new Vector2(SceneRenderer.GetStringWidth(fonts.Overlook_28, m_CountText), 0) * m_menuOrnament.GrowthScaleSize() / 2), Color.Black, new Vector2(m_menuOrnament.GrowthScaleSize()), true, m_menuOrnament.Sprite.Rotation);
             }
 
             for (int i = 0; i < m_text.Count(); i++)

@@ -516,9 +516,8 @@ namespace Screens
                         try
                         {
                             // check space.
-                            long i = device.FreeSpace;
                             // Saves only when more than 256,000 bytes (4 * 64 * 1000) are free.
-                            if (i > 4 * 64 * 1000)
+                            if (device.FreeSpace > 4 * 64 * 1000)
                             {
                                 // do save.
                                 m_parent.SaveOrnaments(device, m_iNumericalValue);

@@ -409,13 +409,13 @@ namespace Screens
                 if (ControlManager.PressedStart(ControlManager.ActiveMenuIndex))
                 {
                     
-                    PauseScreen pause = new PauseScreen(m_simulation,this);
+                    new PauseScreen(m_simulation,this);
                     SetHelpers();
                 }
 
                 if(ControlManager.PressedBackButton(ControlManager.ActiveMenuIndex))
                 {
-                    ControlsScreen controlScreen = new ControlsScreen(m_simulation);
+                    new ControlsScreen(m_simulation);
 
                 }
 
