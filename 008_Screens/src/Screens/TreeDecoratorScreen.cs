@@ -553,10 +553,10 @@ namespace Screens
         {
             if (this.m_bIsLoadingStorageData)
             {
-                bool temp;
-                StorageDevice d = ChristmasCombo.Game1.GetStorageDevice(out temp);
+                bool isRetrieving;
+                StorageDevice d = ChristmasCombo.Game1.GetStorageDevice(out isRetrieving);
 
-                if (!temp)
+                if (!isRetrieving)
                 {
                     m_bIsLoadingStorageData = false;
 
@@ -631,10 +631,10 @@ namespace Screens
                     // the next frame.
                     if (AllTreeObjectsHidden() || m_iForceTimer < 0)
                     {
-                        bool temp;
-                        StorageDevice d = ChristmasCombo.Game1.GetStorageDevice(out temp);
+                        bool isRetrieving;
+                        StorageDevice d = ChristmasCombo.Game1.GetStorageDevice(out isRetrieving);
 
-                        if (!temp)
+                        if (!isRetrieving)
                         {
                             LoadPreMadeOrnaments(d, m_iLoadNum);
                             m_bLoading = false;
