@@ -476,26 +476,26 @@ namespace Screens
                 {
                     m_bLoad = false;
                     // get save device.
-                    bool b = false;
-                    // When b is true, device selection appears to be still pending, so m_bLoad is
+                    bool isRetrieving = false;
+                    // When isRetrieving is true, device selection appears to be still pending, so m_bLoad is
                     // set again further down to retry on the next frame.
-                    StorageDevice device = Game1.GetStorageDevice(out b);
+                    StorageDevice device = Game1.GetStorageDevice(out isRetrieving);
                     // if profile save device is there.
-                    if (!b && device != null && device.IsConnected)
+                    if (!isRetrieving && device != null && device.IsConnected)
                     {
                         // do load.
                         m_parent.LoadTree(m_iNumericalValue);
                         m_iTimeout = TIMEOUT_TIME;
                         m_bClosingPause = true;
                     }
-                    else if (!b)
+                    else if (!isRetrieving)
                     {
                         // if device is not there, spawn new message warning.
                         new OptionScreen("Unable to", "find storage", "device or profile.", "", "", "OK", "", false, false, "", m_simulation, this);
 
                         m_menuOrnament.Hide();
                     }
-                    else if (b)
+                    else if (isRetrieving)
                     {
                         m_bLoad = true;
                     }
@@ -508,10 +508,10 @@ namespace Screens
                 {
                     m_bSave = false;
                     // get save device.
-                    bool b = false;
-                    StorageDevice device = Game1.GetStorageDevice(out b);
+                    bool isRetrieving = false;
+                    StorageDevice device = Game1.GetStorageDevice(out isRetrieving);
                     // if profile save device is there.
-                    if (!b && device != null && device.IsConnected)
+                    if (!isRetrieving && device != null && device.IsConnected)
                     {
                         try
                         {
@@ -539,14 +539,14 @@ namespace Screens
                             m_menuOrnament.Hide();
                         }
                     }
-                    else if (!b)
+                    else if (!isRetrieving)
                     {
                         // if device is not there, spawn new message warning.
                         new OptionScreen("Unable to", "find storage", "device or profile.", "", "", "OK", "", false, false, "", m_simulation, this);
 
                         m_menuOrnament.Hide();
                     }
-                    else if (b)
+                    else if (isRetrieving)
                     {
                         m_bSave = true;
                     }
