@@ -71,14 +71,14 @@ namespace Screens
             m_simulation.Update(gameTime.FractionOfSecond);
             // Stays true only if every ornament reports fully hidden. With an empty list it stays
             // true.
-            bool shown = true;
+            bool allHidden = true;
             
             foreach (TreeDecorator.Ornament x in m_ornaments)
             {
                 x.Update(gameTime);
                 if (!x.IsFullyHidden())
                 {
-                    shown = false;
+                    allHidden = false;
                 }
             }
 
@@ -86,7 +86,7 @@ namespace Screens
             // check is ignored.
             if (m_bRoundActive)
             {
-                if (shown)
+                if (allHidden)
                 {
                     SpawnTreeDecorating();
                 }
