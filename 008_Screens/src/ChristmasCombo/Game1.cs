@@ -35,7 +35,7 @@ namespace ChristmasCombo
 
         //camera movement stuff YAY
 
-        static BasicEffect b;
+        static BasicEffect basicEffect;
         VertexDeclaration positionColorVertexDeclaration;
         Matrix worldMatrix;
         Matrix viewMatrix;
@@ -153,8 +153,8 @@ namespace ChristmasCombo
 
             //init vertex declarations and BasicEffect to be passed into the SceneRenderer for rendering
             positionColorVertexDeclaration = new VertexDeclaration(VertexPositionColor.VertexDeclaration.GetVertexElements());
-            b = new BasicEffect(GraphicsDevice);
-            b.VertexColorEnabled = true;
+            basicEffect = new BasicEffect(GraphicsDevice);
+            basicEffect.VertexColorEnabled = true;
 
             //initalize camera-related transform matrices
             viewMatrix = Matrix.CreateLookAt(new Vector3(0.0f, 0.0f, 1.0f), Vector3.Zero, Vector3.Up);
@@ -177,9 +177,9 @@ namespace ChristmasCombo
 
             worldMatrix = Matrix.CreateTranslation(0f, 0f, -1f);
 
-            b.World = worldMatrix;
-            b.View = viewMatrix;
-            b.Projection = projectionMatrix;
+            basicEffect.World = worldMatrix;
+            basicEffect.View = viewMatrix;
+            basicEffect.Projection = projectionMatrix;
 
             //Init our screens stack
             m_stkScreens = new List<Screen>();
@@ -209,7 +209,7 @@ namespace ChristmasCombo
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
             //init scenerenderer
-            SceneRenderer.SetGraphicsDevice(GraphicsDevice, b, spriteBatch, Content);
+            SceneRenderer.SetGraphicsDevice(GraphicsDevice, basicEffect, spriteBatch, Content);
 
             //init spritemanager
             SpriteManager.Initialize(GraphicsDevice, Content);
