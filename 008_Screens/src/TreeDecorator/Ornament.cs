@@ -31,7 +31,7 @@ namespace TreeDecorator
 
         private Vector2 growSize;
 
-        Body b;
+        Body body;
         Body jointPos;
         Joint pinJoint;
 
@@ -82,28 +82,28 @@ namespace TreeDecorator
 
             if (simulation != null)
             {
-                b = BodyFactory.Instance.CreateRectangleBody(simulation,
+                body = BodyFactory.Instance.CreateRectangleBody(simulation,
                     growSize.X, growSize.Y, 1);
                 // The body hangs half its height plus STRING_DIST below the anchor, so the pin
                 // joint starts at its full string length.
-                b.Position = pos + new Vector2(0, growSize.Y / 2 + STRING_DIST);
+                body.Position = pos + new Vector2(0, growSize.Y / 2 + STRING_DIST);
                 jointPos = BodyFactory.Instance.CreateRectangleBody(simulation, 1.0f, 1.0f, 1);
                 jointPos.Position = pos;
                 jointPos.IsStatic = true;
                 if (m_iGraphicId != GraphicGrabber.MENU_ORNAMENT_INDEX)
                 {
-                    b.LinearDragCoefficient = 1;
+                    body.LinearDragCoefficient = 1;
                 }
 
                 pinJoint = JointFactory.Instance.CreatePinJoint(
-                    simulation, jointPos, new Vector2(0, 0), b, new Vector2(0, -growSize.Y / 2));
+                    simulation, jointPos, new Vector2(0, 0), body, new Vector2(0, -growSize.Y / 2));
                 // A random sideways push starts the ornament swinging.
                 Vector2 imp = new Vector2(SceneRenderer.GetRand(-100, MAX_IMPULSE), 0);
-                b.ApplyImpulse(ref imp);
+                body.ApplyImpulse(ref imp);
             }
             else
             {
-                b = null;
+                body = null;
                 jointPos = null;
             }
         }
@@ -114,11 +114,11 @@ namespace TreeDecorator
             set
             {
                 m_bDangleMode = value;
-                if (b != null)
+                if (body != null)
                 {
                     // Leaving dangle mode freezes the body, and Update then stops copying physics
                     // motion onto the sprite.
-                    b.IsStatic = !value;
+                    body.IsStatic = !value;
                 }
             }
         }
@@ -128,13 +128,13 @@ namespace TreeDecorator
             // Only valid when the ornament was built with a simulation, because otherwise the
             // bodies are null.
             pinJoint.Dispose();
-            b.Dispose();
+            body.Dispose();
             jointPos.Dispose();
         }
 
         public void ApplyImpulse(Vector2 imp)
         {
-            b.ApplyImpulse(ref imp);
+            body.ApplyImpulse(ref imp);
         }
 
         public override void Draw(TimeTracker gameTime)
@@ -201,10 +201,10 @@ namespace TreeDecorator
         {
             m_spr.Update(gameTime);
             // Static or missing bodies leave the sprite where it was placed.
-            if (b != null && b.IsStatic == false)
+            if (body != null && body.IsStatic == false)
             {
-                m_spr.Position = b.Position;
-                m_spr.Rotation = b.Rotation;
+                m_spr.Position = body.Position;
+                m_spr.Rotation = body.Rotation;
             }
 
             
