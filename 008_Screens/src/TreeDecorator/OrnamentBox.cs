@@ -246,24 +246,24 @@ namespace TreeDecorator
             m_sprArrowDown.Draw(gameTime);
 
 
-            int x = 0;
+            int lockCount = 0;
             for (int i = 0; i < m_decorations.Count; i++)
             {
                 if (i >= m_iPageNum * numRows * numColumns && i < (m_iPageNum + 1) * numRows * numColumns)
                 {
                     m_decorations[i].Draw(gameTime);
-                    // x counts the drawn items outside column 0 on this page, which is how many
+                    // lockCount counts the drawn items outside column 0 on this page, which is how many
                     // locks line up with them. Column 0 stays unlocked in trial, matching the
                     // check in GetDecoration.
                     if (i % numColumns != 0)
-                        x++;
+                        lockCount++;
                 }
             }
             // Locks draw only while the box is at rest or changing pages, so they never sit over
             // the growing or shrinking box.
             if (ChristmasCombo.Game1.IsTrial() && (IsSwitchingPages() || (!m_bShowingBox && !m_bHidingBox && !IsFullyHidden())))
             {
-                for (int i = 0; i < x; i++)
+                for (int i = 0; i < lockCount; i++)
                 {
                     m_locks[i].Draw(gameTime);
                 }
