@@ -236,7 +236,7 @@ namespace Screens
                     else
                     {
                         // onto the "other" screen.
-                        m_pauseScreen.SetNumericValue(m_iVerticalIndex);
+                        m_pauseScreen.SetSlot(m_iVerticalIndex);
                         ClosePause();
                     }
                 }

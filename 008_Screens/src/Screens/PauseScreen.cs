@@ -35,7 +35,7 @@ namespace Screens
         bool                    m_bClosingPause;
         PhysicsSimulator        m_simulation;
 
-        int                     m_iNumericalValue;
+        int                     m_iSlot;
 
         bool                    m_bLoad;
         bool                    m_bClear;
@@ -58,7 +58,7 @@ namespace Screens
             m_clickSound = SoundManager.GetSoundEffect("sounds/click3");
             m_selectSound = SoundManager.GetSoundEffect("sounds/select");
 
-            m_iNumericalValue = 0;
+            m_iSlot = 0;
 
             m_bLoad = false;
             m_bSave = false;
@@ -92,9 +92,9 @@ namespace Screens
         /// Called by the slot picker before it closes, so the slot number is set before
         /// OnRegainFocus("Save"/"Load") starts the deferred action.
         /// </summary>
-        public void SetNumericValue(int i)
+        public void SetSlot(int i)
         {
-            m_iNumericalValue = i;
+            m_iSlot = i;
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace Screens
         void SpawnSaveScreen()
         {
             m_menuOrnament.Hide();
-            // Passes this screen so the slot picker can call SetNumericValue before returning
+            // Passes this screen so the slot picker can call SetSlot before returning
             // "Save".
             new OptionScreen("Which slot", "do you wish", "to save to?", "", "", "", "", false, false, "Save", m_simulation, this);
         }
@@ -484,7 +484,7 @@ namespace Screens
                     if (!isRetrieving && device != null && device.IsConnected)
                     {
                         // do load.
-                        m_parent.LoadTree(m_iNumericalValue);
+                        m_parent.LoadTree(m_iSlot);
                         m_iTimeout = TIMEOUT_TIME;
                         m_bClosingPause = true;
                     }
@@ -520,7 +520,7 @@ namespace Screens
                             if (device.FreeSpace > 4 * 64 * 1000)
                             {
                                 // do save.
-                                m_parent.SaveOrnaments(device, m_iNumericalValue);
+                                m_parent.SaveOrnaments(device, m_iSlot);
                                 m_iTimeout = TIMEOUT_TIME;
                                 m_bClosingPause = true;
                             }
