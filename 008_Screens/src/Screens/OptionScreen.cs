@@ -30,7 +30,7 @@ namespace Screens
         int m_iVerticalIndex;
         List<string> m_text;
         bool m_bIsTrial;
-        bool m_bClosingPause;
+        bool m_bClosing;
 
         bool m_bIsTrueFalse;
         string m_returnData;
@@ -68,7 +68,7 @@ namespace Screens
             m_bSpawnsPurchase = spawnsPurchase;
             m_bIsTrueFalse = istruefalse;
             m_returnData = returnData;
-            m_bClosingPause = false;
+            m_bClosing = false;
             m_menuOrnament = new Ornament(GraphicGrabber.MENU_ORNAMENT_INDEX, new Vector2(500, 200), 2000,
                 361.0f, sim);
             m_menuOrnament.Show();
@@ -99,9 +99,9 @@ namespace Screens
             m_text.Add(opt2);
         }
 
-        private void ClosePause()
+        private void CloseDialog()
         {
-            m_bClosingPause = true;
+            m_bClosing = true;
             m_menuOrnament.Hide();
         }
 
@@ -148,7 +148,7 @@ namespace Screens
 
         public override void HandleInput(TimeTracker gameTime)
         {
-            if (!m_bClosingPause)
+            if (!m_bClosing)
             {
 
                 if (ControlManager.PressedBackButton(ControlManager.ActiveMenuIndex) || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.B))
@@ -158,7 +158,7 @@ namespace Screens
                     // Cancelling always returns empty data, so the pause screen only re-shows its
                     // menu.
                     m_returnData = "";
-                    ClosePause();
+                    CloseDialog();
                 }
 
                 // Two choices for YES/NO, 20 slots for the picker, and 1 for a notice, so movement
@@ -222,7 +222,7 @@ namespace Screens
                             }
                             else
                             {
-                                ClosePause();
+                                CloseDialog();
                             }
                         }
                         else if (m_iVerticalIndex == 2)
@@ -230,14 +230,14 @@ namespace Screens
                             // NO clears the return data so the caller does not act on it.
                             m_returnData = "";
 
-                            ClosePause();
+                            CloseDialog();
                         }
                     }
                     else
                     {
                         // onto the "other" screen.
                         m_pauseScreen.SetSlot(m_iVerticalIndex);
-                        ClosePause();
+                        CloseDialog();
                     }
                 }
             }
@@ -254,7 +254,7 @@ namespace Screens
                     // open.
                     if (m_bIsTrueFalse)
                     {
-                        ClosePause();
+                        CloseDialog();
                     }
                 }
             }
@@ -262,7 +262,7 @@ namespace Screens
             m_menuOrnament.Update(gameTime);
             PositionHighlight();
 
-            if (m_bClosingPause)
+            if (m_bClosing)
             {
                 if (m_menuOrnament.IsFullyHidden())
                 {
