@@ -767,13 +767,13 @@ namespace Screens
                         // Converts this frame's movement back to stick units. A full stick moves
                         // 1000 pixels per second, so speed is about 1 at full deflection.
                         float speed = moveAmount.Length() / 1000 / gameTime.FractionOfSecond;
-                        float disp = speed * WIND_POW * displacement;
+                        float gust = speed * WIND_POW * displacement;
 
                         // An ornament chimes once when the gust passes CHIME_POW. It stays in the
                         // chimed list and cannot chime again until the gust falls back below the
                         // threshold or the cursor leaves the radius. The list is capped at 20
                         // entries, so at most 20 ornaments can be waiting to re-arm.
-                        if ((disp > CHIME_POW) && (!m_ChimedOrnaments.Contains(o)))
+                        if ((gust > CHIME_POW) && (!m_ChimedOrnaments.Contains(o)))
                         {
                             if (m_ChimedOrnaments.Count < 20)
                             {
@@ -782,7 +782,7 @@ namespace Screens
                             }
                         }
                         else
-                            if (disp <= CHIME_POW)
+                            if (gust <= CHIME_POW)
                             {
                                 if (m_ChimedOrnaments.Contains(o))
                                 {
