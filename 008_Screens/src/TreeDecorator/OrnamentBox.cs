@@ -326,7 +326,7 @@ namespace TreeDecorator
             // The width finishes at half of EXPAND_SPEED (500 ms of 1000), while the height and
             // arrows use the whole timer, so the box widens first and then grows tall.
             float timeX = System.Math.Min(1.0f, (float)m_iExpansionTimer / ((float)EXPAND_SPEED / 2.0f));
-            float timeY = 1.57079632f;
+            float timeY = MathHelper.PiOver2;
             // The timer is in milliseconds, so subtracting timeY only shifts the start by under 2
             // ms. Max clamps the early frames to 0 so the sine never gets a negative input.
             float timeYArrow = System.Math.Max(0.0f, ((float)m_iExpansionTimer - timeY) / ((float)EXPAND_SPEED - timeY));
