@@ -73,21 +73,21 @@ namespace Rebound
         private EllipseBrush _leftCalfBrush;
 
         // joints connecting body parts
-        private PinJoint _j1;
-        private PinJoint _j2;
-        private PinJoint _j3;
-        private PinJoint _j4;
-        private PinJoint _j6;
-        private PinJoint _j8;
-        private PinJoint _j10;
-        private PinJoint _j12;
-        private PinJoint _j14;
-        private AngleLimitJoint _j5;
-        private AngleLimitJoint _j7;
-        private AngleLimitJoint _j9;
-        private AngleLimitJoint _j11;
-        private AngleLimitJoint _j13;
-        private AngleLimitJoint _j15;
+        private PinJoint _neckJoint;
+        private PinJoint _leftShoulderJoint;
+        private PinJoint _rightShoulderJoint;
+        private PinJoint _leftElbowJoint;
+        private PinJoint _rightElbowJoint;
+        private PinJoint _leftHipJoint;
+        private PinJoint _rightHipJoint;
+        private PinJoint _leftKneeJoint;
+        private PinJoint _rightKneeJoint;
+        private AngleLimitJoint _leftElbowLimit;
+        private AngleLimitJoint _rightElbowLimit;
+        private AngleLimitJoint _leftHipLimit;
+        private AngleLimitJoint _rightHipLimit;
+        private AngleLimitJoint _leftKneeLimit;
+        private AngleLimitJoint _rightKneeLimit;
 
         private Vector2 _position; //original position
 
@@ -227,21 +227,21 @@ namespace Rebound
             // This does nothing before Load, because the joints and bodies are null until then.
             if (_loaded)
             {
-                _j1.Dispose();
-                _j2.Dispose();
-                _j3.Dispose();
-                _j4.Dispose();
-                _j5.Dispose();
-                _j6.Dispose();
-                _j7.Dispose();
-                _j8.Dispose();
-                _j9.Dispose();
-                _j10.Dispose();
-                _j11.Dispose();
-                _j12.Dispose();
-                _j13.Dispose();
-                _j14.Dispose();
-                _j15.Dispose();
+                _neckJoint.Dispose();
+                _leftShoulderJoint.Dispose();
+                _rightShoulderJoint.Dispose();
+                _leftElbowJoint.Dispose();
+                _leftElbowLimit.Dispose();
+                _rightElbowJoint.Dispose();
+                _rightElbowLimit.Dispose();
+                _leftHipJoint.Dispose();
+                _leftHipLimit.Dispose();
+                _rightHipJoint.Dispose();
+                _rightHipLimit.Dispose();
+                _leftKneeJoint.Dispose();
+                _leftKneeLimit.Dispose();
+                _rightKneeJoint.Dispose();
+                _rightKneeLimit.Dispose();
                 _bodyBody.Dispose();
                 _headBody.Dispose();
                 _leftUpperArmBody.Dispose();
@@ -273,21 +273,21 @@ namespace Rebound
             // not stay in the simulator. Geoms and brushes are only replaced.
             if (_loaded)
             {
-                _j1.Dispose();
-                _j2.Dispose();
-                _j3.Dispose();
-                _j4.Dispose();
-                _j5.Dispose();
-                _j6.Dispose();
-                _j7.Dispose();
-                _j8.Dispose();
-                _j9.Dispose();
-                _j10.Dispose();
-                _j11.Dispose();
-                _j12.Dispose();
-                _j13.Dispose();
-                _j14.Dispose();
-                _j15.Dispose();
+                _neckJoint.Dispose();
+                _leftShoulderJoint.Dispose();
+                _rightShoulderJoint.Dispose();
+                _leftElbowJoint.Dispose();
+                _leftElbowLimit.Dispose();
+                _rightElbowJoint.Dispose();
+                _rightElbowLimit.Dispose();
+                _leftHipJoint.Dispose();
+                _leftHipLimit.Dispose();
+                _rightHipJoint.Dispose();
+                _rightHipLimit.Dispose();
+                _leftKneeJoint.Dispose();
+                _leftKneeLimit.Dispose();
+                _rightKneeJoint.Dispose();
+                _rightKneeLimit.Dispose();
                 _bodyBody.Dispose();
                 _headBody.Dispose();
                 _leftUpperArmBody.Dispose();
@@ -392,37 +392,37 @@ namespace Rebound
             _rightCalfGeom.OnCollision += CollisionEvent;
 
             // Create the joints /////////////////////////////////////////////
-            _j1 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _headBody, new Vector2(0, dim.headYRadius), _bodyBody, new Vector2(0, -dim.bodyYRadius));
+            _neckJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _headBody, new Vector2(0, dim.headYRadius), _bodyBody, new Vector2(0, -dim.bodyYRadius));
 
             // The shoulder and hip pins get a TargetDistance, so limbs hang a little apart from
             // the torso. The elbow, knee and neck pins keep their default.
-            _j2 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftUpperArmBody, new Vector2(0, -dim.upperArmYRadius), _bodyBody, new Vector2(-dim.bodyXRadius / 2f, -dim.bodyYRadius + dim.bodyXRadius / 2));
-            _j2.TargetDistance = dim.pinJointDistance;
+            _leftShoulderJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftUpperArmBody, new Vector2(0, -dim.upperArmYRadius), _bodyBody, new Vector2(-dim.bodyXRadius / 2f, -dim.bodyYRadius + dim.bodyXRadius / 2));
+            _leftShoulderJoint.TargetDistance = dim.pinJointDistance;
 
-            _j3 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightUpperArmBody, new Vector2(0, -dim.upperArmYRadius), _bodyBody, new Vector2(dim.bodyXRadius / 2f, -dim.bodyYRadius + dim.bodyXRadius / 2));
-            _j3.TargetDistance = dim.pinJointDistance;
+            _rightShoulderJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightUpperArmBody, new Vector2(0, -dim.upperArmYRadius), _bodyBody, new Vector2(dim.bodyXRadius / 2f, -dim.bodyYRadius + dim.bodyXRadius / 2));
+            _rightShoulderJoint.TargetDistance = dim.pinJointDistance;
 
-            _j4 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftArmBody, new Vector2(0, -dim.armYRadius), _leftUpperArmBody, new Vector2(0, dim.upperArmYRadius));
+            _leftElbowJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftArmBody, new Vector2(0, -dim.armYRadius), _leftUpperArmBody, new Vector2(0, dim.upperArmYRadius));
             // These limit the relative angle of the child to the parent. The left and right ranges
             // are mirrored in sign, so the elbows and knees bend opposite ways.
-            _j5 = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _leftUpperArmBody, _leftArmBody, 0.0f, (0.875f * MathHelper.Pi));
+            _leftElbowLimit = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _leftUpperArmBody, _leftArmBody, 0.0f, (0.875f * MathHelper.Pi));
 
-            _j6 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightArmBody, new Vector2(0, -dim.armYRadius), _rightUpperArmBody, new Vector2(0, dim.upperArmYRadius));
-            _j7 = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _rightUpperArmBody, _rightArmBody, -(0.875f * MathHelper.Pi), 0.0f);
+            _rightElbowJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightArmBody, new Vector2(0, -dim.armYRadius), _rightUpperArmBody, new Vector2(0, dim.upperArmYRadius));
+            _rightElbowLimit = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _rightUpperArmBody, _rightArmBody, -(0.875f * MathHelper.Pi), 0.0f);
 
-            _j8 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftThighBody, new Vector2(0, -dim.thighYRadius), _bodyBody, new Vector2(dim.bodyXRadius / 2f, dim.bodyYRadius - dim.bodyXRadius / 2));
-            _j8.TargetDistance = dim.pinJointDistance;
-            _j9 = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _bodyBody, _leftThighBody, -MathHelper.PiOver2, MathHelper.PiOver2);
+            _leftHipJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftThighBody, new Vector2(0, -dim.thighYRadius), _bodyBody, new Vector2(dim.bodyXRadius / 2f, dim.bodyYRadius - dim.bodyXRadius / 2));
+            _leftHipJoint.TargetDistance = dim.pinJointDistance;
+            _leftHipLimit = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _bodyBody, _leftThighBody, -MathHelper.PiOver2, MathHelper.PiOver2);
 
-            _j10 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightThighBody, new Vector2(0, -dim.thighYRadius), _bodyBody, new Vector2(-dim.bodyXRadius / 2f, dim.bodyYRadius - dim.bodyXRadius / 2));
-            _j10.TargetDistance = dim.pinJointDistance;
-            _j11 = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _bodyBody, _rightThighBody, -MathHelper.PiOver2, MathHelper.PiOver2);
+            _rightHipJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightThighBody, new Vector2(0, -dim.thighYRadius), _bodyBody, new Vector2(-dim.bodyXRadius / 2f, dim.bodyYRadius - dim.bodyXRadius / 2));
+            _rightHipJoint.TargetDistance = dim.pinJointDistance;
+            _rightHipLimit = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _bodyBody, _rightThighBody, -MathHelper.PiOver2, MathHelper.PiOver2);
 
-            _j12 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftCalfBody, new Vector2(0, -dim.calfYRadius), _leftThighBody, new Vector2(0, dim.thighYRadius));
-            _j13 = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _leftThighBody, _leftCalfBody, 0.0f, MathHelper.PiOver2);
+            _leftKneeJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _leftCalfBody, new Vector2(0, -dim.calfYRadius), _leftThighBody, new Vector2(0, dim.thighYRadius));
+            _leftKneeLimit = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _leftThighBody, _leftCalfBody, 0.0f, MathHelper.PiOver2);
 
-            _j14 = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightCalfBody, new Vector2(0, -dim.calfYRadius), _rightThighBody, new Vector2(0, dim.thighYRadius));
-            _j15 = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _rightThighBody, _rightCalfBody, -MathHelper.PiOver2, 0.0f);
+            _rightKneeJoint = JointFactory.Instance.CreatePinJoint(physicsSimulator, _rightCalfBody, new Vector2(0, -dim.calfYRadius), _rightThighBody, new Vector2(0, dim.thighYRadius));
+            _rightKneeLimit = JointFactory.Instance.CreateAngleLimitJoint(physicsSimulator, _rightThighBody, _rightCalfBody, -MathHelper.PiOver2, 0.0f);
 
 
             // Turn off collision detection between body parts and set
