@@ -317,7 +317,7 @@ namespace Rebound
             _bodyBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.bodyXRadius, dim.bodyYRadius, dim.bodyWeight);
             _bodyBody.Position = _position;
             _bodyGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._bodyBody, dim.bodyXRadius, dim.bodyYRadius, 14, 0);
-            _bodyBrush = new EllipseBrush(dim.bodyXRadius, dim.bodyYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _bodyBrush = new EllipseBrush(dim.bodyXRadius, dim.bodyYRadius, new Color(Color.White, 100), Color.Black);
             _bodyBrush.Load(graphicsDevice);
             _bodyGeom.RestitutionCoefficient = 0.1f;
             _bodyGeom.OnCollision += CollisionEvent;
@@ -325,42 +325,42 @@ namespace Rebound
             _headBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.headXRadius, dim.headYRadius, dim.headWeight);
             _headBody.Position = _position - new Vector2(0, dim.bodyYRadius + dim.headYRadius + offset);
             _headGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._headBody, dim.headXRadius, dim.headYRadius, 10);
-            _headBrush = new EllipseBrush(dim.headXRadius, dim.headYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _headBrush = new EllipseBrush(dim.headXRadius, dim.headYRadius, new Color(Color.White, 100), Color.Black);
             _headBrush.Load(graphicsDevice);
             _headGeom.OnCollision += CollisionEvent;
 
             _leftUpperArmBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.upperArmXRadius, dim.upperArmYRadius, dim.armWeight);
             _leftUpperArmBody.Position = _bodyBody.Position - new Vector2(dim.bodyXRadius + dim.upperArmXRadius + offset, dim.bodyYRadius / 2f);
             _leftUpperArmGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._leftUpperArmBody, dim.upperArmXRadius, dim.upperArmYRadius, 8,0);
-            _leftUpperArmBrush = new EllipseBrush(dim.upperArmXRadius, dim.upperArmYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _leftUpperArmBrush = new EllipseBrush(dim.upperArmXRadius, dim.upperArmYRadius, new Color(Color.White, 100), Color.Black);
             _leftUpperArmBrush.Load(graphicsDevice);
             _leftUpperArmGeom.OnCollision += CollisionEvent;
 
             _rightUpperArmBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.upperArmXRadius, dim.upperArmYRadius, dim.armWeight);
             _rightUpperArmBody.Position = _bodyBody.Position + new Vector2(dim.bodyXRadius + dim.upperArmXRadius + offset, -dim.bodyYRadius / 2f);
             _rightUpperArmGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._rightUpperArmBody, dim.upperArmXRadius, dim.upperArmYRadius, 8,0);
-            _rightUpperArmBrush = new EllipseBrush(dim.upperArmXRadius, dim.upperArmYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _rightUpperArmBrush = new EllipseBrush(dim.upperArmXRadius, dim.upperArmYRadius, new Color(Color.White, 100), Color.Black);
             _rightUpperArmBrush.Load(graphicsDevice);
             _rightUpperArmGeom.OnCollision += CollisionEvent;
 
             _leftArmBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.armXRadius, dim.armYRadius, dim.armWeight);
             _leftArmBody.Position = _leftUpperArmBody.Position + new Vector2(0, dim.upperArmYRadius + dim.armYRadius);
             _leftArmGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._leftArmBody, dim.armXRadius, dim.armYRadius, 8,0);
-            _leftArmBrush = new EllipseBrush(dim.armXRadius, dim.armYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _leftArmBrush = new EllipseBrush(dim.armXRadius, dim.armYRadius, new Color(Color.White, 100), Color.Black);
             _leftArmBrush.Load(graphicsDevice);
             _leftArmGeom.OnCollision += CollisionEvent;
 
             _rightArmBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.armXRadius, dim.armYRadius, dim.armWeight);
             _rightArmBody.Position = _rightUpperArmBody.Position + new Vector2(0, dim.upperArmYRadius + dim.armYRadius);
             _rightArmGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._rightArmBody, dim.armXRadius, dim.armYRadius, 8,0);
-            _rightArmBrush = new EllipseBrush(dim.armXRadius, dim.armYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _rightArmBrush = new EllipseBrush(dim.armXRadius, dim.armYRadius, new Color(Color.White, 100), Color.Black);
             _rightArmBrush.Load(graphicsDevice);
             _rightArmGeom.OnCollision += CollisionEvent;
 
             _leftThighBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.thighXRadius, dim.thighYRadius, dim.legWeight);
             _leftThighBody.Position = _bodyBody.Position + new Vector2(dim.bodyXRadius, dim.bodyYRadius + dim.thighYRadius);
             _leftThighGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._leftThighBody, dim.thighXRadius, dim.thighYRadius, 8,0);
-            _leftThighBrush = new EllipseBrush(dim.thighXRadius, dim.thighYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _leftThighBrush = new EllipseBrush(dim.thighXRadius, dim.thighYRadius, new Color(Color.White, 100), Color.Black);
             _leftThighBrush.Load(graphicsDevice);
             _leftThighGeom.RestitutionCoefficient = 0.1f;
             _leftThighGeom.OnCollision += CollisionEvent;
@@ -369,7 +369,7 @@ namespace Rebound
             _rightThighBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.thighXRadius, dim.thighYRadius, dim.legWeight);
             _rightThighBody.Position = _bodyBody.Position + new Vector2(-dim.bodyXRadius, dim.bodyYRadius + dim.thighYRadius);
             _rightThighGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._rightThighBody, dim.thighXRadius, dim.thighYRadius, 8,0);
-            _rightThighBrush = new EllipseBrush(dim.thighXRadius, dim.thighYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _rightThighBrush = new EllipseBrush(dim.thighXRadius, dim.thighYRadius, new Color(Color.White, 100), Color.Black);
             _rightThighBrush.Load(graphicsDevice);
             _rightThighGeom.RestitutionCoefficient = 0.1f;
             _rightThighGeom.OnCollision += CollisionEvent;
@@ -378,7 +378,7 @@ namespace Rebound
             _leftCalfBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.calfXRadius, dim.calfYRadius, dim.legWeight);
             _leftCalfBody.Position = _leftThighBody.Position + new Vector2(0, dim.thighYRadius + dim.calfYRadius);
             _leftCalfGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._leftCalfBody, dim.calfXRadius, dim.calfYRadius, 8,0);
-            _leftCalfBrush = new EllipseBrush(dim.calfXRadius, dim.calfYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _leftCalfBrush = new EllipseBrush(dim.calfXRadius, dim.calfYRadius, new Color(Color.White, 100), Color.Black);
             _leftCalfBrush.Load(graphicsDevice);
             _leftCalfGeom.RestitutionCoefficient = 0.1f;
             _leftCalfGeom.OnCollision += CollisionEvent;
@@ -386,7 +386,7 @@ namespace Rebound
             _rightCalfBody = BodyFactory.Instance.CreateEllipseBody(physicsSimulator, dim.calfXRadius, dim.calfYRadius, dim.legWeight);
             _rightCalfBody.Position = _rightThighBody.Position + new Vector2(0, dim.thighYRadius + dim.calfYRadius);
             _rightCalfGeom = GeomFactory.Instance.CreateEllipseGeom(physicsSimulator, this._rightCalfBody, dim.calfXRadius, dim.calfYRadius, 8,0);
-            _rightCalfBrush = new EllipseBrush(dim.calfXRadius, dim.calfYRadius, new Color(Color.White, (byte)100), Color.Black);
+            _rightCalfBrush = new EllipseBrush(dim.calfXRadius, dim.calfYRadius, new Color(Color.White, 100), Color.Black);
             _rightCalfBrush.Load(graphicsDevice);
             _rightCalfGeom.RestitutionCoefficient = 0.1f;
             _rightCalfGeom.OnCollision += CollisionEvent;

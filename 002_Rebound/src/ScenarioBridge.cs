@@ -45,7 +45,7 @@ namespace Rebound
             floorGeom1.FrictionCoefficient = 1.0f;
             floorGeom1.CollisionCategories = CollisionCategory.Cat10;
             // Only DrawDebug uses the brushes. They share the bodies' physics-unit sizes.
-            floorRectBrush1 = new RectangleBrush((int)(Scenario.SCALE * 3.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, (byte)100), Color.Black);
+            floorRectBrush1 = new RectangleBrush((int)(Scenario.SCALE * 3.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, 100), Color.Black);
             floorRectBrush1.Load(graphicsDevice);
 			
 			floorBody2 = BodyFactory.Instance.CreateRectangleBody(physicsSimulator, Scenario.SCALE * 2.0f, Scenario.SCALE * 1.0f, 10.0f);
@@ -54,7 +54,7 @@ namespace Rebound
             floorBody2.Position = new Vector2(-Scenario.SCALE * 2.5f, Scenario.SCALE * 1.0f + Scenario.SCALE * 0.5f);
             floorGeom2.FrictionCoefficient = 1.0f;
             floorGeom2.CollisionCategories = CollisionCategory.Cat10;
-            floorRectBrush2 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, (byte)100), Color.Black);
+            floorRectBrush2 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, 100), Color.Black);
             floorRectBrush2.Load(graphicsDevice);
 			
 			floorBody3 = BodyFactory.Instance.CreateRectangleBody(physicsSimulator, Scenario.SCALE * 2.0f, Scenario.SCALE * 1.0f, 10.0f);
@@ -63,7 +63,7 @@ namespace Rebound
             floorBody3.Position = new Vector2(-Scenario.SCALE * 4.5f, Scenario.SCALE * 1.0f + Scenario.SCALE);
             floorGeom3.FrictionCoefficient = 1.0f;
             floorGeom3.CollisionCategories = CollisionCategory.Cat10;
-            floorRectBrush3 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, (byte)100), Color.Black);
+            floorRectBrush3 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, 100), Color.Black);
             floorRectBrush3.Load(graphicsDevice);
 			
 			floorBody4 = BodyFactory.Instance.CreateRectangleBody(physicsSimulator, Scenario.SCALE * 2.0f, Scenario.SCALE * 1.0f, 10.0f);
@@ -72,7 +72,7 @@ namespace Rebound
             floorBody4.Position = new Vector2(Scenario.SCALE * 2.5f, Scenario.SCALE * 1.0f + Scenario.SCALE * 0.5f);
             floorGeom4.FrictionCoefficient = 1.0f;
             floorGeom4.CollisionCategories = CollisionCategory.Cat10;
-            floorRectBrush4 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, (byte)100), Color.Black);
+            floorRectBrush4 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, 100), Color.Black);
             floorRectBrush4.Load(graphicsDevice);
 			
 			floorBody5 = BodyFactory.Instance.CreateRectangleBody(physicsSimulator, Scenario.SCALE * 2.0f, Scenario.SCALE * 1.0f, 10.0f);
@@ -81,7 +81,7 @@ namespace Rebound
             floorBody5.Position = new Vector2(Scenario.SCALE * 4.5f, Scenario.SCALE * 1.0f + Scenario.SCALE);
             floorGeom5.FrictionCoefficient = 1.0f;
             floorGeom5.CollisionCategories = CollisionCategory.Cat10;
-            floorRectBrush5 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, (byte)100), Color.Black);
+            floorRectBrush5 = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, 100), Color.Black);
             floorRectBrush5.Load(graphicsDevice);
 			
 			floorPiece = new Piece(content, "dirt_stage");

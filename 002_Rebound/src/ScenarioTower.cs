@@ -34,7 +34,7 @@ namespace Rebound
 			floorBody = new Body[PIECES];
 			floorGeom = new Geom[PIECES];
 			// One brush serves every piece because they all share the same size.
-			floorRectBrush = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, (byte)100), Color.Black);
+			floorRectBrush = new RectangleBrush((int)(Scenario.SCALE * 2.0f), (int)(Scenario.SCALE * 1.0f), new Color(Color.White, 100), Color.Black);
 			floorRectBrush.Load(graphicsDevice);
 			for (int i = 0; i < PIECES; i++)
 			{
