@@ -48,7 +48,7 @@ namespace Rebound
 		/// Number of messages per training level, indexed by training. Each count must match the
 		/// non-empty entries after the title column in the same row of trainingMessageStr.
 		/// </summary>
-		private int[]	N_TRAINING_MESSSAGES = {3, 2, 2, 1};
+		private int[]	N_TRAINING_MESSAGES = {3, 2, 2, 1};
 		/// <summary>
 		/// Rows are training levels 0..3. Column 0 is the title and columns 1..3 are messages. A
 		/// rectangular array needs every row to be 4 long, so short rows are padded with "".
@@ -592,7 +592,7 @@ namespace Rebound
 							// needs N presses of A. FINAL has one message, so its first A starts
 							// the training. Entering TRAINING restarts the clock and clears
 							// fightEnd.
-							if (trainingMessage >= N_TRAINING_MESSSAGES[training])
+							if (trainingMessage >= N_TRAINING_MESSAGES[training])
                             {
 								newState = State.TRAINING;
                                 fightTime = DateTime.Now;
@@ -617,7 +617,7 @@ namespace Rebound
                         {
                             newState = State.LOAD_TRAINING_STAGE;
                             // This keeps training within 0..3, the row range of trainingMessageStr
-                            // and N_TRAINING_MESSSAGES.
+                            // and N_TRAINING_MESSAGES.
                             if (training < 3)
                                 training++;
                             selectedItem = 0;
