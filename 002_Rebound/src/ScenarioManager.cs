@@ -253,23 +253,23 @@ namespace Rebound
         {
             Vector2 p = Vector2.Zero;
             Random r = new Random();
-            bool f = false;
+            bool isFree = false;
             if (scenario == null) return p;
             do
             {
                 p = scenario.AvatarInitialPosition(r.Next(4));
-                f = true;
+                isFree = true;
                 for (int i = 0; i < invalid.Length; i++)
                 {
                     float d = (p - invalid[i]).Length();
                     if (d < 1.5f * Scenario.SCALE)
                     {
-                        f = false;
+                        isFree = false;
                         break;
                     }
                 }
             }
-            while (!f);
+            while (!isFree);
 
             return p;
         }
