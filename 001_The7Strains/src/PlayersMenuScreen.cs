@@ -280,25 +280,25 @@ namespace The7Strains
                     if (player.PlayerIndex == newPlayerIndex)
                     {
                         playerToUpdate = player;
-                        int playerIndex = playerToUpdate.ColorIndex;
+                        int colorIndex = playerToUpdate.ColorIndex;
                         int max = isPlayerColorAvailable.Count;
                         // Find the next available index.
                         for (int i = 0; i < max; i++)
                         {
-                            playerIndex--;
-                            if (playerIndex < 0)
-                                playerIndex = max - 1;
+                            colorIndex--;
+                            if (colorIndex < 0)
+                                colorIndex = max - 1;
                             // Is it available? take ownership; return old index to pool of available indices.
-                            if (isPlayerColorAvailable[playerIndex])
+                            if (isPlayerColorAvailable[colorIndex])
                             {
                                 // The old colour is freed before the new one is taken, so the flag
                                 // list always has exactly one false entry per player.
                                 isPlayerColorAvailable[playerToUpdate.ColorIndex] = true;
-                                playerToUpdate.ColorIndex = playerIndex;
-                                playerToUpdate.PlayerColorTexture = playerColorTextures[playerIndex];
-                                playerToUpdate.PlayerIndexTexture = playerIndexTextures[playerIndex];
-                                playerToUpdate.FontColor = playerFontColors[playerIndex];
-                                isPlayerColorAvailable[playerIndex] = false;
+                                playerToUpdate.ColorIndex = colorIndex;
+                                playerToUpdate.PlayerColorTexture = playerColorTextures[colorIndex];
+                                playerToUpdate.PlayerIndexTexture = playerIndexTextures[colorIndex];
+                                playerToUpdate.FontColor = playerFontColors[colorIndex];
+                                isPlayerColorAvailable[colorIndex] = false;
                                 break;
                             }
                         }
@@ -317,26 +317,26 @@ namespace The7Strains
                     if (player.PlayerIndex == newPlayerIndex)
                     {
                         playerToUpdate = player;
-                        int playerIndex = playerToUpdate.ColorIndex;
+                        int colorIndex = playerToUpdate.ColorIndex;
                         int max = isPlayerColorAvailable.Count;
                         // Find the next available index.
                         for (int i = 0; i < max; i++)
                         {
                             // Mirror of the LeftShoulder search, stepping forward. Example with
                             // five colours: from index 4 it tries 0, 1, 2, 3.
-                            playerIndex++;
-                            if (playerIndex >= max)
-                                playerIndex = 0;
+                            colorIndex++;
+                            if (colorIndex >= max)
+                                colorIndex = 0;
 
                             // Is it available? take ownership; return old index to pool of available indices.
-                            if (isPlayerColorAvailable[playerIndex])
+                            if (isPlayerColorAvailable[colorIndex])
                             {
                                 isPlayerColorAvailable[playerToUpdate.ColorIndex] = true;
-                                playerToUpdate.ColorIndex = playerIndex;
-                                playerToUpdate.PlayerColorTexture = playerColorTextures[playerIndex];
-                                playerToUpdate.PlayerIndexTexture = playerIndexTextures[playerIndex];
-                                playerToUpdate.FontColor = playerFontColors[playerIndex];
-                                isPlayerColorAvailable[playerIndex] = false;
+                                playerToUpdate.ColorIndex = colorIndex;
+                                playerToUpdate.PlayerColorTexture = playerColorTextures[colorIndex];
+                                playerToUpdate.PlayerIndexTexture = playerIndexTextures[colorIndex];
+                                playerToUpdate.FontColor = playerFontColors[colorIndex];
+                                isPlayerColorAvailable[colorIndex] = false;
                                 break;
                             }
                         }
