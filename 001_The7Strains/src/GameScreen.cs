@@ -605,16 +605,16 @@ namespace The7Strains
                     spriteBatch.Draw(statsLegend, center, null, Color.White, 0f, new Vector2(statsLegend.Width / 2, statsLegend.Height / 2), 1, SpriteEffects.None, .1f);
                     #region Draw quickstats in score order.
                     // Selection sort by round score, highest first. Because of the >=, a tie goes
-                    // to the player later in the list. highestPlayer is never null, since b is
+                    // to the player later in the list. highestPlayer is never null, since unsorted is
                     // never empty inside the loop.
-                    List<PlayerGameAsset> b = new List<PlayerGameAsset>();
-                    b.AddRange(playerManager.Players);
+                    List<PlayerGameAsset> unsorted = new List<PlayerGameAsset>();
+                    unsorted.AddRange(playerManager.Players);
                     List<PlayerGameAsset> players = new List<PlayerGameAsset>();
                     PlayerGameAsset highestPlayer = null;
                     int scoreHigh = Int32.MinValue;
                     for (int x = 0; x < playerManager.Players.Length; x++)
                     {
-                        foreach (PlayerGameAsset p in b)
+                        foreach (PlayerGameAsset p in unsorted)
                         {
                             if (p.StatsScore >= scoreHigh)
                             {
@@ -623,7 +623,7 @@ namespace The7Strains
                             }
                         }
                         players.Add(highestPlayer);
-                        b.Remove(highestPlayer);
+                        unsorted.Remove(highestPlayer);
                         scoreHigh = Int32.MinValue;
                     }
                     #endregion
@@ -708,13 +708,13 @@ namespace The7Strains
                     // Same sort as the round view but on the total across rounds. A tie goes to
                     // the later entry in the list.
                     List<Stats> players = new List<Stats>();
-                    List<Stats> a = new List<Stats>();
+                    List<Stats> unsorted = new List<Stats>();
                     Stats highestPlayer = null;
-                    a.AddRange(gameOptions.PlayerStats.ToArray());
+                    unsorted.AddRange(gameOptions.PlayerStats.ToArray());
                     int scoreHigh = Int32.MinValue;
                     for (int x = 0; x < gameOptions.PlayerStats.Count; x++)
                     {
-                        foreach (Stats s in a)
+                        foreach (Stats s in unsorted)
                         {
                             if (s.TotalScore() >= scoreHigh)
                             {
@@ -723,7 +723,7 @@ namespace The7Strains
                             }
                         }
                         players.Add(highestPlayer);
-                        a.Remove(highestPlayer);
+                        unsorted.Remove(highestPlayer);
                         scoreHigh = Int32.MinValue;
                     }
                     #endregion
