@@ -648,7 +648,7 @@ namespace The7Strains
                         }
                         else
                         {
-                            acc = (((float)p.StatsNumberOfStrainsHit / (float)p.StatsNumberOfThrows) * 100);
+                            acc = (((float)p.StatsNumberOfStrainsHit / p.StatsNumberOfThrows) * 100);
                             acc = (int)acc;
                         }
                         String accuracy = acc.ToString() + "%";

@@ -509,7 +509,7 @@ namespace The7Strains
             SpriteFont font = ScreenManager.BoldFont;
 
 
-            spriteBatch.Draw(the7strainsLogo, new Vector2(center.X - 55, center.Y - 81), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2((float)the7strainsLogo.Width / 2f, (float)the7strainsLogo.Height / 2f), 1f, SpriteEffects.None, 0);
+            spriteBatch.Draw(the7strainsLogo, new Vector2(center.X - 55, center.Y - 81), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(the7strainsLogo.Width / 2f, the7strainsLogo.Height / 2f), 1f, SpriteEffects.None, 0);
            
             // Rows are packed from the top in pad order One to Four, so a gap in pads leaves no
             // gap in rows. playerPosY counts the rows filled.
@@ -539,8 +539,8 @@ namespace The7Strains
                                 break;
                         }
                         rotation = MathHelper.ToRadians(rotation);
-                        spriteBatch.Draw(player.PlayerIndexTexture, new Vector2(center.X - 110, center.Y + (listingSpacing * playerPosY) + 2), null, new Color(Color.White, TransitionAlpha), rotation, new Vector2((float)(player.PlayerIndexTexture.Width / 2), (float)(player.PlayerIndexTexture.Height / 2)), 1f, SpriteEffects.None, 0);
-                        spriteBatch.Draw(player.PlayerColorTexture, new Vector2(center.X - 80, center.Y + (listingSpacing * playerPosY)), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2((float)(player.PlayerColorTexture.Width / 2), (float)(player.PlayerColorTexture.Height / 2)), 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(player.PlayerIndexTexture, new Vector2(center.X - 110, center.Y + (listingSpacing * playerPosY) + 2), null, new Color(Color.White, TransitionAlpha), rotation, new Vector2(player.PlayerIndexTexture.Width / 2, player.PlayerIndexTexture.Height / 2), 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(player.PlayerColorTexture, new Vector2(center.X - 80, center.Y + (listingSpacing * playerPosY)), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(player.PlayerColorTexture.Width / 2, player.PlayerColorTexture.Height / 2), 1f, SpriteEffects.None, 0);
                         // The origin is half the text size, and X is shifted by the same half, so
                         // the text is left-aligned at center.X - 60.
                         Vector2 align = font.MeasureString(player.Gamertag) / 2;
@@ -553,8 +553,8 @@ namespace The7Strains
             // Display whether there are indeed other 'empty' player spots available. or a host's SignIn; or a signIn.
             for (int i = playerPosY; i < 4; i++)
             {
-                spriteBatch.Draw(playerIndexEmpty, new Vector2(center.X - 110, center.Y + (listingSpacing * i) + 2), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2((float)(playerIndexEmpty.Width / 2), (float)(playerIndexEmpty.Height / 2)), 1f, SpriteEffects.None, 0);
-                spriteBatch.Draw(playerColorEmpty, new Vector2(center.X - 80, center.Y + (listingSpacing * i)), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2((float)(playerColorEmpty.Width / 2), (float)(playerColorEmpty.Height / 2)), 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(playerIndexEmpty, new Vector2(center.X - 110, center.Y + (listingSpacing * i) + 2), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(playerIndexEmpty.Width / 2, playerIndexEmpty.Height / 2), 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(playerColorEmpty, new Vector2(center.X - 80, center.Y + (listingSpacing * i)), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(playerColorEmpty.Width / 2, playerColorEmpty.Height / 2), 1f, SpriteEffects.None, 0);
                 if (i >= 2 && Guide.IsTrialMode)
                 {
                     Vector2 align = font.MeasureString("Locked") / 2;
@@ -569,7 +569,7 @@ namespace The7Strains
 
             // The instruction image is centred so that its bottom edge sits on the title-safe
             // bottom.
-            spriteBatch.Draw(instructions, new Vector2(center.X, ((float)ScreenManager.TitleSafe.Bottom - instructions.Height / 2)), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2((float)(instructions.Width / 2), (float)(instructions.Height / 2)), 1f, SpriteEffects.None, 0);
+            spriteBatch.Draw(instructions, new Vector2(center.X, (ScreenManager.TitleSafe.Bottom - instructions.Height / 2)), null, new Color(Color.White, TransitionAlpha), 0f, new Vector2(instructions.Width / 2, instructions.Height / 2), 1f, SpriteEffects.None, 0);
 
             spriteBatch.End();
 

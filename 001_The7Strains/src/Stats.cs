@@ -51,7 +51,7 @@ namespace The7Strains
 
             // Accuracy is hits over throws as a truncated percent. For example, 7 hits from 9
             // throws gives 77. If there are no throws, the result is 0.
-            return (int)((float)statsNumberOfStrainsHit / (float)statsNumberOfThrows * 100.0f);
+            return (int)((float)statsNumberOfStrainsHit / statsNumberOfThrows * 100.0f);
         }
 
         public int TotalStrainsSquashed()
@@ -80,7 +80,7 @@ namespace The7Strains
             // and the method returns "NA".
             averageTimeInfectedTemp += 5 * (StatsScore.Count - StatsInfectedOrder.Count);
 
-            float temp = ((float)averageTimeInfectedTemp / (float)StatsScore.Count);
+            float temp = ((float)averageTimeInfectedTemp / StatsScore.Count);
             // An average that rounds to 5 means the player was never or almost never infected.
             if (Math.Round(temp, 0) == 5)
                 return "NA";
