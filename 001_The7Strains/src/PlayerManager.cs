@@ -107,7 +107,6 @@ namespace The7Strains
             player.DeadTexture = deadTextures[player.ColorIndex];
             player.InfectedTexture = infectedTextures[player.ColorIndex];
             player.GeneratePhysics();
-            float playerRaidus = player.DeadZone.Radius;
             player.Position = FindPositionForPlayer();
 
             players.Add(player);
