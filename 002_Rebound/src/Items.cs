@@ -123,13 +123,13 @@ namespace Rebound
                         // Physics Y grows downward. -5 * SCALE = -857.5 is well above the stage
                         // tops at Y 171.5 and higher.
                         ballItemStruct.body.Position = new Vector2(0.0f, Items.SCALE * -5.0f);
-                        float bx = target.X;
+                        float ballPushX = target.X;
                         // Clamped to +/-800 and divided by 8, so the sideways impulse never
                         // exceeds 100. For example, a target X of 1200 gives 800 and then 100.
                         // Only the X of target is used.
-                        if (bx < -800.0f) { bx = -800.0f; }
-                        else if (bx > 800.0f) { bx = 800.0f; };
-                        ballItemStruct.body.ApplyImpulse(Vector2.UnitX * bx / 8.0f);
+                        if (ballPushX < -800.0f) { ballPushX = -800.0f; }
+                        else if (ballPushX > 800.0f) { ballPushX = 800.0f; };
+                        ballItemStruct.body.ApplyImpulse(Vector2.UnitX * ballPushX / 8.0f);
                         ballItemStruct.type = type;
                         items.Add(ballItemStruct);
                         break;
@@ -144,10 +144,10 @@ namespace Rebound
                         tyreItemStruct.geom.CollisionCategories = CollisionCategory.Cat11;
                         tyreItemStruct.geom.OnCollision += new CollisionEventHandler(CollisionEvent);
                         tyreItemStruct.body.Position = new Vector2(0.0f, Items.SCALE * -5.0f);
-                        float tx = target.X;
-                        if (tx < -800.0f) { tx = -800.0f; }
-                        else if (tx > 800.0f) { tx = 800.0f; };
-                        tyreItemStruct.body.ApplyImpulse(Vector2.UnitX * tx / 8.0f);
+                        float tyrePushX = target.X;
+                        if (tyrePushX < -800.0f) { tyrePushX = -800.0f; }
+                        else if (tyrePushX > 800.0f) { tyrePushX = 800.0f; };
+                        tyreItemStruct.body.ApplyImpulse(Vector2.UnitX * tyrePushX / 8.0f);
                         tyreItemStruct.type = type;
                         items.Add(tyreItemStruct);
                         break;
@@ -162,10 +162,10 @@ namespace Rebound
                         boxItemStruct.geom.CollisionCategories = CollisionCategory.Cat11;
                         boxItemStruct.geom.OnCollision += new CollisionEventHandler(CollisionEvent);
                         boxItemStruct.body.Position = new Vector2(0.0f, Items.SCALE * -5.0f);
-                        float ox = target.X;
-                        if (ox < -800.0f) { ox = -800.0f; }
-                        else if (ox > 800.0f) { ox = 800.0f; };
-                        boxItemStruct.body.ApplyImpulse(Vector2.UnitX * ox / 8.0f);
+                        float boxPushX = target.X;
+                        if (boxPushX < -800.0f) { boxPushX = -800.0f; }
+                        else if (boxPushX > 800.0f) { boxPushX = 800.0f; };
+                        boxItemStruct.body.ApplyImpulse(Vector2.UnitX * boxPushX / 8.0f);
                         boxItemStruct.type = type;
                         items.Add(boxItemStruct);
                         break;
