@@ -161,7 +161,7 @@ namespace Framework
             rights = new TVector3[numPoints];
             for (int i = 0; i < numPoints; i++)
             {
-                float alpha = (float)i / (float)(numPoints - 1);
+                float alpha = (float)i / (numPoints - 1);
                 points[i] = s.InterpolatePoint(alpha);
                 tangents[i] = s.InterpolateTangent(alpha);
                 rights[i] = tangents[i].Cross(new TVector3(0.0f, 1.0f, 0.0f));
@@ -362,7 +362,7 @@ namespace Framework
                 TVector3 prev = section.mP0;
                 for (int i = 1; i <= numpoints; i++)
                 {
-                    float alpha = (float)i / (float)numpoints;
+                    float alpha = (float)i / numpoints;
                     TVector3 point = section.InterpolatePoint(alpha);
                     section.mLength += (point - prev).Length();
                     prev = point;

@@ -112,17 +112,17 @@ namespace Framework
 
         public static float Sqrt(float fVal)
         {
-            return (float)Math.Sqrt((double)fVal);
+            return (float)Math.Sqrt(fVal);
         }
 
         public static float Sin(float fRad)
         {
-            return (float)Math.Sin((double)fRad);
+            return (float)Math.Sin(fRad);
         }
         
         public static float Cos(float fRad)
         {
-            return (float)Math.Cos((double)fRad);
+            return (float)Math.Cos(fRad);
         }
 
         /// <summary>
@@ -131,17 +131,17 @@ namespace Framework
         /// </summary>
         public static TAngle Asin(float fVal)
         {
-            return new TAngle((float)Math.Asin((double)Clamp(fVal, -1.0f, 1.0f)), false);
+            return new TAngle((float)Math.Asin(Clamp(fVal, -1.0f, 1.0f)), false);
         }
 
         public static TAngle Acos(float fVal)
         {
-            return new TAngle((float)Math.Acos((double)Clamp(fVal, -1.0f, 1.0f)), false);
+            return new TAngle((float)Math.Acos(Clamp(fVal, -1.0f, 1.0f)), false);
         }
 
         public static TAngle Atan(float fVal)
         {
-            return new TAngle((float)Math.Atan((double)fVal), false);
+            return new TAngle((float)Math.Atan(fVal), false);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Framework
         /// </summary>
         public static TAngle Atan2(float x, float y)
         {
-            return new TAngle((float)Math.Atan2((double)y, (double)x), false);
+            return new TAngle((float)Math.Atan2(y, x), false);
         }
 
         /// <summary>

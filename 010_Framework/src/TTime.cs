@@ -121,15 +121,15 @@ namespace Framework
 
 			// Only two minute digits are written, so 100 minutes or more produce a character other
 			// than a digit.
-			dest[firstChar] = (char)((int)'0'+(minutes/10));
-			dest[firstChar+1] = (char)((int)'0'+(minutes%10));
+			dest[firstChar] = (char)('0'+(minutes/10));
+			dest[firstChar+1] = (char)('0'+(minutes%10));
 
-			dest[firstChar+3] = (char)((int)'0'+(seconds/10));
-			dest[firstChar+4] = (char)((int)'0'+(seconds%10));
+			dest[firstChar+3] = (char)('0'+(seconds/10));
+			dest[firstChar+4] = (char)('0'+(seconds%10));
 
-			dest[firstChar+6] = (char)((int)'0'+(ms/100));
-			dest[firstChar+7] = (char)((int)'0'+(ms/10%10));
-			dest[firstChar+8] = (char)((int)'0'+(ms%10));
+			dest[firstChar+6] = (char)('0'+(ms/100));
+			dest[firstChar+7] = (char)('0'+(ms/10%10));
+			dest[firstChar+8] = (char)('0'+(ms%10));
 		}
 
 		//-------------------------------------------------------------

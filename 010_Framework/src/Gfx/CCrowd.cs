@@ -87,7 +87,7 @@ namespace Framework.Gfx
 
             // Each billboard gets the next frame of a horizontal strip, wrapping round; with 4
             // frames, billboard 5 uses frame 0 again.
-            float fInc = 1.0f / (float)param.mTextureFrames;
+            float fInc = 1.0f / param.mTextureFrames;
             TVector2 texLower = new TVector2(0, 0);
             TVector2 texUpper = new TVector2(fInc, 1.0f);
 

@@ -63,7 +63,7 @@ namespace Framework.Gfx
             {
                 // On PC the ratio comes from the back buffer size already requested, e.g.
                 // 1280/1024 = 1.25.
-                mAspectRatio = (float)present.BackBufferWidth / (float)present.BackBufferHeight;
+                mAspectRatio = (float)present.BackBufferWidth / present.BackBufferHeight;
 
                 if (present.IsFullScreen)
                 {

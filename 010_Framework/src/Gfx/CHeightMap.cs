@@ -190,7 +190,7 @@ namespace Framework.Gfx
 
                 for (int i = 1; i <= smoothRadius; ++i)
                 {
-                    TVector3 newPos = pos + norm * distanceStep * (float)i;
+                    TVector3 newPos = pos + norm * distanceStep * i;
                     int newX = mSizeX - CMathUtils.Round(newPos.mX);
                     int newY = mSizeY - CMathUtils.Round(newPos.mZ);
 
@@ -201,7 +201,7 @@ namespace Framework.Gfx
                         pointsModified[newX + newY * mSizeX] = true;
                     }
 
-                    newPos = pos - norm * distanceStep * (float)i;
+                    newPos = pos - norm * distanceStep * i;
                     newX = mSizeX - CMathUtils.Round(newPos.mX);
                     newY = mSizeY - CMathUtils.Round(newPos.mZ);
 

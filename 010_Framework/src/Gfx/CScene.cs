@@ -279,8 +279,8 @@ namespace Framework.Gfx
             mRenderTarget = new RenderTarget2D(dev, param.mWidth, param.mHeight, false, bufferFormat, mDepthBuffer == null ? DepthFormat.None : mDepthBuffer.Format, (int)sampleType, RenderTargetUsage.PreserveContents);
             // A newly created target holds no rendered content until the next Render call.
             mRenderTargetResolved = false;
-            mRenderTargetWidth = (int) mRenderTarget.Width;
-            mRenderTargetHeight = (int) mRenderTarget.Height;
+            mRenderTargetWidth = mRenderTarget.Width;
+            mRenderTargetHeight = mRenderTarget.Height;
 
             mClearColor = param.mClearColor;
         }

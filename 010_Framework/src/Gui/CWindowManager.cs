@@ -46,8 +46,8 @@ namespace Framework.Gui
 			mOpenWindows = new CArray<CWindow>();
 			mCreator = new CWindowCreator();
 
-			mScaleX = (float) CEngine.GetScreenWidth() / (float) resolutionX;
-			mScaleY = (float) CEngine.GetScreenHeight() / (float) resolutionY;
+			mScaleX = (float) CEngine.GetScreenWidth() / resolutionX;
+			mScaleY = (float) CEngine.GetScreenHeight() / resolutionY;
 
 			mSelectSound = selectSound;
 			mAcceptSound = acceptSound;

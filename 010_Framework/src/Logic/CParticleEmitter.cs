@@ -162,7 +162,7 @@ namespace Framework.Logic
             {
                 // Particles in one burst are spread between the previous and current origin
                 // positions.
-                float lerp = 1.0f - ((float)i / (float)amount);
+                float lerp = 1.0f - ((float)i / amount);
                 // When the buffer is full, the rest of the burst is dropped.
                 if (mBatch.GetActiveBillboards() < mBatch.GetMaxBillboards())
                 {
