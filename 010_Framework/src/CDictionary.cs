@@ -9,7 +9,7 @@ namespace Framework
     public class CDictionary<K, V>
     {
         /// <summary>
-        /// Underlying GSA dictionary.
+        /// Underlying XNA dictionary.
         /// </summary>
         private Dictionary<K, V> mDict;
 

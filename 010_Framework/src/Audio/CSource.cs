@@ -3,12 +3,12 @@ using Microsoft.Xna.Framework.Audio;
 namespace Framework.Audio
 {
     /// <summary>
-    /// Controls GSA audio playback.
+    /// Controls XNA audio playback.
     /// </summary>
     public class CSource
     {
         /// <summary>
-        /// Internal GSA audio source.
+        /// Internal XNA audio source.
         /// </summary>
         private SoundEffectInstance mSoundInstance;
 
@@ -18,7 +18,7 @@ namespace Framework.Audio
         private CSample mSample;
 
         /// <summary>
-        /// Internal GSA object that controls the 3d position and velocity of this sample.
+        /// Internal XNA object that controls the 3d position and velocity of this sample.
         /// </summary>
         private AudioEmitter mEmitter;
 
