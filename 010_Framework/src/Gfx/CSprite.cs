@@ -103,7 +103,7 @@ namespace Framework.Gfx
 					Vector2 pos = GetPosition().ToXnaVector2XY() + mTextOffset;
 					// Text is scaled by the window scale so it matches scaled window layouts.
 					Vector2 scale = CWindowManager.GetScaleVector();
-					Vector2 dummy = new Vector2();
+					Vector2 origin = new Vector2();
 					Color blackColor = new Color(Color.Black, mColor.GetAlphaAsByte());
 
 					// The border is four black copies offset one pixel diagonally, drawn before
@@ -111,13 +111,13 @@ namespace Framework.Gfx
 					// affects the outline too.
 					if( mBorder )
 					{
-						mBatch.DrawString(mFont, mText, pos + Vector2.One, blackColor, 0.0f, dummy, scale, SpriteEffects.None, 0.0f);
-						mBatch.DrawString(mFont, mText, pos - Vector2.One, blackColor, 0.0f, dummy, scale, SpriteEffects.None, 0.0f);
-						mBatch.DrawString(mFont, mText, pos + new Vector2(1, -1), blackColor, 0.0f, dummy, scale, SpriteEffects.None, 0.0f);
-						mBatch.DrawString(mFont, mText, pos + new Vector2(-1, 1), blackColor, 0.0f, dummy, scale, SpriteEffects.None, 0.0f);
+						mBatch.DrawString(mFont, mText, pos + Vector2.One, blackColor, 0.0f, origin, scale, SpriteEffects.None, 0.0f);
+						mBatch.DrawString(mFont, mText, pos - Vector2.One, blackColor, 0.0f, origin, scale, SpriteEffects.None, 0.0f);
+						mBatch.DrawString(mFont, mText, pos + new Vector2(1, -1), blackColor, 0.0f, origin, scale, SpriteEffects.None, 0.0f);
+						mBatch.DrawString(mFont, mText, pos + new Vector2(-1, 1), blackColor, 0.0f, origin, scale, SpriteEffects.None, 0.0f);
 					}
 
-					mBatch.DrawString(mFont, mText, pos, mColor.ToXnaColor(), 0.0f, dummy, scale, SpriteEffects.None, 0.0f);
+					mBatch.DrawString(mFont, mText, pos, mColor.ToXnaColor(), 0.0f, origin, scale, SpriteEffects.None, 0.0f);
 				}
 			}
 		}
