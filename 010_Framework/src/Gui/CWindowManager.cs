@@ -63,8 +63,6 @@ namespace Framework.Gui
 			mOffsetY = (CEngine.GetScreenHeight() - height) / 2;
 
 			// Register different input descriptors depending on platform
-			CReader in1 = CReader.First();
-
 			// On Xbox both the first and second gamepad readers drive the menus; on PC only the
 			// first reader gets keyboard bindings.
 			if( CPlatform.IsXbox() )
