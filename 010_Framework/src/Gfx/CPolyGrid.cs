@@ -125,11 +125,11 @@ namespace Framework.Gfx
 			maxIndexY = CMathUtils.Clamp( maxIndexY, 0, mNumCellsY - 1 );
 
 			// add the triangle to each cell that it occupies
-			for ( int ix = minIndexY; ix <= maxIndexY; ++ix )
+			for ( int indexY = minIndexY; indexY <= maxIndexY; ++indexY )
 			{
-				for ( int jx = minIndexX; jx <= maxIndexX; ++jx )
+				for ( int indexX = minIndexX; indexX <= maxIndexX; ++indexX )
 				{
-					CPolyGridCell cell = mCells[jx + ix*mNumCellsX];
+					CPolyGridCell cell = mCells[indexX + indexY*mNumCellsX];
 					cell.AddTriangle( triangle );
 				}
 			}
