@@ -113,16 +113,16 @@ namespace Zenvozo
 
 		public void RefreshItems()
 		{
-			const int resumeGame = 1;
-			const int quitToMenu = 0;
+			const int quitToMenuItem = 1;
+			const int resumeGameItem = 0;
 
 			switch (_selectedItem) {
-			case resumeGame:
+			case quitToMenuItem:
 				_textResumeGame.CurrentAnimationID = 1;
 				_textQuitToMenu.CurrentAnimationID = 0;
 				break;
 
-			case quitToMenu:
+			case resumeGameItem:
 			// Any out-of-range value is drawn as the 0 state.
 			default:
 				_textResumeGame.CurrentAnimationID = 0;
