@@ -80,10 +80,9 @@ namespace Zenvozo.Input
                     actor.CrouchUp();
                     if (!gamePadState.ThumbSticks.Left.X.IsWithinValue(0, 0.25f))
                     {
-                        // Right tilt counts as "reverse" here.
-                        bool reverse = gamePadState.ThumbSticks.Left.X > 0.25f;
-                        actor.ChangeDirection(reverse);
-                        actor.DoWalk(reverse);
+                        bool toRight = gamePadState.ThumbSticks.Left.X > 0.25f;
+                        actor.ChangeDirection(toRight);
+                        actor.DoWalk(toRight);
                     }
                 }
             }
