@@ -79,7 +79,7 @@ namespace Zenvozo
                         if (_loadingMenu != null) _loadingMenu.UnloadScene();
                         // A new game always starts with 3 lives; Level.Current must already exist
                         // here, or Initialize throws.
-                        GM_Game.Instance.Lives = 3;
+                        GM_Game.Instance.Lives = GM_Game.MAX_LIVES;
                         Level.Current.Initialize();
                         break;
                     case GameState.ContinueChoice:

@@ -356,7 +356,7 @@ namespace Zenvozo.Gameplay
         {
             // A continue restores 3 lives, resets enemies, projectiles and the boss, and puts the
             // hero back at the level start, not at the boss.
-            GM_Game.Instance.Lives = 3;
+            GM_Game.Instance.Lives = GM_Game.MAX_LIVES;
             RestoreEnemies();
             if (BossProjectilesManager != null)
             {
