@@ -830,7 +830,7 @@ namespace Zenvozo.Gameplay.Actors {
 
                 // The angle of the contact normal in absolute value: 90 degrees within 20 is
                 // ground, about 180 a right wall, about 0 a left wall.
-                float angle = System.Math.Abs(MathHelper.WrapAngle((float)System.Math.Atan2((double)contactList[i].Normal.Y, (double)contactList[i].Normal.X)));
+                float angle = System.Math.Abs(MathHelper.WrapAngle((float)System.Math.Atan2(contactList[i].Normal.Y, contactList[i].Normal.X)));
                                 
                 // GroundUp angle = -PI/2
                 if (angle.IsWithinValue(MathHelper.ToRadians(90), errorAngle)) {
