@@ -64,8 +64,7 @@ namespace Zenvozo
     /// </summary>
     static public void PlaySound(GlobalSoundEffects soundEffect)
     {
-      SoundEffect _snd = SoundEffects[(int)soundEffect];
-      _snd.Play();
+      SoundEffects[(int)soundEffect].Play();
     }
     /// <summary>
     /// Same as PlaySound, at full volume with a pitch shift in the XNA range -1 to 1 and centered
@@ -73,8 +72,7 @@ namespace Zenvozo
     /// </summary>
     static public void PlaySound(GlobalSoundEffects soundEffect, float pitch)
     {
-      SoundEffect _snd = SoundEffects[(int)soundEffect];
-      _snd.Play(1.0f, pitch, 0);
+      SoundEffects[(int)soundEffect].Play(1.0f, pitch, 0);
     }
 
     /// <summary>
@@ -83,8 +81,7 @@ namespace Zenvozo
     /// </summary>
     static public SoundEffectInstance CreateLoopInstance(GlobalSoundEffects soundEffect)
     {
-      SoundEffect _snd = SoundEffects[(int)soundEffect];
-      SoundEffectInstance instance = _snd.CreateInstance();
+      SoundEffectInstance instance = SoundEffects[(int)soundEffect].CreateInstance();
       instance.IsLooped = true;
       return instance;
     }
