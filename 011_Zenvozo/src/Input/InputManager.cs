@@ -94,16 +94,14 @@ namespace Zenvozo.Input
         {
             if (GM_Game.Instance.ActiveController >= 0)
             {
-                PlayerIndex tmp = (PlayerIndex)GM_Game.Instance.ActiveController;
-                GamePad.SetVibration(tmp, 1f, 1f);
+                GamePad.SetVibration((PlayerIndex)GM_Game.Instance.ActiveController, 1f, 1f);
             }
         }
         public static void DeactivateVibration()
         {
             if (GM_Game.Instance.ActiveController >= 0)
             {
-                PlayerIndex tmp = (PlayerIndex)GM_Game.Instance.ActiveController;
-                GamePad.SetVibration(tmp, 0f, 0f);
+                GamePad.SetVibration((PlayerIndex)GM_Game.Instance.ActiveController, 0f, 0f);
             }
         }
     }
