@@ -239,8 +239,6 @@ namespace Zenvozo.Gameplay.Actors {
             OwnerEntity = Owner as CompositeEntity;
             // Au lancement le sprite de l'acteur démarre avec sa jauge de vie au maximum
             Health = MaxHealth;
-            // On recupère le Simulateur Physique provenant de Farseer
-            PhysicsSimulator _FPS = FarseerManager.Instance.PhysicsSimulator;
             // On instancie alors l'entité virtuelle qui contiendra le 'Geom' de collision
             CollisionEntity = new FarseerEntity();
             // On fixe le point d'appui de l'entité dans les bounds du sprite
@@ -826,8 +824,6 @@ namespace Zenvozo.Gameplay.Actors {
             float errorAngle = MathHelper.ToRadians(20.0f);
 
             for (int i = 0; i < contactList.Count; i++) { 
-                var contactNormal = contactList[i].Position - geom1.Position;
-
                 // The angle of the contact normal in absolute value: 90 degrees within 20 is
                 // ground, about 180 a right wall, about 0 a left wall.
                 float angle = System.Math.Abs(MathHelper.WrapAngle((float)System.Math.Atan2(contactList[i].Normal.Y, contactList[i].Normal.X)));
