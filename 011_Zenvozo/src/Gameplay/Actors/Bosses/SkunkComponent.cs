@@ -66,8 +66,7 @@ namespace Zenvozo.Gameplay.Actors.Bosses
       }
       else if (kf.Name == "attack" && Activated)
       {
-        float tmpPit = Randomizer.Float(-0.4f, 0.4f);
-        GM_Game.PlaySound(GlobalSoundEffects.SkunkAttack, tmpPit);
+        GM_Game.PlaySound(GlobalSoundEffects.SkunkAttack, Randomizer.Float(-0.4f, 0.4f));
 
         // Launch a projectile
         Vector2 dir = Level.Current.Zenvozo.Owner.Position - Owner.Position;
