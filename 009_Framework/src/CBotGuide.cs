@@ -160,7 +160,7 @@ public class CBotGuide
 			{
 				// t runs from 0 to 1. For example, 250 ms into the 1000 ms change gives 0.25.
 				float t = mLaneChangeTime.ToFloatSeconds() / mLaneChangeDuration.ToFloatSeconds();
-				mInterpLane = CMathUtils.Lerp(((float)mSourceLane), (float)mDestLane, t);
+				mInterpLane = CMathUtils.Lerp(mSourceLane, (float)mDestLane, t);
 			}
 			else
 			{

@@ -253,7 +253,7 @@ public class CChampionship : CXmlFile
 	/// <returns>Driver time</returns>
 	public TTime GetDriverTime(int index)
 	{
-		return new TTime(mDrivers.Get((int)index).mTotalTimeMSec);
+		return new TTime(mDrivers.Get(index).mTotalTimeMSec);
 	}
 
 	/// <summary>
