@@ -114,9 +114,7 @@ public class CChampionshipResultsWindow : CWindow
             resultTime.GetAsStopWatch(out mins, out secs, out millis);
         }
 
-        string text = string.Format("{0,1:D}   {1,-20}     {2}{3:D3}:{4:D2}.{5:D3}", position, name, prefix, mins, secs, millis);
-
-        return text;
+        return string.Format("{0,1:D}   {1,-20}     {2}{3:D3}:{4:D2}.{5:D3}", position, name, prefix, mins, secs, millis);
     }
 
     private void SetRaceNumberLabel(int current, int total)
