@@ -134,7 +134,7 @@ public class CCar : CEntity
 		startHeight += mParams.mRoadHeightOffset;
 		
 		// Create the model
-		SetupModel(Framework.Gfx.CEngine.GetScene(1));
+		SetupModel(Framework.Gfx.CEngine.GetScene((int)ESceneId.MAIN));
 		mModel.SetPosition(new TVector3(startPosition.mX, startHeight, startPosition.mZ));
 		mModel.SetRotation(new TAngle3(startYaw, TAngle.Zero(), TAngle.Zero()));
 
@@ -224,7 +224,7 @@ public class CCar : CEntity
 		// dying as a pair.
 		if (mModel != null)
 		{
-			Framework.Gfx.CEngine.GetScene(1).DestroyModel(ref mModel);
+			Framework.Gfx.CEngine.GetScene((int)ESceneId.MAIN).DestroyModel(ref mModel);
 			mBody.SetCollisionCallback(null);
 			Framework.Phys.CEngine.DestroyBody(ref mBody);
 		}
@@ -325,7 +325,7 @@ public class CCar : CEntity
 		CParticleEmitter.TParams param = new CParticleEmitter.TParams();
 		CParticleEmitterDatabase db = CDatabaseManager.GetParticleEmitterDB();
 		db.GetRecord("Smoke").CopyToEmitterParams(ref param);
-		param.mSceneId = 1;
+		param.mSceneId = (int)ESceneId.MAIN;
 		// Emitter id is carId + 200, e.g. car 101 gets 301; cars must have distinct ids or the
 		// emitters collide in the world.
 		mSmokeEmitter = new CParticleEmitter(

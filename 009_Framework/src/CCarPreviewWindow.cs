@@ -25,7 +25,7 @@ public class CCarPreviewWindow : CWindow
     // constructor / destructor
     //-----------------------------------
     public CCarPreviewWindow(string name, Rectangle rect, int renderOrder)
-        : base(name, rect, CEngine.GetScene(3), renderOrder, true)
+        : base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
     {
         mUpdateCount = 0;
 
@@ -95,14 +95,14 @@ public class CCarPreviewWindow : CWindow
         mUpdateCount = 0;
 
         // prepare the preview scene
-        CEngine.GetScene(0).Enable(true);
+        CEngine.GetScene((int)ESceneId.CAR_PREVIEW).Enable(true);
 
         InitCamera();
     }
 
     protected override void OnClose()
     {
-        CEngine.GetScene(0).Enable(false);
+        CEngine.GetScene((int)ESceneId.CAR_PREVIEW).Enable(false);
 
         EndCamera();
         EndCar();
@@ -113,7 +113,7 @@ public class CCarPreviewWindow : CWindow
         mUpdateCount++;
         
         // Refreshed every update so the background follows what scene 0 renders.
-        SetBackgroundFromRenderTarget(CEngine.GetScene(0));
+        SetBackgroundFromRenderTarget(CEngine.GetScene((int)ESceneId.CAR_PREVIEW));
 
         if (mCarModel == null)
         {
@@ -135,7 +135,7 @@ public class CCarPreviewWindow : CWindow
     }
     private void InitCamera()
     {
-        mCamera = CEngine.GetScene(0).CreateCamera(9, CCamera.EMode.LOOKAT, 0.1f, 100.0f, 25.0f);
+        mCamera = CEngine.GetScene((int)ESceneId.CAR_PREVIEW).CreateCamera(9, CCamera.EMode.LOOKAT, 0.1f, 100.0f, 25.0f);
         // 16:9 aspect ratio (1.7777778 = 16/9), set on purpose instead of taken from the window
         // size.
         mCamera.SetAspectRatio(1.7777778f);
@@ -148,7 +148,7 @@ public class CCarPreviewWindow : CWindow
         // Load the car database record
         CCarDatabase.TRecord carData = CDatabaseManager.GetCarDB().GetRecord(mCarName);
 
-        mCarModel = CEngine.GetScene(0).CreateModel(carData.mModelName);
+        mCarModel = CEngine.GetScene((int)ESceneId.CAR_PREVIEW).CreateModel(carData.mModelName);
         
         // Shadow mesh
         CMesh shadowMesh = mCarModel.GetMesh("shadow1");
@@ -225,12 +225,12 @@ public class CCarPreviewWindow : CWindow
 
     void EndCamera()
     {
-        CEngine.GetScene(0).DestroyCamera(ref mCamera);
+        CEngine.GetScene((int)ESceneId.CAR_PREVIEW).DestroyCamera(ref mCamera);
     }
 
     void EndCar()
     {
-        CEngine.GetScene(0).DestroyModel(ref mCarModel);
+        CEngine.GetScene((int)ESceneId.CAR_PREVIEW).DestroyModel(ref mCarModel);
     }
 
     public bool CarAvailableInDemo()

@@ -8,7 +8,7 @@ using Framework.Input;
 public class CChampionshipResultsWindow : CWindow
 {
     public CChampionshipResultsWindow(string name, Rectangle rect, int renderOrder)
-        : base(name, rect, CEngine.GetScene(3), renderOrder, true)
+        : base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
     {
     }
 

@@ -19,7 +19,7 @@ public class CFreeCamera : CEntity
     : base(entityId)
     {
         // Near plane 0.5, far plane 1000, field of view 45.
-        mCamera = CEngine.GetScene(1).CreateCamera(cameraId, CCamera.EMode.FREE, 0.5f, 1000.0f, 45.0f);
+        mCamera = CEngine.GetScene((int)ESceneId.MAIN).CreateCamera(cameraId, CCamera.EMode.FREE, 0.5f, 1000.0f, 45.0f);
         mCamera.SetPosition(pos);
 
         // Only one input scheme is bound. On Xbox that is the gamepad, elsewhere it is keyboard
@@ -62,7 +62,7 @@ public class CFreeCamera : CEntity
         // input group twice.
         if (mCamera != null)
         {
-            CEngine.GetScene(1).DestroyCamera(ref mCamera);
+            CEngine.GetScene((int)ESceneId.MAIN).DestroyCamera(ref mCamera);
             reader.ClearGroup(TAction.EGroup.CUSTOM_B);
         }
     }
@@ -82,7 +82,7 @@ public class CFreeCamera : CEntity
     {
         // Movement only applies while this camera is the scene's first camera, so it does not move
         // when another camera is active.
-        if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+        if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
         {
             if (action.mDevice == EDevice.KEYBOARD)
             {
@@ -99,7 +99,7 @@ public class CFreeCamera : CEntity
 
     void OnBackwardAction(TAction action)
     {
-        if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+        if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
         {
             if (action.mDevice == EDevice.KEYBOARD)
             {
@@ -116,7 +116,7 @@ public class CFreeCamera : CEntity
 
     void OnStrafeLeftAction(TAction action)
     {
-        if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+        if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
         {
             if (action.mDevice == EDevice.KEYBOARD)
             {
@@ -131,7 +131,7 @@ public class CFreeCamera : CEntity
 
     void OnStrafeRightAction(TAction action)
     {
-        if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+        if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
         {
             if (action.mDevice == EDevice.KEYBOARD)
             {
@@ -146,7 +146,7 @@ public class CFreeCamera : CEntity
 
     void OnMoveUpAction(TAction action)
     {
-        if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+        if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
         {
             if (action.mDevice == EDevice.KEYBOARD)
             {
@@ -161,7 +161,7 @@ public class CFreeCamera : CEntity
 
     void OnMoveDownAction(TAction action)
     {
-        if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+        if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
         {
             if (action.mDevice == EDevice.KEYBOARD)
             {
@@ -187,7 +187,7 @@ public class CFreeCamera : CEntity
         }
         else
         {
-            if (CEngine.GetScene(1).GetFirstCameraId() == mCamera.GetId())
+            if (CEngine.GetScene((int)ESceneId.MAIN).GetFirstCameraId() == mCamera.GetId())
             {
                 mCamera.IncRotation(new TAngle3(action.mAnalogX * -mRotSpeed,
                     action.mAnalogY * -mRotSpeed, 0.0f, true));

@@ -12,7 +12,7 @@ public class CGameModeMenu : CWindow
 	private bool mMustPurchaseToContinue;
 	private bool mTrialMode;
 		
-	public CGameModeMenu(string name, Rectangle rect, int renderOrder) : base(name, rect, CEngine.GetScene(3), renderOrder, true)
+	public CGameModeMenu(string name, Rectangle rect, int renderOrder) : base(name, rect, CEngine.GetScene((int)ESceneId.SCREEN), renderOrder, true)
 	{	
 	}
 	

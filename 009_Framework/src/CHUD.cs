@@ -124,7 +124,7 @@ public class CHUD
 
 		mCurveIndicator = new CCurveIndicator(curveSignOffsY);
 		
-		CScene scene = CEngine.GetScene(3);
+		CScene scene = CEngine.GetScene((int)ESceneId.SCREEN);
 		mWrongWaySprite = scene.CreateSprite ("gui\\textures\\WrongWay", null);
 		if (mWrongWaySprite != null)
 		{
@@ -153,7 +153,7 @@ public class CHUD
 
 		if (mWrongWaySprite != null)
 		{
-			CScene scene = CEngine.GetScene(3);
+			CScene scene = CEngine.GetScene((int)ESceneId.SCREEN);
 			scene.DestroySprite(ref mWrongWaySprite);
 		}
 	}

@@ -63,7 +63,7 @@ public class CHumanDriver : CDriver
 
     mWrongWayCounter = 0;
 
-    CScene gui = CEngine.GetScene(3);
+    CScene gui = CEngine.GetScene((int)ESceneId.SCREEN);
     if (mPrimaryController)
     {
       mMinimapIcon = gui.CreateSprite("gui\\textures\\MinimapPlayer", null);
@@ -317,7 +317,7 @@ public class CHumanDriver : CDriver
   //............................................................................
   void OnChangeCamera(TAction action)
   {
-    CScene scene = CEngine.GetScene(1);
+    CScene scene = CEngine.GetScene((int)ESceneId.MAIN);
     
     if (mPrimaryController)
     {
