@@ -726,12 +726,12 @@ public class CCar : CEntity
 				int cameraEnd = firstCamera + 5;
 				for (; cameraId <= cameraEnd; cameraId += 2)
 				{
-					CChaseCamera casc = CWorld.GetEntity(cameraId) as CChaseCamera;
-					if (casc != null && !casc.IsShaking())
+					CChaseCamera chaseCam = CWorld.GetEntity(cameraId) as CChaseCamera;
+					if (chaseCam != null && !chaseCam.IsShaking())
 					{
 						float shakeMagnitude = CMathUtils.Clamp(
 							0.05f * mCollisionInfo.mVelocityDifference, 0.0f, 0.2f);
-						casc.Shake(new TTime(800), shakeMagnitude, 1.0f);
+						chaseCam.Shake(new TTime(800), shakeMagnitude, 1.0f);
 					}
 				}
 			}
