@@ -527,8 +527,8 @@ public class CRace
                     // Intro camera
                     rec = db.GetRecord("Intro");
                     distance = rec.mDistance + pcar.GetParams().mData.mLength;
-                    TVector3 intTarget = pcar.GetPosition() + new TVector3(0, 1.4f, 0);
-                    CIntroCamera introCam1 = new CIntroCamera(7, 7, intTarget, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                    TVector3 introTarget = pcar.GetPosition() + new TVector3(0, 1.4f, 0);
+                    CIntroCamera introCam1 = new CIntroCamera(7, 7, introTarget, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                         pcar.GetRotation().mYaw, sceneAngle, postProcessor, 9);
                     CWorld.AddEntity(introCam1);
                 }
