@@ -135,7 +135,7 @@ public class CCarPreviewWindow : CWindow
     }
     private void InitCamera()
     {
-        mCamera = CEngine.GetScene((int)ESceneId.CAR_PREVIEW).CreateCamera(9, CCamera.EMode.LOOKAT, 0.1f, 100.0f, 25.0f);
+        mCamera = CEngine.GetScene((int)ESceneId.CAR_PREVIEW).CreateCamera((int)ECameraId.CAR_PREVIEW, CCamera.EMode.LOOKAT, 0.1f, 100.0f, 25.0f);
         // 16:9 aspect ratio (1.7777778 = 16/9), set on purpose instead of taken from the window
         // size.
         mCamera.SetAspectRatio(1.7777778f);

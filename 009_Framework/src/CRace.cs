@@ -947,11 +947,11 @@ public class CRace
     {
         CIntroCamera intro = CWorld.GetEntity(7) as CIntroCamera;
         // A missing intro camera ends the intro at once, just as a finished orbit does. Camera 0
-        // is the free camera.
+        // is the first player's near chase camera.
         if (intro == null || intro.OrbitCompleted())
         {
             mState = EState.WAITING;
-            CEngine.GetScene((int)ESceneId.MAIN).SetFirstCameraId(0);
+            CEngine.GetScene((int)ESceneId.MAIN).SetFirstCameraId((int)ECameraId.CHASE_NEAR);
             CAudioEngine.SetMasterVolume(1.0f);
         }
 
@@ -969,7 +969,7 @@ public class CRace
         {
             CAudioEngine.SetMasterVolume(1.0f);
             mState = EState.WAITING;
-            CEngine.GetScene((int)ESceneId.MAIN).SetFirstCameraId(0);
+            CEngine.GetScene((int)ESceneId.MAIN).SetFirstCameraId((int)ECameraId.CHASE_NEAR);
         }
     }
 
