@@ -329,7 +329,7 @@ public class CCar : CEntity
 		// Emitter id is carId + 200, e.g. car 101 gets 301; cars must have distinct ids or the
 		// emitters collide in the world.
 		mSmokeEmitter = new CParticleEmitter(
-			300 + carId - 100, param);
+			(int)EEntityId.PARTICLE_EMITTER1 + carId - (int)EEntityId.CAR1, param);
 		CWorld.AddEntity(mSmokeEmitter);
 	}
 

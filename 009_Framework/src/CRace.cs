@@ -257,8 +257,8 @@ public class CRace
                 CCarDatabase.TRecord carRecord = CDatabaseManager.GetCarDB().GetRecord(carName);
                 // Cars use entity ids 100+i and drivers use 200+i. EndCarsAndDrivers depends on
                 // these ranges to remove them.
-                CCar car = CreateCar(param, true, firstPlayer, lane, row, 100 + i, carRecord, carColor);
-                CreateDriver(true, 200 + i, car, 1.0f, param.mLaps, GetHumanName(i, param, firstPlayer),
+                CCar car = CreateCar(param, true, firstPlayer, lane, row, (int)EEntityId.CAR1 + i, carRecord, carColor);
+                CreateDriver(true, (int)EEntityId.DRIVER1 + i, car, 1.0f, param.mLaps, GetHumanName(i, param, firstPlayer),
                     param.mNumCars, param.mNumCars - i, // race position = inverted start position, we don't know yet real race position
                     trackGuide, param.mTrackData.mRoadWidth, param.mTrackData.mMinimap);
             }
@@ -271,8 +271,8 @@ public class CRace
                     TColor carColor = CDatabaseManager.GetColorDB().GetColor(driverRecord.mColor.ToString());
 
                     CCarDatabase.TRecord carRecord = CDatabaseManager.GetCarDB().GetRecord(carName);
-                    CCar car = CreateCar(param, false, true, lane, row, 100 + i, carRecord, carColor);
-                    CreateDriver(false, 200 + i, car, driverRecord.mSkill, param.mLaps, driverRecord.mName,
+                    CCar car = CreateCar(param, false, true, lane, row, (int)EEntityId.CAR1 + i, carRecord, carColor);
+                    CreateDriver(false, (int)EEntityId.DRIVER1 + i, car, driverRecord.mSkill, param.mLaps, driverRecord.mName,
                         param.mNumCars, param.mNumCars - i, trackGuide, param.mTrackData.mRoadWidth, param.mTrackData.mMinimap);
                 }
             }
@@ -451,7 +451,7 @@ public class CRace
 
         for (int i = 0; i < mParams.mNumCars; i++)
         {
-            int entityId = 100 + i;
+            int entityId = (int)EEntityId.CAR1 + i;
             CCar car = CWorld.GetEntity(entityId) as CCar;
             CWorld.RemoveEntity(entityId);
             if (car != null) {
@@ -459,7 +459,7 @@ public class CRace
                 car.Release();
             }
 
-            entityId = 200 + i;
+            entityId = (int)EEntityId.DRIVER1 + i;
             CDriver driver = CWorld.GetEntity(entityId) as CDriver;
             CWorld.RemoveEntity(entityId);
             if (driver != null) {
@@ -474,7 +474,7 @@ public class CRace
 
     private void InitCameras(CCameraDatabase db, int current, bool splitScreen)
     {
-        CFreeCamera freeCamera = new CFreeCamera(0, 6, new TVector3(1500, 60, 1000), CReader.First());
+        CFreeCamera freeCamera = new CFreeCamera((int)EEntityId.FREE_CAMERA, 6, new TVector3(1500, 60, 1000), CReader.First());
         CWorld.AddEntity(freeCamera);
 
 
@@ -502,14 +502,14 @@ public class CRace
                 // Regular chase camera
                 CCameraDatabase.TRecord rec = db.GetRecord("ChaseNear");
                 float distance = rec.mDistance + pcar.GetParams().mData.mLength;
-                CChaseCamera chaseCam1 = new CChaseCamera(pcar, 1 + p, p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                CChaseCamera chaseCam1 = new CChaseCamera(pcar, (int)EEntityId.CHASE_CAMERA_NEAR + p, p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                     sceneAngle, postProcessor, viewportMode);
                 CWorld.AddEntity(chaseCam1);
 
                 // Regular chase camera 2 (more far away, mainly for splitscreen)
                 rec = db.GetRecord("ChaseFar");
                 distance = rec.mDistance + pcar.GetParams().mData.mLength;
-                CChaseCamera chaseCam2 = new CChaseCamera(pcar, 3 + p, 2 + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                CChaseCamera chaseCam2 = new CChaseCamera(pcar, (int)EEntityId.CHASE_CAMERA_FAR + p, 2 + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                     sceneAngle, postProcessor, viewportMode);
                 CWorld.AddEntity(chaseCam2);
 
@@ -518,7 +518,7 @@ public class CRace
                 // The inboard camera is placed at a negative distance, inside the car, near its
                 // front. The near plane and pivot offset keep the body out of view.
                 distance = -((pcar.GetParams().mData.mLength * 0.5f) - rec.mNearPlane + 0.1f - CMathUtils.Abs(pcar.GetParams().mData.mPivotOffset));
-                CChaseCamera chaseCam3 = new CChaseCamera(pcar, 5 + p, 4 + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                CChaseCamera chaseCam3 = new CChaseCamera(pcar, (int)EEntityId.FIRST_PERSON_CAMERA + p, 4 + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                     sceneAngle, postProcessor, viewportMode);
                 CWorld.AddEntity(chaseCam3);
 
@@ -528,7 +528,7 @@ public class CRace
                     rec = db.GetRecord("Intro");
                     distance = rec.mDistance + pcar.GetParams().mData.mLength;
                     TVector3 introTarget = pcar.GetPosition() + new TVector3(0, 1.4f, 0);
-                    CIntroCamera introCam1 = new CIntroCamera(7, 7, introTarget, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                    CIntroCamera introCam1 = new CIntroCamera((int)EEntityId.INTRO_CAMERA, 7, introTarget, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                         pcar.GetRotation().mYaw, sceneAngle, postProcessor, 9);
                     CWorld.AddEntity(introCam1);
                 }
@@ -548,29 +548,29 @@ public class CRace
     private void EndCameras()
     {
         // Intro camera
-        CIntroCamera introCam1 = CWorld.GetEntity(7) as CIntroCamera;
-        CWorld.RemoveEntity(7);
+        CIntroCamera introCam1 = CWorld.GetEntity((int)EEntityId.INTRO_CAMERA) as CIntroCamera;
+        CWorld.RemoveEntity((int)EEntityId.INTRO_CAMERA);
         if(introCam1 != null) introCam1.Release();
 
         // Free camera
-        CFreeCamera freeCamera = CWorld.GetEntity(0) as CFreeCamera;
-        CWorld.RemoveEntity(0);
+        CFreeCamera freeCamera = CWorld.GetEntity((int)EEntityId.FREE_CAMERA) as CFreeCamera;
+        CWorld.RemoveEntity((int)EEntityId.FREE_CAMERA);
         if(freeCamera != null) freeCamera.Release(CReader.First());
         
         // Chase cameras
-        CChaseCamera chaseCam1 = CWorld.GetEntity(1) as CChaseCamera;
-        CWorld.RemoveEntity(1);
+        CChaseCamera chaseCam1 = CWorld.GetEntity((int)EEntityId.CHASE_CAMERA_NEAR) as CChaseCamera;
+        CWorld.RemoveEntity((int)EEntityId.CHASE_CAMERA_NEAR);
         if(chaseCam1 != null) chaseCam1.Release();
 
-        CChaseCamera chaseCam2 = CWorld.GetEntity(3) as CChaseCamera;
-        CWorld.RemoveEntity(3);
+        CChaseCamera chaseCam2 = CWorld.GetEntity((int)EEntityId.CHASE_CAMERA_FAR) as CChaseCamera;
+        CWorld.RemoveEntity((int)EEntityId.CHASE_CAMERA_FAR);
         if (chaseCam2 != null) chaseCam2.Release();
 
-        CChaseCamera chaseCam3 = CWorld.GetEntity(5) as CChaseCamera;
-        CWorld.RemoveEntity(5);
+        CChaseCamera chaseCam3 = CWorld.GetEntity((int)EEntityId.FIRST_PERSON_CAMERA) as CChaseCamera;
+        CWorld.RemoveEntity((int)EEntityId.FIRST_PERSON_CAMERA);
         if (chaseCam3 != null) chaseCam3.Release();
 
-        for (int id = 2; id <= 6; id += 2)
+        for (int id = (int)EEntityId.CHASE_CAMERA_NEAR2; id <= (int)EEntityId.FIRST_PERSON_CAMERA2; id += 2)
         {
             CChaseCamera secondCam = CWorld.GetEntity(id) as CChaseCamera;
             CWorld.RemoveEntity(id);
@@ -797,11 +797,11 @@ public class CRace
 
         if (followCar != null)
         {
-            CChaseCamera chaseCam1 = CWorld.GetEntity(1) as CChaseCamera;
+            CChaseCamera chaseCam1 = CWorld.GetEntity((int)EEntityId.CHASE_CAMERA_NEAR) as CChaseCamera;
             if (chaseCam1 != null) chaseCam1.SetCar(followCar);
-            chaseCam1 = CWorld.GetEntity(3) as CChaseCamera;
+            chaseCam1 = CWorld.GetEntity((int)EEntityId.CHASE_CAMERA_FAR) as CChaseCamera;
             if (chaseCam1 != null) chaseCam1.SetCar(followCar);
-            chaseCam1 = CWorld.GetEntity(5) as CChaseCamera;
+            chaseCam1 = CWorld.GetEntity((int)EEntityId.FIRST_PERSON_CAMERA) as CChaseCamera;
             if (chaseCam1 != null) chaseCam1.SetCar(followCar);
         }
     }
@@ -810,7 +810,7 @@ public class CRace
     {
         CCar followCar = null;
 
-        CChaseCamera chaseCam1 = CWorld.GetEntity(1) as CChaseCamera;
+        CChaseCamera chaseCam1 = CWorld.GetEntity((int)EEntityId.CHASE_CAMERA_NEAR) as CChaseCamera;
         if (chaseCam1 != null)
         {
             for (int i = 0; i < mDrivers.Size(); i++)
@@ -828,7 +828,7 @@ public class CRace
 
         if (followCar != null)
         {
-            for (int i = 1; i <= 5; i++)
+            for (int i = (int)EEntityId.CHASE_CAMERA_NEAR; i <= (int)EEntityId.FIRST_PERSON_CAMERA; i++)
             {
                 chaseCam1 = CWorld.GetEntity(i) as CChaseCamera;
                 if (chaseCam1 != null) chaseCam1.SetCar(followCar);
@@ -945,7 +945,7 @@ public class CRace
 
     private void UpdateIntroState(TTime elapsed)
     {
-        CIntroCamera intro = CWorld.GetEntity(7) as CIntroCamera;
+        CIntroCamera intro = CWorld.GetEntity((int)EEntityId.INTRO_CAMERA) as CIntroCamera;
         // A missing intro camera ends the intro at once, just as a finished orbit does. Camera 0
         // is the first player's near chase camera.
         if (intro == null || intro.OrbitCompleted())
