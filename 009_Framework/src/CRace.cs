@@ -474,7 +474,7 @@ public class CRace
 
     private void InitCameras(CCameraDatabase db, int current, bool splitScreen)
     {
-        CFreeCamera freeCamera = new CFreeCamera((int)EEntityId.FREE_CAMERA, 6, new TVector3(1500, 60, 1000), CReader.First());
+        CFreeCamera freeCamera = new CFreeCamera((int)EEntityId.FREE_CAMERA, (int)ECameraId.FREE, new TVector3(1500, 60, 1000), CReader.First());
         CWorld.AddEntity(freeCamera);
 
 
@@ -502,14 +502,14 @@ public class CRace
                 // Regular chase camera
                 CCameraDatabase.TRecord rec = db.GetRecord("ChaseNear");
                 float distance = rec.mDistance + pcar.GetParams().mData.mLength;
-                CChaseCamera chaseCam1 = new CChaseCamera(pcar, (int)EEntityId.CHASE_CAMERA_NEAR + p, p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                CChaseCamera chaseCam1 = new CChaseCamera(pcar, (int)EEntityId.CHASE_CAMERA_NEAR + p, (int)ECameraId.CHASE_NEAR + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                     sceneAngle, postProcessor, viewportMode);
                 CWorld.AddEntity(chaseCam1);
 
                 // Regular chase camera 2 (more far away, mainly for splitscreen)
                 rec = db.GetRecord("ChaseFar");
                 distance = rec.mDistance + pcar.GetParams().mData.mLength;
-                CChaseCamera chaseCam2 = new CChaseCamera(pcar, (int)EEntityId.CHASE_CAMERA_FAR + p, 2 + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                CChaseCamera chaseCam2 = new CChaseCamera(pcar, (int)EEntityId.CHASE_CAMERA_FAR + p, (int)ECameraId.CHASE_FAR + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                     sceneAngle, postProcessor, viewportMode);
                 CWorld.AddEntity(chaseCam2);
 
@@ -518,7 +518,7 @@ public class CRace
                 // The inboard camera is placed at a negative distance, inside the car, near its
                 // front. The near plane and pivot offset keep the body out of view.
                 distance = -((pcar.GetParams().mData.mLength * 0.5f) - rec.mNearPlane + 0.1f - CMathUtils.Abs(pcar.GetParams().mData.mPivotOffset));
-                CChaseCamera chaseCam3 = new CChaseCamera(pcar, (int)EEntityId.FIRST_PERSON_CAMERA + p, 4 + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                CChaseCamera chaseCam3 = new CChaseCamera(pcar, (int)EEntityId.FIRST_PERSON_CAMERA + p, (int)ECameraId.FIRST_PERSON + p, rec.mSwing, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                     sceneAngle, postProcessor, viewportMode);
                 CWorld.AddEntity(chaseCam3);
 
@@ -528,7 +528,7 @@ public class CRace
                     rec = db.GetRecord("Intro");
                     distance = rec.mDistance + pcar.GetParams().mData.mLength;
                     TVector3 introTarget = pcar.GetPosition() + new TVector3(0, 1.4f, 0);
-                    CIntroCamera introCam1 = new CIntroCamera((int)EEntityId.INTRO_CAMERA, 7, introTarget, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
+                    CIntroCamera introCam1 = new CIntroCamera((int)EEntityId.INTRO_CAMERA, (int)ECameraId.INTRO, introTarget, distance, rec.mHeight, rec.mNearPlane, rec.mFarPlane, rec.mFov,
                         pcar.GetRotation().mYaw, sceneAngle, postProcessor, 9);
                     CWorld.AddEntity(introCam1);
                 }
