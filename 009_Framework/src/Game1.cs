@@ -103,7 +103,7 @@ public class Game1 : Microsoft.Xna.Framework.Game
         CProfileManager.Global().SetTitleName(System.Reflection.Assembly.GetExecutingAssembly().GetName().Name);
 
         // init rendering engine
-        Framework.Gfx.CEngine.Init(GraphicsDevice, Content, 4);
+        Framework.Gfx.CEngine.Init(GraphicsDevice, Content, (int)ESceneId.MAX);
 
         // init input engine
         CReader.Init();
