@@ -722,8 +722,8 @@ public class CCar : CEntity
 			{
 				// Find camera entities and trigger a shake
 				int firstCamera = mParams.mPrimaryCamera ? 0 : 1;
-				int cameraId = firstCamera + 1;
-				int cameraEnd = firstCamera + 5;
+				int cameraId = firstCamera + (int)EEntityId.CHASE_CAMERA_NEAR;
+				int cameraEnd = firstCamera + (int)EEntityId.FIRST_PERSON_CAMERA;
 				for (; cameraId <= cameraEnd; cameraId += 2)
 				{
 					CChaseCamera chaseCam = CWorld.GetEntity(cameraId) as CChaseCamera;

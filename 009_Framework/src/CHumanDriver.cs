@@ -351,7 +351,7 @@ public class CHumanDriver : CDriver
     int min = mPrimaryController ? 0 : 1;
     // Checks ids min+1, min+3 and min+5: 1, 3, 5 for the primary player and 2, 4, 6 for the other.
     // Entities that are not chase cameras are skipped.
-    for (int id = min + 1, lastId = min + 5; id <= lastId; id += 2)
+    for (int id = min + (int)EEntityId.CHASE_CAMERA_NEAR, lastId = min + (int)EEntityId.FIRST_PERSON_CAMERA; id <= lastId; id += 2)
     {
       CChaseCamera chase = CWorld.GetEntity(id) as CChaseCamera;
       if (chase != null)
