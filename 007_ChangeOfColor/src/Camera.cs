@@ -34,14 +34,14 @@ namespace ChangeOfColor
 
                 Vector3 pos = m_target.Position;
 
-                float width = ViewSpace.Height * 0.5f;
-                float height = ViewSpace.Width * 0.5f;
+                float halfHeight = ViewSpace.Height * 0.5f;
+                float halfWidth = ViewSpace.Width * 0.5f;
 
                 // The centre is clamped half a view inside each room edge. For example, with a
                 // 1280 wide view and a room from 0 to 3000, X stays between 640 and 2360. If the
                 // room is smaller than the view, MathHelper.Clamp lets the lower bound win.
-                vector2.Y = MathHelper.Clamp(pos.Y, Room.Top + width, Room.Bottom - width);
-                vector2.X = MathHelper.Clamp(pos.X, Room.Left + height, Room.Right - height);
+                vector2.Y = MathHelper.Clamp(pos.Y, Room.Top + halfHeight, Room.Bottom - halfHeight);
+                vector2.X = MathHelper.Clamp(pos.X, Room.Left + halfWidth, Room.Right - halfWidth);
 
                 
                 SetCameraPosition(vector2);
