@@ -117,10 +117,10 @@ namespace ChangeOfColor
         public virtual bool ApplyHitEffect(MiveFen_Basic2DPhysicsObject obj)
         {            
             // Let's calulcate where the ball hit
-            Vector3 posll = this.Position - obj.Position;
+            Vector3 relativePosition = this.Position - obj.Position;
             Matrix m = Matrix.CreateRotationZ(-MathHelper.ToRadians(obj.Rotation2D));
-            Vector3 realpos = Vector3.Transform(posll, m);
-            Vector3 hitLocation = new Vector3(obj.Sprite.Width * 0.5f, obj.Sprite.Height * 0.5f, 0) + realpos;
+            Vector3 localPosition = Vector3.Transform(relativePosition, m);
+            Vector3 hitLocation = new Vector3(obj.Sprite.Width * 0.5f, obj.Sprite.Height * 0.5f, 0) + localPosition;
 
             // Change color at hit location
             BaseObject b = obj as BaseObject;
@@ -155,8 +155,8 @@ namespace ChangeOfColor
             else if (m_color == Color.Black)
             {
                 // Bind it!
-                Vector2 lowerLeft = new Vector2(realpos.X, realpos.Y);
-                (ManagerManager.GameManager.SceneHandler.CurrentScene as LevelScene).ApplyBinder(b, lowerLeft);
+                Vector2 anchorPoint = new Vector2(localPosition.X, localPosition.Y);
+                (ManagerManager.GameManager.SceneHandler.CurrentScene as LevelScene).ApplyBinder(b, anchorPoint);
             }
             // Always false, so the hit itself gives no contact response.
             return false;
