@@ -89,9 +89,9 @@ namespace ChangeOfColor
             {
                 ManagerManager.GraphicsManager.PostProcessShaders.Remove(m_markingShader);
             }
-            catch (Exception m_exception)
+            catch (Exception exception)
             {
-                string testString = m_exception.Message;
+                string exceptionString = exception.Message;
             }
         }
 
@@ -111,9 +111,9 @@ namespace ChangeOfColor
             {
                 ManagerManager.GraphicsManager.PostProcessShaders.Remove(m_markingShader);
             }
-            catch (Exception m_exception)
+            catch (Exception exception)
             {
-                string testString = m_exception.Message;
+                string exceptionString = exception.Message;
             }
             base.AfterRemove();
         }
