@@ -230,11 +230,11 @@ namespace ChangeOfColor
                     // For example, red 1 + green 1 + blue 0 = 2 gives step 1, a sum of 1 gives
                     // step 2, and a sum of 3 gives step 3. Any other sum leaves Completion
                     // unchanged.
-                    float tmp = data.RedLimit + data.BlueLimt + data.GreenLimit;
+                    float colorSum = data.RedLimit + data.BlueLimt + data.GreenLimit;
 
-                    if (tmp == 2) data.Completion = 1; // level is one of the primary colors
-                    else if (tmp == 1) data.Completion = 2; // level is secondary color
-                    else if (tmp == 3) data.Completion = 3; // the whole level is colored
+                    if (colorSum == 2) data.Completion = 1; // level is one of the primary colors
+                    else if (colorSum == 1) data.Completion = 2; // level is secondary color
+                    else if (colorSum == 3) data.Completion = 3; // the whole level is colored
                 }
 
                 // Write back into the entry whose level and part indexes match.
