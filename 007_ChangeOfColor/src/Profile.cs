@@ -338,7 +338,7 @@ namespace ChangeOfColor
 
             //// Part data
             // Get data
-            PaintingPartData retrunPartData = new PaintingPartData();
+            PaintingPartData returnPartData = new PaintingPartData();
             find = false;
 
 
@@ -347,23 +347,23 @@ namespace ChangeOfColor
             {
                 if (returnData.PartData[i].PartIndex == partIndex)
                 {
-                    retrunPartData = returnData.PartData[i];
+                    returnPartData = returnData.PartData[i];
                     find = true;
                     break;
                 }
             }
             if (!find)
             {
-                retrunPartData.init();
-                retrunPartData.PartIndex = partIndex;
+                returnPartData.init();
+                returnPartData.PartIndex = partIndex;
 
                 // Set data
-                returnData.PartData.Add(retrunPartData);
+                returnData.PartData.Add(returnPartData);
 
-                return retrunPartData;
+                return returnPartData;
             }
 
-            return retrunPartData;
+            return returnPartData;
         }
         #endregion
 
