@@ -291,7 +291,7 @@ namespace ChangeOfColor
             ManagerManager.CameraManager.Current2DCamera.WorldNode = WorldNode;
             SetupSortingNodes();
         }
-        int counter = 0;
+        int m_implosionCount = 0;
         public virtual void SetupGui()
         {
             // The buttons sit at 5% of the viewport height, and their x positions are fractions of
@@ -769,7 +769,7 @@ namespace ChangeOfColor
             wave.Speed = length*2;
             wave.RippleLength = 0.2f;
             ManagerManager.GraphicsManager.PostProcessShaders.Insert(0,wave);
-            counter++;
+            m_implosionCount++;
         }
 
         /// <summary>
