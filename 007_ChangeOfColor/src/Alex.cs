@@ -551,11 +551,11 @@ namespace ChangeOfColor
             Rectangle box = Sprite.DrawingBox;
             // Half the drawn size, centred on the global translation. An 80x80 box becomes 40x40
             // at (x - 20, y - 20).
-            box.Width = (int)((float)box.Width * 0.5f);
-            box.Height = (int)((float)box.Height * 0.5f);
+            box.Width = (int)(box.Width * 0.5f);
+            box.Height = (int)(box.Height * 0.5f);
             Matrix globalMatrix = GlobalMatrix;
-            box.X = Convert.ToInt32(globalMatrix.Translation.X - ((float)box.Width * 0.5f));
-            box.Y = Convert.ToInt32(GlobalMatrix.Translation.Y - ((float)box.Height * 0.5f));
+            box.X = Convert.ToInt32(globalMatrix.Translation.X - (box.Width * 0.5f));
+            box.Y = Convert.ToInt32(GlobalMatrix.Translation.Y - (box.Height * 0.5f));
             return box;
         }
     }

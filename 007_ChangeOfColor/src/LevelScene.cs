@@ -854,7 +854,7 @@ namespace ChangeOfColor
             }
             else
             {
-                m_alex.Sprite.Alpha = (byte)0;
+                m_alex.Sprite.Alpha = 0;
             }
 
             // m_timer is never reset here, so a second call after returning true returns true

@@ -331,7 +331,7 @@ namespace ChangeOfColor
         /// </summary>
         public Vector2 GetCenter()
         {
-            return new Vector2((Position.X + (float)(m_space.Width * 0.5f)),(Position.Y + (float)(m_space.Height * 0.5f))); 
+            return new Vector2((Position.X + (m_space.Width * 0.5f)),(Position.Y + (m_space.Height * 0.5f))); 
         }
     }
 }

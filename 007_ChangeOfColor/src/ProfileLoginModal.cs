@@ -147,14 +147,14 @@ namespace ChangeOfColor
                     m_arrowLeft.Intervall = 0.5;
                     // Uses m_selectedProfile.Position from before state 1 moves that text, so the
                     // arrows are placed relative to the text's starting position.
-                    m_arrowLeft.Position = m_selectedProfile.Position - (Vector3.UnitX * (float)GameManager.GraphicsDevice.Viewport.Width * 0.25f);
+                    m_arrowLeft.Position = m_selectedProfile.Position - (Vector3.UnitX * GameManager.GraphicsDevice.Viewport.Width * 0.25f);
                     AddNodeObjectToChildren(m_arrowLeft, "ArrowLeft");
                     m_arrowLeft.ShouldDraw = false;
 
                     m_arrowRight = new BlinkingGraphics("Content", "Textures/MenuItems/arrow", 40, 40);
                     m_arrowRight.Rotation = new Vector3(0.0f, 0.0f, 180.0f);
                     m_arrowRight.Intervall = 0.5;
-                    m_arrowRight.Position = m_selectedProfile.Position + (Vector3.UnitX * (float)GameManager.GraphicsDevice.Viewport.Width * 0.25f);
+                    m_arrowRight.Position = m_selectedProfile.Position + (Vector3.UnitX * GameManager.GraphicsDevice.Viewport.Width * 0.25f);
                     AddNodeObjectToChildren(m_arrowRight, "ArrowRight");
                     m_arrowRight.ShouldDraw = false;
 

@@ -154,7 +154,7 @@ namespace ChangeOfColor
                     Root2D.AddNodeObjectToChildren(af);
 
 
-                    MiveFen_TextNode atbutton = new MiveFen_TextNode("Pick", ContentName, "Fonts/MenuFont_Small", (int)((float)MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.10f), 0);
+                    MiveFen_TextNode atbutton = new MiveFen_TextNode("Pick", ContentName, "Fonts/MenuFont_Small", (int)(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.10f), 0);
                     atbutton.Color = Color.Black;
                     atbutton.Position = new Vector3(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.35f, height, 0);
                     Root2D.AddNodeObjectToChildren(atbutton);
@@ -174,7 +174,7 @@ namespace ChangeOfColor
                     arrowimage.Position = new Vector3(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.44f, height, 0);
                     Root2D.AddNodeObjectToChildren(arrowimage, "ArrowImage");
 
-                    MiveFen_TextNode arrowtxt = new MiveFen_TextNode("Tutorial", ContentName, "Fonts/MenuFont_Small", (int)((float)MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.10f), 0);
+                    MiveFen_TextNode arrowtxt = new MiveFen_TextNode("Tutorial", ContentName, "Fonts/MenuFont_Small", (int)(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.10f), 0);
                     arrowtxt.Color = Color.Black;
                     arrowtxt.Position = new Vector3(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.52f, height, 0);
                     Root2D.AddNodeObjectToChildren(arrowtxt, "ArrowText");
@@ -193,7 +193,7 @@ namespace ChangeOfColor
                     m_loadIndex++;
                     break;
                 case 6:
-                    MiveFen_TextNode arrowdirtext = new MiveFen_TextNode("Switch painting", ContentName, "Fonts/MenuFont_Small", (int)((float)MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.2f), 0);
+                    MiveFen_TextNode arrowdirtext = new MiveFen_TextNode("Switch painting", ContentName, "Fonts/MenuFont_Small", (int)(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.2f), 0);
                     arrowdirtext.Color = Color.Black;
                     arrowdirtext.Position = new Vector3(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.85f, height, 0);
                     Root2D.AddNodeObjectToChildren(arrowdirtext, "ArrowDirText");
