@@ -437,9 +437,8 @@ namespace ChangeOfColor
             }
             catch (Exception ex)
             {
-                String message = ex.Message;
                 ManagerManager.LogManager.Log("Error switching music");
-                ManagerManager.LogManager.Log(message);
+                ManagerManager.LogManager.Log(ex.Message);
             }
         }
         #endregion Music

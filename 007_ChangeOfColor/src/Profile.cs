@@ -638,9 +638,7 @@ namespace ChangeOfColor
         {
             ((ChangeOfColor_Game)ManagerManager.GameManager).ScreenPostProcess.Scale = m_data.ScreenScale;
 
-            AudioCategory mCategory = ((ChangeOfColor_Game)ManagerManager.GameManager).MusicVolume;
-
-            mCategory.SetVolume(m_data.MusicVolume);
+            ((ChangeOfColor_Game)ManagerManager.GameManager).MusicVolume.SetVolume(m_data.MusicVolume);
             ((ChangeOfColor_Game)ManagerManager.GameManager).SoundVolume.SetVolume(m_data.SoundVolume);
         }
 
