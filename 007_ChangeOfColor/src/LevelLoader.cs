@@ -106,7 +106,7 @@ namespace ChangeOfColor
 
                         // Set for start, goal and beacons so the level's sprite index is not
                         // applied to them.
-                        bool toggle = false;
+                        bool keepsOwnSprite = false;
                         GameObjectInfo loadInfo = Info.SceneObjects[package.Index];
                         //Skapa rätt gameobject
                         BaseObject obj = null;
@@ -114,20 +114,20 @@ namespace ChangeOfColor
                         {
                             obj = Scene.CreateStart();
                             obj.ShouldDraw = false;
-                            toggle = true;
+                            keepsOwnSprite = true;
                         }
                         else if (loadInfo.NodeID == "GOAL")
                         {
                             obj = Scene.CreateGoal();
                             (obj as Goal).SetupGoal(Content,false);
-                            toggle = true;
+                            keepsOwnSprite = true;
                         }
                         else if (loadInfo.NodeID == "BEACON_GREEN" ||
                             loadInfo.NodeID == "BEACON_RED" ||
                             loadInfo.NodeID == "BEACON_BLUE")
                         {
                             obj = Scene.CreateBeacon(loadInfo.NodeID);
-                            toggle = true;
+                            keepsOwnSprite = true;
                             // Beacons get their position before SetupObject, while the other
                             // objects take theirs from SetupObject.
                             obj.Body.Position = new Vector2(loadInfo.Position.X, loadInfo.Position.Y);
@@ -138,7 +138,7 @@ namespace ChangeOfColor
                         }
                         // An index of -1 means no sprite from the level's sprite list; any other
                         // index must be valid in Info.Sprites.
-                        if (loadInfo.ObjectInfo.SpriteIndex != -1 && !toggle)
+                        if (loadInfo.ObjectInfo.SpriteIndex != -1 && !keepsOwnSprite)
                         {
                             loadInfo.ObjectInfo.SpriteInfo = Info.Sprites[loadInfo.ObjectInfo.SpriteIndex];
                         }
