@@ -335,10 +335,10 @@ namespace ChangeOfColor
                     catch (System.Exception)
                     {
                         List<string> message = new List<string>();
-                        List<string> title = new List<string>();
+                        List<string> expressions = new List<string>();
                         message.Add("Name contains illegal character!\r\n\r\n Please use only A-Z and 0-9");
-                        title.Add("DISSAPOINTED");
-                        TutorialMessageBox tmb = new TutorialMessageBox(message, title);
+                        expressions.Add("DISSAPOINTED");
+                        TutorialMessageBox tmb = new TutorialMessageBox(message, expressions);
                         // Re-entering from the message box runs ReEnterFromModal, which enables
                         // collecting of the storage device again.
                         tmb.CallSceneReEnterFunction = true;
