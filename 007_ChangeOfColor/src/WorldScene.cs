@@ -144,14 +144,14 @@ namespace ChangeOfColor
                     m_loadIndex++;
                     break;
                 case 3:
-                    MiveFen_2D_Object af =  new MiveFen_2D_Object();
-                    af.Sprite = new MiveFen.Graphics.MiveFen_Sprite(0, 0, 30, 30);
+                    MiveFen_2D_Object aButton =  new MiveFen_2D_Object();
+                    aButton.Sprite = new MiveFen.Graphics.MiveFen_Sprite(0, 0, 30, 30);
                     MiveFen.Graphics.Animation atoButton = new MiveFen.Graphics.Animation();
                     atoButton.SetupAnimation(ContentName, "Textures/MenuItems/aButton");
-                    af.Sprite.AddAnimation("BASE", atoButton);
-                    af.Sprite.ChangeAnimation("BASE");
-                    af.Position = new Vector3(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.30f, height, 0);
-                    Root2D.AddNodeObjectToChildren(af);
+                    aButton.Sprite.AddAnimation("BASE", atoButton);
+                    aButton.Sprite.ChangeAnimation("BASE");
+                    aButton.Position = new Vector3(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.30f, height, 0);
+                    Root2D.AddNodeObjectToChildren(aButton);
 
 
                     MiveFen_TextNode atbutton = new MiveFen_TextNode("Pick", ContentName, "Fonts/MenuFont_Small", (int)(MiveFen.ManagerManager.GameManager.GraphicsDevice.Viewport.Width * 0.10f), 0);
