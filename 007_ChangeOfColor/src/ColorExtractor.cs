@@ -62,11 +62,11 @@ namespace ChangeOfColor
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            Vector2 sub = m_target1 - m_redCircle;
+            Vector2 toRedTarget = m_target1 - m_redCircle;
             // The .02 threshold is larger than any single frame's step at normal frame rates, so a
             // circle stops short of its target rather than overshooting it. A very long frame,
             // over .4 seconds, could step past it.
-            if (sub.Length() < .02f)
+            if (toRedTarget.Length() < .02f)
             {
                 m_target1 = new Vector2((float)MiveFen.ManagerManager.Random.NextDouble() * .5f+.25f, (float)MiveFen.ManagerManager.Random.NextDouble() * .4f+.15f);
             }
@@ -74,28 +74,28 @@ namespace ChangeOfColor
             {
                 // The vector is normalized only here, where its length is at least .02, so it is
                 // never zero.
-                sub.Normalize();
-                m_redCircle += sub * .05f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                toRedTarget.Normalize();
+                m_redCircle += toRedTarget * .05f * (float)gameTime.ElapsedGameTime.TotalSeconds;
             }
-            Vector2 sub2 = m_target2 - m_blueCircle;
-            if (sub2.Length() < .02f)
+            Vector2 toBlueTarget = m_target2 - m_blueCircle;
+            if (toBlueTarget.Length() < .02f)
             {
                 m_target2 = new Vector2((float)MiveFen.ManagerManager.Random.NextDouble() * .5f + .25f, (float)MiveFen.ManagerManager.Random.NextDouble() * .4f + .15f);
             }
             else
             {
-                sub2.Normalize();
-                m_blueCircle += sub2 * .05f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                toBlueTarget.Normalize();
+                m_blueCircle += toBlueTarget * .05f * (float)gameTime.ElapsedGameTime.TotalSeconds;
             }
-            Vector2 sub3 = m_target3 - m_greenCircle;
-            if (sub3.Length() < .02f)
+            Vector2 toGreenTarget = m_target3 - m_greenCircle;
+            if (toGreenTarget.Length() < .02f)
             {
                 m_target3 = new Vector2((float)MiveFen.ManagerManager.Random.NextDouble() * .5f + .25f, (float)MiveFen.ManagerManager.Random.NextDouble() * .4f + .15f);
             }
             else
             {
-                sub3.Normalize();
-                m_greenCircle += sub3 * .05f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                toGreenTarget.Normalize();
+                m_greenCircle += toGreenTarget * .05f * (float)gameTime.ElapsedGameTime.TotalSeconds;
             }
         }
     }
