@@ -62,8 +62,8 @@ namespace ChangeOfColor
             for (int i = 0; i < nrOfParts; i++)
             {
                 // Part folders are numbered from 1 while the part array is indexed from 0.
-                string partCollorItemsDir = contentDir + "/" + (i+1).ToString();
-                PaintingPart part = new PaintingPart(partCollorItemsDir,content,extractor);
+                string partColorItemsDir = contentDir + "/" + (i+1).ToString();
+                PaintingPart part = new PaintingPart(partColorItemsDir,content,extractor);
 
                 // With 6 parts in 2 rows on a 300 by 200 space, each part is 300 * 2 / 6 = 100
                 // wide and 200 / 2 = 100 high.
