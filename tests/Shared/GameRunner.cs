@@ -89,8 +89,12 @@ namespace Games.Tests
                     m_pumpEvents?.Invoke(m_platform, null);
                     // One fixed step a frame, however long the last frame took: the game forgets
                     // the time since, else a slow frame under Xvfb is made up with extra Updates.
-                    if (Game.IsFixedTimeStep && s_timer?.GetValue(Game) is System.Diagnostics.Stopwatch timer)
+                    // The clock stands still through the tick, so a pause before Tick reads it (a
+                    // busy machine, the sleep of an inactive window) adds no Update either.
+                    System.Diagnostics.Stopwatch timer = Game.IsFixedTimeStep ? s_timer?.GetValue(Game) as System.Diagnostics.Stopwatch : null;
+                    if (timer != null)
                     {
+                        timer.Stop();
                         s_previousTicks.SetValue(Game, timer.Elapsed.Ticks);
                         s_accumulated.SetValue(Game, Game.TargetElapsedTime);
                     }
@@ -100,6 +104,7 @@ namespace Games.Tests
                         Game.RunOneFrame();
                     else
                         Game.Tick();
+                    timer?.Start();
                     Frames++;
                     return 0;
                 });
