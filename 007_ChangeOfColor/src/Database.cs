@@ -141,9 +141,8 @@ namespace ChangeOfColor
          /// </summary>
          public static void ReplaceSprite(string name, MiveFen_Sprite newSprite)
          {
-             // Gathering is tried first so that a failure reaches the caller before the old entry
-             // and file are deleted.
-             new SpriteInfo().GatherInfo(newSprite);
+             // A new sprite that cannot be gathered or written leaves no file; the old entry and
+             // file are then put back and the caller is told.
              bool hadOld = SpriteDatabaseContains(name);
              SpriteInfo oldInfo = hadOld ? m_sprites[name] : new SpriteInfo();
              RemoveSpriteFromDatabase(name);
