@@ -21,6 +21,8 @@ namespace RacingTests
         public void OptionsAreSavedOrDiscardedAndShowTheControls()
         {
             using var t = new CRacingRunner();
+            // A preferences file that cannot be read gives the defaults.
+            File.WriteAllText(Path.Combine(CRacingRunner.SaveFolder, "Preferences.sav"), "");
             t.ToMainMenu();
             t.Press(Buttons.DPadDown, 3);
             t.Press(Buttons.A);

@@ -305,6 +305,7 @@ namespace Framework
                         try
                         {
                             serializer.Serialize(stream, data);
+                            success = true;
                         }
                         catch
                         {
@@ -312,8 +313,6 @@ namespace Framework
 
                         // close the stream again
                         stream.Close();
-
-                        success = true;
                     }
 
                     // The container is disposed after each operation, so every save, load or
@@ -351,8 +350,9 @@ namespace Framework
                         try
                         {
                             // If deserialization throws, data keeps the value it had before the
-                            // call.
+                            // call and the load reports failure.
                             data = (T)serializer.Deserialize(stream);
+                            success = true;
                         }
                         catch
                         {
@@ -360,10 +360,6 @@ namespace Framework
 
                         // close the stream again
                         stream.Close();
-
-                        // This is true whenever the file could be opened, even if deserialization
-                        // failed.
-                        success = true;
                     }
 
                     container.Dispose();
