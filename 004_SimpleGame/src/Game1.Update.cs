@@ -1743,6 +1743,8 @@ namespace SimpleGame
                                     computerpower = computerpower + getnewrandom(5, 10);
                                     tooshort = false;
                                 }
+                                // The power stays on the meter's 0 to 100, or it is never met.
+                                computerpower = (int)MathHelper.Clamp(computerpower, 0, 100);
                                 // The computer's aim overrides anything the triggers did this
                                 // frame.
                                 cuestickBody.Rotation = (float)computerrotation;
@@ -1825,6 +1827,7 @@ namespace SimpleGame
                                     computerpower = computerpower + getnewrandom(0, 10);
                                     tooshort = false;
                                 }
+                                computerpower = (int)MathHelper.Clamp(computerpower, 0, 100);
                                 cuestickBody.Rotation = (float)computerrotation;
                                 computerwait++;
                                 if (computerwait >= 200)
