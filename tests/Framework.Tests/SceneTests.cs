@@ -56,5 +56,23 @@ namespace FrameworkTests
             });
             r.Step();
         }
+
+        [Fact]
+        public void PhysicsLoopsDivideTheTimeStepAmongThem()
+        {
+            // Four passes a step: a body at 10 units a second moves 16 ms' worth in a 16 ms update.
+            Framework.Phys.CEngine.Init(new TTime(16), 4);
+            Framework.Phys.CBody.TParams param = new Framework.Phys.CBody.TParams();
+            param.mShape = Framework.Phys.CBody.EShape.BOX;
+            param.mSize = new TVector3(1, 1, 1);
+            param.mMass = 1;
+            Framework.Phys.CBody body = Framework.Phys.CEngine.CreateBody(param, new TVector3(0, 0, 0), TAngle.Zero());
+            body.ApplyImpulse(new TVector3(10, 0, 0));
+            // As the game steps it: wait for the last step, start one, wait for it.
+            Framework.Phys.CEngine.EndUpdate();
+            Framework.Phys.CEngine.BeginUpdate(new TTime(16));
+            Framework.Phys.CEngine.EndUpdate();
+            Assert.Equal(0.16f, body.GetPosition().mX, 3);
+        }
     }
 }

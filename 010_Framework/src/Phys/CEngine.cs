@@ -124,9 +124,9 @@ namespace Framework.Phys
             // in order to shorten the time between collisions (to find both early and late collisions)
             for (int i = 0; i < mLoopCount; i++)
             {
-                // Each pass advances the simulation by one full time step, so one update covers
-                // loopCount times the time step.
-                mSimulator.Update(mTimeStep.ToFloatSeconds());
+                // Each pass advances the simulation by a loopCount-th of the time step, so one
+                // update covers the time step once.
+                mSimulator.Update(mTimeStep.ToFloatSeconds() / mLoopCount);
 
                 for (int j = 0; j < mBodies.Size(); j++)
                 {
