@@ -39,6 +39,7 @@ namespace FrameworkTests
                 "<Window Type=\"Button\" Name=\"Two\" X=\"100\" Y=\"150\" Width=\"300\" Height=\"40\" Text=\"TWO\" SelectedColor=\"255,255,0\"" + Font + "/>" +
                 "<Window Type=\"Spinner\" Name=\"Value\" ParentButton=\"Two\" Width=\"200\" Height=\"40\" Texts=\"A,B,C\" DefaultValue=\"1\"" + Font + "/>" +
                 "<Window Type=\"Button\" Name=\"Three\" X=\"100\" Y=\"200\" Width=\"300\" Height=\"40\" Text=\"THREE\" SelectedColor=\"255,255,0\"" + Font + "/>" +
+                "<Window Type=\"ProgressBar\" Name=\"Bar\" X=\"100\" Y=\"250\" Width=\"300\" Height=\"20\" EmptyTexture=\"gui\\textures\\ProgressEmpty\" FullTexture=\"gui\\textures\\ProgressFull\"/>" +
                 "<Window Type=\"Unknown\" Name=\"Skipped\" X=\"0\" Y=\"0\" Width=\"1\" Height=\"1\" RenderOrder=\"0\"/>");
 
             CWindow menu = null;
@@ -75,13 +76,25 @@ namespace FrameworkTests
             Assert.Equal("A", spinner.GetValueLabel());
 
             // A hidden button is passed over; B closes a window made to close on cancel.
-            r.Do(g => CWindowManager.HideChildWindow("Menu", "Three", true));
+            r.Do(g =>
+            {
+                CWindowManager.HideChildWindow("Menu", "Three", true);
+                CWindowManager.HideChildWindow("Menu", "Bar", true);
+                spinner.Hide(true);
+            });
             r.Press(Buttons.DPadDown);
             r.Press(Buttons.DPadDown);
             r.Press(Buttons.A);
             Assert.Equal(1, accepted);
             r.Press(Buttons.B);
             Assert.Equal(CWindow.EState.CLOSED, menu.GetState());
+
+            // Reopened, what was hidden while it was open shows again.
+            r.Do(g => CWindowManager.OpenWindow("Menu"));
+            Assert.False(spinner.IsHidden());
+            Assert.Equal(CWindow.EState.OPEN, spinner.GetState());
+            Assert.Equal(CWindow.EState.OPEN, menu.GetChild("Bar").GetState());
+            Assert.Equal(CWindow.EState.OPEN, menu.GetChild("Three").GetState());
         }
 
         [Fact]

@@ -70,6 +70,7 @@ namespace Framework.Gui
 
         protected override void OnClose()
         {
+            base.OnClose();
             if (mTextSprite != null)
                 GetScene().DestroySprite(ref mTextSprite);
         }

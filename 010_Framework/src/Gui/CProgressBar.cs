@@ -61,6 +61,7 @@ namespace Framework.Gui
 
         protected override void OnClose()
         {
+            base.OnClose();
             if (mSprite != null)
                 GetScene().DestroySprite(ref mSprite);
 

@@ -83,6 +83,7 @@ namespace Framework.Gui
 
         protected override void OnClose()
         {
+            base.OnClose();
             // destroy text sprite
             if (mTextSprite != null)
                 GetScene().DestroySprite(ref mTextSprite);
