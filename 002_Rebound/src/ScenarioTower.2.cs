@@ -93,8 +93,9 @@ namespace Rebound
         }
 
         /// <summary>
-        /// Spawns are the outer and inner blocks (X ±7 and ±1) at Y = 0.65 * SCALE, 0.35 units
-        /// above the block centres. Other indices give the origin.
+        /// Spawns are over the outer and inner blocks (X ±7 and ±1) at Y = -0.65 * SCALE, 1.65 units
+        /// above the block centres (Y grows downwards), so a fighter's feet start clear of the
+        /// blocks' tops at 0.5 * SCALE. Other indices give the origin.
         /// </summary>
         public override Vector2 AvatarInitialPosition(int idx)
         {
@@ -102,16 +103,16 @@ namespace Rebound
             switch (idx)
             {
                 case 0:
-                    p.X = -7.0f * Scenario.SCALE; p.Y = 0.65f * Scenario.SCALE;
+                    p.X = -7.0f * Scenario.SCALE; p.Y = -0.65f * Scenario.SCALE;
                     break;
                 case 1:
-                    p.X = +7.0f * Scenario.SCALE; p.Y = 0.65f * Scenario.SCALE;
+                    p.X = +7.0f * Scenario.SCALE; p.Y = -0.65f * Scenario.SCALE;
                     break;
                 case 2:
-                    p.X = -1.0f * Scenario.SCALE; p.Y = 0.65f * Scenario.SCALE;
+                    p.X = -1.0f * Scenario.SCALE; p.Y = -0.65f * Scenario.SCALE;
                     break;
                 case 3:
-                    p.X = +1.0f * Scenario.SCALE; p.Y = 0.65f * Scenario.SCALE;
+                    p.X = +1.0f * Scenario.SCALE; p.Y = -0.65f * Scenario.SCALE;
                     break;
             }
 
