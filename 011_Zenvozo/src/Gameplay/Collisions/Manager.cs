@@ -41,6 +41,9 @@ namespace Zenvozo.Gameplay.Collisions
                 case CollisionType.Hole:
                     return CollisionCategory.Cat7;
 
+                case CollisionType.BossDoor:
+                    return CollisionCategory.Cat8;
+
                 default:
                     return CollisionCategory.Cat31;
             }
