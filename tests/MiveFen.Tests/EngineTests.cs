@@ -102,6 +102,23 @@ namespace MiveFen.Tests
         }
 
         [Fact]
+        public void AGlobalPointComesBackToTheLocalPointOfAStretchedTurnedNode()
+        {
+            using var r = new GameRunner<MiveFen_Game>(() => new MiveFen_Game());
+            var root = new MiveFen_Node(false);
+            var node = new MiveFen_Node();
+            node.Position = new Vector3(100, 50, 0);
+            node.Scale = new Vector3(2, 1, 1);
+            node.Rotation = new Vector3(0, 0, 90);
+            root.AddNodeObjectToChildren(node);
+            r.Do(g => root.Update(new GameTime()));
+            Vector3 local = new Vector3(10, 20, 0);
+            Vector3 back = node.GlobalToLocal2D(Vector3.Transform(local, node.GlobalMatrix));
+            Assert.Equal(local.X, back.X, 3);
+            Assert.Equal(local.Y, back.Y, 3);
+        }
+
+        [Fact]
         public void TheGamesStickNamesReadTheLeftStickToMoveAndTheRightStickToAim()
         {
             using var r = new GameRunner<MiveFen_Game>(() => new MiveFen_Game());
@@ -144,6 +161,25 @@ namespace MiveFen.Tests
             sprite.Alignment = OriginStates.TopLeft;
             sprite.Update(new GameTime());
             Assert.Equal(Vector2.Zero, sprite.Origin);
+        }
+
+        [Fact]
+        public void ASpriteTurnsTowardsAPointInDegreesAndALoopGoesBackToItsStartFrame()
+        {
+            // Rotation is held in degrees: a point to the right is a quarter turn from straight down.
+            var sprite = new MiveFen_Sprite(0, 0, 64, 64);
+            sprite.RotateTowardsPoint(new Vector2(10, 0));
+            Assert.Equal(-90f, sprite.Rotation, 3);
+
+            // Two frames from the sheet's second frame: the loop comes back to it, not to the corner.
+            using var r = new GameRunner<MiveFen_Game>(() => new MiveFen_Game());
+            var loop = new Animation { FrameWidth = 64, FrameHeight = 64, NrFrames = 2, FPS = 10, IsLoop = true, StartX = 64, X = 64, CurrentFrame = 1 };
+            r.Do(g => loop.SpriteSheet = new Microsoft.Xna.Framework.Graphics.Texture2D(g.GraphicsDevice, 256, 64));
+            GameTime tick = new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(0.2));
+            loop.Update(tick);
+            loop.Update(tick);
+            Assert.Equal(1, loop.CurrentFrame);
+            Assert.Equal(64, loop.X);
         }
 
         [Fact]

@@ -454,8 +454,9 @@ namespace MiveFen.GameObjects
 
         public Vector3 GlobalToLocal2D(Vector3 globalPos)
         {
-            // This undoes the translation, the scale in X and Y, and then the accumulated 2D
-            // rotation. A zero scale component produces infinities or NaN.
+            // This undoes the translation, the accumulated 2D rotation, and then the scale in X
+            // and Y, the reverse of the order the matrix applies them. A zero scale component
+            // produces infinities or NaN.
             Vector3 pos = globalPos - GlobalMatrix.Translation;
 
             Vector3 translation;
@@ -463,11 +464,11 @@ namespace MiveFen.GameObjects
             Vector3 scal;
             GlobalMatrix.Decompose(out scal, out rotation, out translation);
 
-            pos.X = pos.X / scal.X;
-            pos.Y = pos.Y / scal.Y;
-
             Matrix rot = Matrix.CreateRotationZ(MathHelper.ToRadians(-Rotation2D));
             pos = Vector3.Transform(pos, rot);
+
+            pos.X = pos.X / scal.X;
+            pos.Y = pos.Y / scal.Y;
             return pos;
         }
 

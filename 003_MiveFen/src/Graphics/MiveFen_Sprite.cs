@@ -213,8 +213,8 @@ namespace MiveFen.Graphics
                     {
                         if (IsLoop)//if loop, go back to start
                         {
-                            X = 0;
-                            Y = 0;
+                            X = StartX;
+                            Y = StartY;
                             CurrentFrame = 1;
                         }
                         else
@@ -242,15 +242,15 @@ namespace MiveFen.Graphics
         }
 
         /// <summary>
-        /// Rewinds to the top-left frame. The elapsed counter and Paused are left unchanged. Called
-        /// on a copy returned by a property, it changes only that copy.
+        /// Rewinds to the first frame, at StartX and StartY. The elapsed counter and Paused are left
+        /// unchanged. Called on a copy returned by a property, it changes only that copy.
         /// </summary>
         public void Play()
         {
             CurrentFrame = 1;
             ReachedEnd = false;
-            X = 0;
-            Y = 0;
+            X = StartX;
+            Y = StartY;
         }
     }
     /// <summary>
@@ -750,13 +750,13 @@ namespace MiveFen.Graphics
         public virtual void RotateTowardsPoint(Vector2 point)
         {
              this.m_rotation = (float)Math.Atan2(point.Y - GetPosition().Y, point.X - GetPosition().X);
-             this.m_rotation -= MathHelper.PiOver2;            
+             this.m_rotation = MathHelper.ToDegrees(this.m_rotation - MathHelper.PiOver2);
         }
 
         public virtual void CalculateRotationFromHeading(Vector2 heading)
         {
             this.m_rotation = (float)Math.Atan2(heading.Y, heading.X);
-            this.m_rotation -= MathHelper.PiOver2;
+            this.m_rotation = MathHelper.ToDegrees(this.m_rotation - MathHelper.PiOver2);
         }
 
         /// <summary>
